@@ -1,0 +1,205 @@
+using UnityEngine;
+
+//广告框架入口类
+
+namespace com.norriria.gameworks
+{
+    public class GameworksAdMgr : SingletonMono<GameworksAdMgr>
+    {
+        private static ScriptableGWADConfig mScriptableGWADConfig = null;
+
+        public static ScriptableGWADConfig GetConfig()
+        {
+            if (mScriptableGWADConfig == null)
+            {
+                mScriptableGWADConfig = Resources.Load<ScriptableGWADConfig>("GWAdConfigData");
+                if (mScriptableGWADConfig != null)
+                {
+                    mScriptableGWADConfig.LoadConfigureJson();
+                }
+            }
+            return mScriptableGWADConfig;
+        }
+
+        private GameworksAdTemplate bannerAdTemplateTemplate;
+        private GameworksAdTemplate instAdTemplateTemplate;
+        private GameworksAdTemplate rewardAdTemplate;
+
+        private bool isInit = false;
+
+        public GameworksAdMgr()
+        {
+        }
+
+        /// <summary>
+        /// 初始化广告接口
+        /// </summary>
+        public void Init()
+        {
+            if (isInit)
+            {
+                return;
+            }
+            isInit = true;
+            this.gameObject.name = "GameworksAdMgr";
+            if (bannerAdTemplateTemplate == null)
+            {
+                bannerAdTemplateTemplate = GetBannerPlugin();
+                bannerAdTemplateTemplate.Init();
+            }
+            else
+            {
+                bannerAdTemplateTemplate.Init();
+            }
+            if (instAdTemplateTemplate == null)
+            {
+                instAdTemplateTemplate = GetInstPlugin();
+                instAdTemplateTemplate.Init();
+            }
+            else
+            {
+                instAdTemplateTemplate.Init();
+            }
+            if (rewardAdTemplate == null)
+            {
+                rewardAdTemplate = GetRewardPlugin();
+                rewardAdTemplate.Init();
+            }
+            else
+            {
+                rewardAdTemplate.Init();
+            }
+#if !ENABLE_AD_TEST
+            Debug.Log("[GameworksAdMgr]ENABLE_AD_TEST is disabled, if you wanner show ad TEST,add ENABLE_AD_TEST to Unity build options");
+#endif
+
+#if !ENABLE_AD_LOG
+            Debug.Log("[GameworksAdMgr]ENABLE_AD_LOG is disabled, if you wanner show ad log,add ENABLE_AD_LOG to Unity build options");
+#endif
+        }
+
+        /// <summary>
+        /// 所有组件的添加
+        /// </summary>
+        private static T GetAdComponent<T>(GameObject go) where T : Component
+        {
+            T component = go.GetComponent<T>();
+            if (component == null)
+            {
+                component = go.AddComponent<T>();
+            }
+            return component;
+        }
+
+        /**
+		 * 获取广告中介
+		 */
+        public GameworksAdTemplate GetBannerPlugin()
+        {
+            if (Application.isEditor || Application.platform == RuntimePlatform.OSXEditor || Application.platform == RuntimePlatform.WindowsEditor)
+            {
+                bannerAdTemplateTemplate = GetAdComponent<GameworksAdPCStub>(this.gameObject);
+                return bannerAdTemplateTemplate;
+            }
+
+            mScriptableGWADConfig = GameworksAdMgr.GetConfig();
+            if (mScriptableGWADConfig != null)
+            {
+                if (mScriptableGWADConfig.AndroidBannerPlatform == ScriptableGWADConfig.E_AndroidAdPlatform.GWADSDK)
+                {
+                    bannerAdTemplateTemplate = GetAdComponent<GameworksGWADSDKAndroid>(this.gameObject);
+                }
+                else if (mScriptableGWADConfig.AndroidBannerPlatform == ScriptableGWADConfig.E_AndroidAdPlatform.GOOGLE_ADMOB)
+                {
+                    bannerAdTemplateTemplate = GetAdComponent<GameworksAdmobAd>(this.gameObject);
+                }
+                else
+                {
+                    bannerAdTemplateTemplate = GetAdComponent<GameworksAdPCStub>(this.gameObject);
+                }
+            }
+            else
+            {
+                Debug.LogWarning("Ad config ScriptableGWADConfig not found");
+                bannerAdTemplateTemplate = GetAdComponent<GameworksAdPCStub>(this.gameObject);
+            }
+            return bannerAdTemplateTemplate;
+        }
+
+        /**
+		 * 获取广告中介
+		 */
+        public GameworksAdTemplate GetInstPlugin()
+        {
+            if (Application.isEditor || Application.platform == RuntimePlatform.OSXEditor || Application.platform == RuntimePlatform.WindowsEditor)
+            {
+                instAdTemplateTemplate = GetAdComponent<GameworksAdPCStub>(this.gameObject);
+                return instAdTemplateTemplate;
+            }
+
+            mScriptableGWADConfig = GameworksAdMgr.GetConfig();
+            if (mScriptableGWADConfig != null)
+            {
+                if (mScriptableGWADConfig.AndroidInstPlatform == ScriptableGWADConfig.E_AndroidAdPlatform.GWADSDK)
+                {
+                    instAdTemplateTemplate = GetAdComponent<GameworksGWADSDKAndroid>(this.gameObject);
+                }
+                else if (mScriptableGWADConfig.AndroidInstPlatform == ScriptableGWADConfig.E_AndroidAdPlatform.GOOGLE_ADMOB)
+                {
+                    instAdTemplateTemplate = GetAdComponent<GameworksAdmobAd>(this.gameObject);
+                }
+                else
+                {
+                    instAdTemplateTemplate = GetAdComponent<GameworksAdPCStub>(this.gameObject);
+                }
+            }
+            else
+            {
+                Debug.LogWarning("Ad config ScriptableGWADConfig not found");
+                instAdTemplateTemplate = GetAdComponent<GameworksAdPCStub>(this.gameObject);
+            }
+            return instAdTemplateTemplate;
+        }
+
+        /**
+		 * 获取广告中介
+		 */
+        public GameworksAdTemplate GetRewardPlugin()
+        {
+            if (Application.isEditor || Application.platform == RuntimePlatform.OSXEditor || Application.platform == RuntimePlatform.WindowsEditor)
+            {
+                rewardAdTemplate = GetAdComponent<GameworksAdPCStub>(this.gameObject);
+                return rewardAdTemplate;
+            }
+
+            mScriptableGWADConfig = GameworksAdMgr.GetConfig();
+            if (mScriptableGWADConfig != null)
+            {
+                if (mScriptableGWADConfig.AndroidVideoPlatform == ScriptableGWADConfig.E_AndroidAdPlatform.GWADSDK)
+                {
+                    rewardAdTemplate = GetAdComponent<GameworksGWADSDKAndroid>(this.gameObject);
+                }
+                else if (mScriptableGWADConfig.AndroidVideoPlatform == ScriptableGWADConfig.E_AndroidAdPlatform.GOOGLE_ADMOB)
+                {
+                    rewardAdTemplate = GetAdComponent<GameworksAdmobAd>(this.gameObject);
+                }
+                else
+                {
+                    rewardAdTemplate = GetAdComponent<GameworksAdPCStub>(this.gameObject);
+                }
+            }
+            else
+            {
+                Debug.LogWarning("Ad config ScriptableGWADConfig not found");
+                rewardAdTemplate = GetAdComponent<GameworksAdPCStub>(this.gameObject);
+            }
+            return rewardAdTemplate;
+        }
+
+        private static bool IsModernModels()
+        {
+            bool isModernModels = false;
+            return isModernModels;
+        }
+    }
+}
