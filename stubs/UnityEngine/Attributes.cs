@@ -1,0 +1,38 @@
+// Stand-in for the Unity engine's attributes. Unity places some of them on properties and consts too, so
+// none is limited to fields.
+using System;
+
+namespace UnityEngine
+{
+	[AttributeUsage(AttributeTargets.All)] public sealed class SerializeField : Attribute { }
+	[AttributeUsage(AttributeTargets.All)] public sealed class HideInInspector : Attribute { }
+	[AttributeUsage(AttributeTargets.All)] public sealed class DisallowMultipleComponent : Attribute { }
+
+	[AttributeUsage(AttributeTargets.All)]
+	public sealed class HeaderAttribute : Attribute
+	{
+		public readonly string header;
+		public HeaderAttribute(string header) { this.header = header; }
+	}
+
+	[AttributeUsage(AttributeTargets.All)]
+	public sealed class AddComponentMenu : Attribute
+	{
+		public AddComponentMenu(string menuName) { }
+	}
+
+	[AttributeUsage(AttributeTargets.All)]
+	public sealed class RangeAttribute : Attribute
+	{
+		public readonly float min, max;
+		public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
+	}
+
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+	public sealed class RequireComponent : Attribute
+	{
+		public readonly Type[] types;
+		public RequireComponent(Type requiredComponent) { types = new[] { requiredComponent }; }
+		public RequireComponent(Type requiredComponent, Type requiredComponent2) { types = new[] { requiredComponent, requiredComponent2 }; }
+	}
+}

@@ -1,0 +1,140 @@
+// Stand-in for Unity's UI (UnityEngine.UI) and UnityEngine.Events: the widgets keep their values, Button and
+// Toggle raise their events when the host clicks them, InputField takes the host's typing. Nothing is drawn.
+using System;
+using System.Collections.Generic;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.Events
+{
+	public delegate void UnityAction();
+	public delegate void UnityAction<T0>(T0 arg0);
+
+	public class UnityEvent
+	{
+		readonly List<UnityAction> m_Calls = new List<UnityAction>();
+		public void AddListener(UnityAction call) { m_Calls.Add(call); }
+		public void RemoveListener(UnityAction call) { m_Calls.Remove(call); }
+		public void RemoveAllListeners() { m_Calls.Clear(); }
+		public void Invoke() { foreach (var c in m_Calls.ToArray()) c(); }
+	}
+
+	public class UnityEvent<T0>
+	{
+		readonly List<UnityAction<T0>> m_Calls = new List<UnityAction<T0>>();
+		public void AddListener(UnityAction<T0> call) { m_Calls.Add(call); }
+		public void RemoveListener(UnityAction<T0> call) { m_Calls.Remove(call); }
+		public void RemoveAllListeners() { m_Calls.Clear(); }
+		public void Invoke(T0 arg0) { foreach (var c in m_Calls.ToArray()) c(arg0); }
+	}
+}
+
+namespace UnityEngine
+{
+	public sealed class CanvasGroup : Behaviour
+	{
+		public float alpha { get; set; } = 1f;
+		public bool interactable { get; set; } = true;
+		public bool blocksRaycasts { get; set; } = true;
+	}
+}
+
+namespace UnityEngine.UI
+{
+	public abstract class Graphic : UIBehaviour
+	{
+		public Color color { get; set; } = Color.white;
+		public bool raycastTarget { get; set; } = true;
+		public RectTransform rectTransform { get { return GetComponent<RectTransform>() ?? (RectTransform)gameObject.AddComponent(typeof(RectTransform)); } }
+	}
+
+	public abstract class MaskableGraphic : Graphic { }
+
+	public class Text : MaskableGraphic
+	{
+		public string text { get; set; } = "";
+		public int fontSize { get; set; } = 14;
+	}
+
+	public class Image : MaskableGraphic
+	{
+		public Sprite sprite { get; set; }
+		public float fillAmount { get; set; } = 1f;
+	}
+
+	public class RawImage : MaskableGraphic
+	{
+		public Texture texture { get; set; }
+	}
+
+	public class Selectable : UIBehaviour
+	{
+		public bool interactable { get; set; } = true;
+		public Graphic targetGraphic { get; set; }
+		public Image image { get { return targetGraphic as Image ?? GetComponent<Image>(); } set { targetGraphic = value; } }
+	}
+
+	public class Button : Selectable, IPointerClickHandler
+	{
+		public class ButtonClickedEvent : UnityEvent { }
+
+		public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+
+		/// <summary>A click does something only when the button is active, enabled and interactable, as in Unity.</summary>
+		public virtual void OnPointerClick(PointerEventData eventData)
+		{
+			if (isActiveAndEnabled && interactable) onClick.Invoke();
+		}
+	}
+
+	public class Toggle : Selectable, IPointerClickHandler
+	{
+		public class ToggleEvent : UnityEvent<bool> { }
+
+		bool m_IsOn;
+		public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
+		public bool isOn
+		{
+			get { return m_IsOn; }
+			set { if (m_IsOn == value) return; m_IsOn = value; onValueChanged.Invoke(value); }
+		}
+
+		public virtual void OnPointerClick(PointerEventData eventData)
+		{
+			if (isActiveAndEnabled && interactable) isOn = !isOn;
+		}
+	}
+
+	public class InputField : Selectable
+	{
+		public class SubmitEvent : UnityEvent<string> { }
+
+		string m_Text = "";
+		public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
+		public int characterLimit { get; set; }
+		public string text
+		{
+			get { return m_Text; }
+			set { m_Text = value ?? ""; if (characterLimit > 0 && m_Text.Length > characterLimit) m_Text = m_Text.Substring(0, characterLimit); }
+		}
+	}
+
+	public class ScrollRect : UIBehaviour
+	{
+		public RectTransform content { get; set; }
+		public float verticalNormalizedPosition { get; set; } = 1f;
+		public float horizontalNormalizedPosition { get; set; }
+	}
+
+	public class Mask : UIBehaviour
+	{
+		public bool showMaskGraphic { get; set; } = true;
+	}
+
+	public class Shadow : UIBehaviour
+	{
+		public Color effectColor { get; set; } = new Color(0f, 0f, 0f, 0.5f);
+	}
+
+	public class Outline : Shadow { }
+}
