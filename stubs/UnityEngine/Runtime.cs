@@ -34,7 +34,8 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		public static bool isDebugBuild { get { return true; } }
+		/// <summary>A development build, unless UNITY_DEVELOPMENT_BUILD=0 makes this a release build.</summary>
+		public static bool isDebugBuild { get { return Environment.GetEnvironmentVariable("UNITY_DEVELOPMENT_BUILD") != "0"; } }
 
 		public static void Log(object message) { Engine.Write(Text(message)); }
 		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }

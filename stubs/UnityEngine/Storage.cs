@@ -118,6 +118,15 @@ namespace UnityEngine
 			return result;
 		}
 
+		/// <summary>The assets of a folder or sheet. No art is held here, so a sprite sheet has no sprites.</summary>
+		public static T[] LoadAll<T>(string path) where T : Object
+		{
+			var dir = Path.Combine(Root, path);
+			if (typeof(T) != typeof(TextAsset) || !Directory.Exists(dir)) return new T[0];
+			return Directory.GetFiles(dir).Where(IsText).OrderBy(f => f)
+				.Select(f => (T)(Object)new TextAsset(File.ReadAllBytes(f)) { name = Path.GetFileNameWithoutExtension(f) }).ToArray();
+		}
+
 		static bool IsText(string file)
 		{
 			var ext = Path.GetExtension(file).ToLowerInvariant();

@@ -110,6 +110,13 @@ namespace Headless
 					}
 		}
 
+		/// <summary>Ends the run as Unity does on quit: OnApplicationQuit to every active behaviour, then PlayerPrefs saved.</summary>
+		public static void Quit()
+		{
+			SendToAll("OnApplicationQuit");
+			PlayerPrefs.Save();
+		}
+
 		static bool Alive(Component c) { return !c.m_Destroyed && c.m_GameObject != null && !c.m_GameObject.m_Destroyed; }
 
 		internal static object Call(object target, MethodInfo m, object[] args)

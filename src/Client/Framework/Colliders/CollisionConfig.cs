@@ -1,0 +1,10 @@
+namespace Client.Framework.Colliders
+{
+	public static class CollisionConfig
+	{
+		public enum ShapeType
+		{
+			Circle,
+		}
+	}
+}

@@ -1,0 +1,137 @@
+using System;
+using System.Collections.Generic;
+using Client.Framework.Colliders;
+using Client.Framework.Core;
+using Client.Framework.Server;
+using Client.Game.Controller.Infection;
+using Headless;
+using UnityEngine;
+using Xunit;
+using SceneManager = Client.Framework.Scene.SceneManager;
+
+namespace Game.Tests
+{
+	public class CoreTests : EngineTest
+	{
+		/// <summary>A restart of the player: Unity saves PlayerPrefs on quit, the new run reads them back.</summary>
+		static void Restart()
+		{
+			Engine.Quit();
+			Engine.Reset();
+		}
+
+		[Fact]
+		public void CollisionManagerReportsOverlapsOfAllowedAttributesOnly()
+		{
+			var manager = SceneSingleton<CollisionManager>.Instance;
+			manager.Initialize(4, new Rect(0, 0, 128, 128));
+			manager.SetAttribute(1, 2, true);
+			var hits = new List<(string who, Vector3 push)>();
+			ColliderCircle Add(string name, float x, float y, int attribute)
+			{
+				var c = new ColliderCircle(new Vector2(x, y), 1f) { attributeType = attribute };
+				c.parent = name;
+				c.onCollision = r => hits.Add((name + "<-" + r.parent, r.pushVector));
+				manager.AddCollider(c);
+				return c;
+			}
+			Add("white", 10f, 10f, 1);
+			Add("black", 11.5f, 10f, 2);
+			Add("farBlack", 60f, 60f, 2);
+			Add("otherWhite", 9f, 10f, 1);
+			manager.OnUpdate();
+			var hit = Assert.Single(hits);
+			Assert.Equal("white<-black", hit.who);
+			Assert.Equal(-0.5f, hit.push.x, 3);
+			Assert.Equal(0f, hit.push.y, 3);
+		}
+
+		[Fact]
+		public void SceneManagerFadesOutLoadsTheSceneAndFadesIn()
+		{
+			var manager = GameSingleton<SceneManager>.Instance;
+			manager.Load("NextScene", 0.25f);
+			var cover = manager.GetTransition("ColorFadeTransition");
+			Engine.Frames(5);
+			Assert.True(manager.IsFading());
+			Assert.NotEqual("NextScene", Engine.ActiveScene);
+			Engine.Seconds(0.3f);
+			Assert.Equal("NextScene", Engine.ActiveScene);
+			Assert.True(manager != null && cover.gameObject.activeSelf);
+			manager.FadeIn(0.25f);
+			Engine.Seconds(0.3f);
+			Assert.False(manager.IsFading());
+			Assert.False(cover.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void StageInfoKeepsProgressAcrossARestart()
+		{
+			var info = new StageInfo();
+			Assert.True(info.SetForwordStage(5) == false);
+			info.SetCurrentStage(3);
+			info.SetCurrentStage(9);
+			info.SetScore(3, 120);
+			info.SetScore(3, 80);
+			info.SetResult(3, StageInfo.Result.Clear);
+			Assert.False(info.SetForwordStage(4));
+			Restart();
+			info = new StageInfo();
+			Assert.Equal(3, info.GetCurrentStage());
+			Assert.Equal(5, info.GetForwordStage());
+			Assert.Equal(120, info.GetScore(3));
+			Assert.Equal(StageInfo.Result.Clear, info.GetResult(3));
+			Assert.Equal(StageInfo.Result.Open, info.GetResult(5));
+			Assert.Equal(StageInfo.Result.Close, info.GetResult(6));
+		}
+
+		[Fact]
+		public void CoinsAndGemsAreAddedSpentAndKept()
+		{
+			var coins = GameSingleton<CoinManager>.Instance;
+			coins.Add(50);
+			Assert.Equal(0, coins.Coins);
+			coins.Initialize("bundle");
+			coins.Add(50);
+			coins.Add(-20);
+			var gems = GameSingleton<GemManager>.Instance;
+			gems.Initialize("bundle");
+			gems.Add(3);
+			gems.Add(10, freeGems: false);
+			gems.Add(-5);
+			Assert.Equal(8, gems.Gems);
+			Restart();
+			coins = GameSingleton<CoinManager>.Instance;
+			coins.Initialize("bundle");
+			Assert.Equal(30, coins.Coins);
+			gems = GameSingleton<GemManager>.Instance;
+			gems.Initialize("bundle");
+			gems.Add(-1);
+			Assert.Equal(7, gems.Gems);
+			gems.Set(4, true);
+			Assert.Equal(11, gems.Gems);
+		}
+
+		[Fact]
+		public void StageProgressCountsResultsPerStageInAReleaseBuild()
+		{
+			Environment.SetEnvironmentVariable("UNITY_DEVELOPMENT_BUILD", "0");
+			try
+			{
+				var progress = GameSingleton<StageProgressManager>.Instance;
+				progress.Initialize("bundle");
+				progress.AddResult(2, true, 30);
+				progress.AddResult(2, false, 0);
+				progress.AddResult(2, true, 25);
+				progress.AddResult(4, false, 0);
+				Restart();
+				progress = GameSingleton<StageProgressManager>.Instance;
+				Assert.Equal(2, progress.GetSuccessCount(2));
+				Assert.Equal(1, progress.GetFailedCount(2));
+				Assert.Equal(1, progress.GetFailedCount(4));
+				Assert.Equal(0, progress.GetSuccessCount(4));
+			}
+			finally { Environment.SetEnvironmentVariable("UNITY_DEVELOPMENT_BUILD", null); }
+		}
+	}
+}
