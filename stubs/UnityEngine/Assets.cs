@@ -58,10 +58,55 @@ namespace UnityEngine
 		public float length { get; internal set; }
 	}
 
+	/// <summary>A camera looking along +z; screen points map onto the plane at the given depth.</summary>
 	public class Camera : Behaviour
 	{
 		public float fieldOfView = 60f;
 		public float orthographicSize = 5f;
+		public bool orthographic;
+
+		/// <summary>The scene's camera tagged MainCamera, else its first active camera.</summary>
+		public static Camera main
+		{
+			get
+			{
+				var cameras = FindObjectsOfType<Camera>();
+				foreach (var c in cameras) if (c.CompareTag("MainCamera") && c.enabled) return c;
+				foreach (var c in cameras) if (c.enabled) return c;
+				return null;
+			}
+		}
+
+		float HalfHeight(float depth) { return orthographic ? orthographicSize : depth * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad); }
+
+		public Vector3 ScreenToWorldPoint(Vector3 position)
+		{
+			float h = HalfHeight(position.z), w = h * Screen.width / Screen.height;
+			Vector3 c = transform.position;
+			return new Vector3(c.x + (position.x / Screen.width * 2f - 1f) * w, c.y + (position.y / Screen.height * 2f - 1f) * h, c.z + position.z);
+		}
+
+		public Vector3 WorldToScreenPoint(Vector3 position)
+		{
+			Vector3 c = transform.position;
+			float depth = position.z - c.z, h = HalfHeight(depth), w = h * Screen.width / Screen.height;
+			return new Vector3(((position.x - c.x) / w + 1f) * 0.5f * Screen.width, ((position.y - c.y) / h + 1f) * 0.5f * Screen.height, depth);
+		}
+	}
+
+	public static class RectTransformUtility
+	{
+		public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint)
+		{
+			return cam == null ? (Vector2)worldPoint : (Vector2)cam.WorldToScreenPoint(worldPoint);
+		}
+
+		public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
+		{
+			Vector3 world = cam == null ? (Vector3)screenPoint : cam.ScreenToWorldPoint(new Vector3(screenPoint.x, screenPoint.y, rect.position.z - cam.transform.position.z));
+			localPoint = rect.InverseTransformPoint(world);
+			return true;
+		}
 	}
 
 	public class Renderer : Component
@@ -83,9 +128,12 @@ namespace UnityEngine
 
 	public class SkinnedMeshRenderer : Renderer { }
 
+	/// <summary>Keeps its parameters; no clip runs.</summary>
 	public class Animator : Behaviour
 	{
 		readonly System.Collections.Generic.Dictionary<string, bool> m_Bools = new System.Collections.Generic.Dictionary<string, bool>();
+		public void Play(string stateName) { }
+		public void SetTrigger(string name) { }
 		public void SetBool(string name, bool value) { m_Bools[name] = value; }
 		public bool GetBool(string name) { return m_Bools.TryGetValue(name, out var v) && v; }
 	}
@@ -111,6 +159,14 @@ namespace UnityEngine
 	}
 
 	public class Collider : Component { }
+
+	public class Collider2D : Behaviour { }
+
+	/// <summary>Physics is not rebuilt: nothing is ever hit.</summary>
+	public static class Physics2D
+	{
+		public static Collider2D OverlapPoint(Vector2 point) { return null; }
+	}
 
 	public static class Graphics
 	{

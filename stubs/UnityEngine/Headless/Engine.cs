@@ -336,6 +336,17 @@ namespace Headless
 			return null;
 		}
 
+		/// <summary>
+		/// Builds an object of the scene carrying <typeparamref name="T"/>, as a scene file the project does not hold
+		/// would give it: each unset serialized reference is a blank placeholder. Awake and OnEnable run at once.
+		/// </summary>
+		public static T BuildSceneObject<T>() where T : Component
+		{
+			var root = Placeholders.Build(typeof(T).Name, typeof(T), false);
+			Register(root, true);
+			return root.GetComponent<T>();
+		}
+
 		// ---- log ----
 
 		internal static void Write(string line)

@@ -1,0 +1,10 @@
+namespace Client.Framework.InputDevice
+{
+	public enum PinchPhase
+	{
+		None,
+		Began,
+		Moved,
+		Ended,
+	}
+}
