@@ -36,3 +36,12 @@ namespace UnityEngine
 		public RequireComponent(Type requiredComponent, Type requiredComponent2) { types = new[] { requiredComponent, requiredComponent2 }; }
 	}
 }
+
+namespace UnityEngine.Assertions
+{
+	/// <summary>Stand-in for Unity's assertions; the project only names the namespace.</summary>
+	public static class Assert
+	{
+		public static void IsTrue(bool condition, string message) { if (!condition) Debug.LogError("Assertion failed: " + message); }
+	}
+}
