@@ -8,6 +8,7 @@ using Client.Game.Model;
 using Client.Game.Model.Master;
 using Client.Framework.Dao;
 using Client.Framework.Server;
+using UnityEngine;
 
 namespace Client
 {
