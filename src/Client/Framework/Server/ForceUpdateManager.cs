@@ -60,9 +60,9 @@ namespace Client.Framework.Server
                     }
                     else if (www.text.IndexOf("url=") >= 0)
                     {
-                        // The reply is "url=<store url>"; a URL with a further '=' would be
-                        // truncated at it.
-                        string[] strArray = www.text.Split('=');
+                        // The reply is "url=<store url>"; only the first '=' ends the key, as
+                        // store URLs carry '=' in their query.
+                        string[] strArray = www.text.Split(new[] { '=' }, 2);
                         ShowDialog(strArray[1]);
                         return;
                     }
