@@ -30,12 +30,18 @@ namespace UnityEngine
 		public TextureWrapMode wrapMode { get; set; }
 	}
 
+	/// <summary>Keeps its pixels; what ReadPixels reads from the screen is blank, since nothing is drawn.</summary>
 	public class Texture2D : Texture
 	{
 		static Texture2D s_White;
+		Color32[] m_Pixels;
 		public Texture2D() { }
-		public Texture2D(int width, int height) { this.width = width; this.height = height; }
+		public Texture2D(int width, int height) { this.width = width; this.height = height; m_Pixels = new Color32[width * height]; }
 		public static Texture2D whiteTexture { get { return s_White ?? (s_White = new Texture2D(4, 4) { name = "white" }); } }
+		public void SetPixels32(Color32[] colors) { m_Pixels = (Color32[])colors.Clone(); }
+		public Color32[] GetPixels32() { return (Color32[])m_Pixels.Clone(); }
+		public void ReadPixels(Rect source, int destX, int destY) { m_Pixels = new Color32[width * height]; }
+		public void Apply() { }
 	}
 
 	public class RenderTexture : Texture { }

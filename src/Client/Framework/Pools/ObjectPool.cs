@@ -41,6 +41,14 @@ namespace Client.Framework.Pools
 			return obj;
 		}
 
+		/// <summary>
+		/// An instance of the prefab that ResourceManager loaded from that path.
+		/// </summary>
+		public GameObject CreateGameObject(string path)
+		{
+			return CreateGameObject(GameSingleton<ResourceManager>.Instance.Get<GameObject>(path));
+		}
+
 		public T CreateGameObject<T>(GameObject prefab) where T : Component
 		{
 			return CreateGameObject(prefab).GetComponent<T>();
