@@ -176,7 +176,7 @@ public class GameAdManager : com.norriria.gameworks.SingletonMono<GameAdManager>
         else
         {
 			// With no loaded video, the user sees an alert and failAction runs immediately.
-			GWCoreUtils.ShowAlertDialog ("网络错误", "暂时无法显示广告，请稍后重试");
+			com.norriria.gameworks.GWCoreUtils.ShowAlertDialog ("网络错误", "暂时无法显示广告，请稍后重试");
 			failAction ();
 			Dictionary<string, object> properties = new Dictionary<string, object> ();
 			properties.Add ("ad_video_show_fail", 1);

@@ -8,7 +8,6 @@ namespace Client.Framework.Behaviours.UI.Buttons { }
 namespace Client.Framework.Behaviours.UI.Controls { }
 namespace Client.Framework.Effects { }
 namespace Client.Framework.Networks.Http { }
-namespace Client.Framework.Purchases { }
 namespace Client.Framework.Resource { }
 namespace Client.Framework.Tiled { }
 namespace Client.Framework.UI.Tween { }
@@ -34,7 +33,6 @@ namespace Client.Game.Controller.Scenario { }
 namespace Client.Game.Controller.Server.Request { }
 namespace Client.Game.Controller.Server.Response { }
 namespace Client.Game.Controller.Tiled { }
-namespace Client.Game.Controller.Timer { }
 namespace Client.Game.Controller.Turns { }
 namespace Client.Game.Controller.Ui { }
 namespace Client.Game.Events { }

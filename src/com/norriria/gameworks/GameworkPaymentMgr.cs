@@ -30,8 +30,13 @@ namespace com.norriria.gameworks {
 
 			isInit = true;
 
+#if UNITY_ANDROID
 			GameworkPaymentAndroidMgr.Instance.Init(onInitAction);
             platformPayMgr = GameworkPaymentAndroidMgr.Instance;
+#else
+			GameworkPaymentPCStubMgr.Instance.Init(onInitAction);
+            platformPayMgr = GameworkPaymentPCStubMgr.Instance;
+#endif
 		}
 		
 		public void AddProducts( GameStoreProduct product ) {

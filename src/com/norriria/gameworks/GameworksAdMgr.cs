@@ -96,7 +96,7 @@ namespace com.norriria.gameworks
 		 */
         public GameworksAdTemplate GetBannerPlugin()
         {
-            if (Application.isEditor || Application.platform == RuntimePlatform.OSXEditor || Application.platform == RuntimePlatform.WindowsEditor)
+            if (Application.isEditor || Application.platform == RuntimePlatform.OSXEditor || Application.platform == RuntimePlatform.WindowsEditor || (Application.platform != RuntimePlatform.Android && Application.platform != RuntimePlatform.IPhonePlayer))
             {
                 bannerAdTemplateTemplate = GetAdComponent<GameworksAdPCStub>(this.gameObject);
                 return bannerAdTemplateTemplate;
@@ -131,7 +131,7 @@ namespace com.norriria.gameworks
 		 */
         public GameworksAdTemplate GetInstPlugin()
         {
-            if (Application.isEditor || Application.platform == RuntimePlatform.OSXEditor || Application.platform == RuntimePlatform.WindowsEditor)
+            if (Application.isEditor || Application.platform == RuntimePlatform.OSXEditor || Application.platform == RuntimePlatform.WindowsEditor || (Application.platform != RuntimePlatform.Android && Application.platform != RuntimePlatform.IPhonePlayer))
             {
                 instAdTemplateTemplate = GetAdComponent<GameworksAdPCStub>(this.gameObject);
                 return instAdTemplateTemplate;
@@ -166,7 +166,7 @@ namespace com.norriria.gameworks
 		 */
         public GameworksAdTemplate GetRewardPlugin()
         {
-            if (Application.isEditor || Application.platform == RuntimePlatform.OSXEditor || Application.platform == RuntimePlatform.WindowsEditor)
+            if (Application.isEditor || Application.platform == RuntimePlatform.OSXEditor || Application.platform == RuntimePlatform.WindowsEditor || (Application.platform != RuntimePlatform.Android && Application.platform != RuntimePlatform.IPhonePlayer))
             {
                 rewardAdTemplate = GetAdComponent<GameworksAdPCStub>(this.gameObject);
                 return rewardAdTemplate;

@@ -1,0 +1,8 @@
+namespace com.norriria.gameworks
+{
+    public enum E_GameStoreConsumable
+    {
+        Consumable,
+        NonConsumable,
+    }
+}

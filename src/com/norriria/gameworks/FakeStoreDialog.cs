@@ -1,0 +1,53 @@
+using System;
+using UnityEngine;
+
+namespace com.norriria.gameworks
+{
+    /// <summary>
+    /// The desktop store's purchase dialog: it asks for Buy or Cancel and answers once, then goes.
+    /// No money can be taken here, so Buy sells only in a development build; a release build answers
+    /// unpaid.
+    /// </summary>
+    public class FakeStoreDialog : MonoBehaviour
+    {
+        private string productId;
+        private Action<IPaymentCallbackMsg> onBought;
+        private Action<IPaymentCallbackMsg> onFailed;
+
+        public void ButItem(string productId, Action<IPaymentCallbackMsg> successCallback, Action<IPaymentCallbackMsg> failCallback)
+        {
+            this.productId = productId;
+            this.onBought = successCallback;
+            this.onFailed = failCallback;
+            this.gameObject.SetActive(true);
+        }
+
+        public void OnClickBuy()
+        {
+            if (Debug.isDebugBuild)
+            {
+                Answer(onBought, "purchased " + productId);
+            }
+            else
+            {
+                Answer(onFailed, "unpaid " + productId);
+            }
+        }
+
+        public void OnClickCancel()
+        {
+            Answer(onFailed, "cancelled " + productId);
+        }
+
+        private void Answer(Action<IPaymentCallbackMsg> callback, string msg)
+        {
+            onBought = null;
+            onFailed = null;
+            Destroy(this.gameObject);
+            if (callback != null)
+            {
+                callback(new PaymentCallbackMsg(msg));
+            }
+        }
+    }
+}

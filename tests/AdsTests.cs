@@ -1,0 +1,161 @@
+using System.Collections.Generic;
+using System.Linq;
+using Client.Framework.Core;
+using Client.Framework.Purchases;
+using Client.Game;
+using Client.Game.Controller.Timer;
+using Client.Game.View.Dialog;
+using com.norriria.gameworks;
+using Headless;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class AdsTests : EngineTest
+	{
+		static Button ButtonOf(Component dialog, string field) => dialog.transform.Find(field).GetComponent<Button>();
+
+		[Fact]
+		public void DesktopAdsGoThroughThePcPluginAndEachVideoRewardsOnce()
+		{
+			var ads = SingletonMono<GameAdManager>.Instance;
+			ads.ShowInterstitial();
+			Assert.Contains("GameAdManager is not init, return", Engine.TakeLog());
+
+			ads.Init();
+			Assert.IsType<GameworksAdPCStub>(SingletonMono<GameworksAdMgr>.Instance.GetRewardPlugin());
+			ads.ShowBanner();
+			ads.ShowInterstitial();
+			Assert.Contains(Engine.TakeLog(), l => l.Contains("ad_inst_show_success=1"));
+
+			int success = 0, fail = 0;
+			ads.ShowVideo(() => success++, () => fail++);
+			ads.HideBannerForSeconds(1);
+			Engine.Seconds(3);
+			Assert.Equal((1, 0), (success, fail));
+		}
+
+		[Fact]
+		public void RemovedAdsRewardWithoutAVideoAndStayRemovedAfterARestart()
+		{
+			SingletonMono<GameAdManager>.Instance.SetAdRemove(true);
+			int success = 0;
+			SingletonMono<GameAdManager>.Instance.ShowVideo(() => success++, () => { });
+			Assert.Equal(1, success);
+			Assert.Contains("video ad is removed, pass", Engine.TakeLog());
+
+			Engine.Reset();
+			var ads = SingletonMono<GameAdManager>.Instance;
+			Assert.True(ads.IsAdRemoved());
+			ads.Init();
+			ads.ShowInterstitial();
+			Assert.DoesNotContain("GameAdManager init", Engine.TakeLog());
+		}
+
+		[Fact]
+		public void AdmobPluginWithNoUnitIdsReportsEachFailureOnce()
+		{
+			var admob = new GameObject("ads").AddComponent<GameworksAdmobAd>();
+			admob.Init();
+			admob.RequestReward();
+			admob.RequestInterstitial();
+			int success = 0, fail = 0;
+			admob.ShowRewardAd(() => success++, () => fail++);
+			admob.ShowInterstitial(() => success++, () => fail++);
+			Engine.Frames(2);
+			Assert.False(admob.IsVideoAdAvaliable());
+			Assert.Equal((0, 2), (success, fail));
+		}
+
+		[Fact]
+		public void StageStartDialogOffersTheVideoOnlyOutsideItsIntervalAndAnswersOnce()
+		{
+			var dialog = Engine.BuildSceneObject<StageStartDialog>();
+			var results = new List<StageStartDialog.Result>();
+			dialog.Show(3, 0, results.Add);
+			Assert.True(dialog.IsActive());
+			Assert.True(ButtonOf(dialog, "movieButton").interactable);
+			Assert.False(ButtonOf(dialog, "itemButton").interactable);
+
+			PlayerPrefsEx.SetInt(GameConfig.SaveKey.MovieInterval.ToString(), 2);
+			dialog.Show(3, 1, results.Add);
+			Assert.False(ButtonOf(dialog, "movieButton").interactable);
+			Assert.Equal("Video in 2 stages", dialog.transform.Find("movieCountText").GetComponent<Text>().text);
+
+			dialog.OnClickMovieFastButton();
+			dialog.OnClickNormalButton();
+			Engine.Frames(20);
+			Assert.Equal(new[] { StageStartDialog.Result.MovieFast }, results);
+			Assert.False(dialog.IsActive());
+		}
+
+		[Fact]
+		public void ClearResultAndHeartHealDialogsReportTheChoice()
+		{
+			var clear = Engine.BuildSceneObject<ClearResultDialog>();
+			var stars = Enumerable.Range(0, 3).Select(i => new GameObject("star" + i)).ToList();
+			typeof(ClearResultDialog).GetField("starList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(clear, stars);
+			var clearResults = new List<ClearResultDialog.Result>();
+			clear.Show(10, 2, clearResults.Add);
+			clear.OnClickExit();
+			Engine.Seconds(2);
+			clear.OnClickMovie();
+			clear.OnClickExit();
+			Assert.Equal(new[] { ClearResultDialog.Result.Movie, ClearResultDialog.Result.OK }, clearResults);
+			Assert.False(stars[2].activeSelf);
+
+			var heal = Engine.BuildSceneObject<HeartHealDialog>();
+			var healResults = new List<HeartHealDialog.Result>();
+			heal.Show(healResults.Add);
+			Assert.True(ButtonOf(heal, "movieButton").interactable);
+			AdTimeController.StartCoolDown(GameConfig.AnalyticsVideoType.MovieHealHeart.ToString());
+			heal.Show(healResults.Add);
+			Assert.False(ButtonOf(heal, "movieButton").interactable);
+			Assert.False(ButtonOf(heal, "gemButton").interactable);
+			heal.OnClickMovie();
+			heal.OnClickCancel();
+			Assert.Equal(new[] { HeartHealDialog.Result.Movie, HeartHealDialog.Result.Cancel }, healResults);
+		}
+
+		[Fact]
+		public void AdCoolDownCountsDownFromTheWatchAndSurvivesARestart()
+		{
+			const string key = "MovieHealHeart";
+			Assert.Equal(0, AdTimeController.GetRestTime(key, 600));
+			AdTimeController.StartCoolDown(key);
+			Engine.Reset();
+			Assert.InRange(AdTimeController.GetRestTime(key, 600), 598, 600);
+			Assert.Matches("^(10:00|09:5[89])$", AdTimeController.GetRestTimeString(key));
+			Assert.Equal(0, AdTimeController.GetRestTime(key, 0));
+		}
+
+		[Fact]
+		public void PurchasesAnswerUnpaidUnlessTheStoreIsMadeToPay()
+		{
+			var purchaser = new GameObject("Purchaser").AddComponent<Purchaser>();
+			bool ready = false;
+			purchaser.Initialize(new List<string> { "removead" }, new List<string> { "item0", "item1" }, () => ready = true, e => { });
+			Assert.True(ready);
+			Assert.Equal(new[] { "removead", "item0", "item1" }, purchaser.productDataList.Select(p => p.key));
+
+			var bought = new List<string>();
+			var failed = new List<string>();
+			Assert.True(purchaser.BuyProductID("item0", bought.Add, failed.Add));
+			HostStore.Pay("removead");
+			Assert.True(purchaser.BuyProductID("removead", bought.Add, failed.Add));
+			Assert.True(purchaser.BuyProductID("item0", bought.Add, failed.Add));
+			Assert.False(purchaser.BuyProductID("item9", bought.Add, failed.Add));
+			Assert.Equal(new[] { "removead" }, bought);
+			Assert.Equal(new[] { "PaymentDeclined", "PaymentDeclined" }, failed);
+			Assert.True(purchaser.productDataList[0].has);
+
+			bool? restored = null;
+			purchaser.onBuySuccess = bought.Add;
+			purchaser.RestorePurchases(r => restored = r);
+			Assert.Equal(new bool?(true), restored);
+			Assert.Single(bought);
+		}
+	}
+}
