@@ -8,7 +8,6 @@ namespace Client.Framework.Behaviours.UI.Buttons { }
 namespace Client.Framework.Behaviours.UI.Controls { }
 namespace Client.Framework.Effects { }
 namespace Client.Framework.Networks.Http { }
-namespace Client.Framework.Purchases { }
 namespace Client.Framework.Resource { }
 namespace Client.Framework.UI.Tween { }
 namespace Client.Framework.UI.UI { }
