@@ -46,7 +46,6 @@ namespace Client.Game.Services { }
 namespace Client.Game.SheetFlag { }
 namespace Client.Game.View.Dungeon { }
 namespace Client.Game.View.Route { }
-namespace Client.Game.View.Scripts { }
 namespace Scenarios.Uis.Scenario { }
 namespace Spine.Unity { }
 namespace Stores { }

@@ -1,3 +1,5 @@
+using System;
+using System.Collections;
 using System.Collections.Generic;
 using Client.Framework.Core;
 using UnityEngine;
@@ -5,11 +7,47 @@ using UnityEngine;
 namespace Client.Framework.Behaviours
 {
 	/// <summary>
-	/// The Spine skeleton of a character: the sprites put on its slots (hat, neck...).
+	/// The Spine skeleton of a character: its skin, the sprites put on its slots (hat, neck...) and
+	/// the animation it plays; one that does not loop ends after animationLength seconds at its speed.
 	/// </summary>
 	public class SpineObserver : SystemBehaviour
 	{
+		[SerializeField] private float animationLength = 1f;
+
 		private readonly Dictionary<string, Sprite> slotSprites = new Dictionary<string, Sprite>();
+		private string skin;
+		private float speed = 1f;
+		private Coroutine playing;
+
+		public void SetSkin(string skin)
+		{
+			this.skin = skin;
+		}
+
+		public void SetAnimationSpeed(float speed)
+		{
+			this.speed = speed;
+		}
+
+		public void Play(string animationName, bool loop, Action onComplete)
+		{
+			if (playing != null)
+			{
+				StopCoroutine(playing);
+				playing = null;
+			}
+			if (!loop)
+			{
+				playing = StartCoroutine(_Complete(onComplete));
+			}
+		}
+
+		private IEnumerator _Complete(Action onComplete)
+		{
+			yield return new WaitForSeconds(animationLength / Mathf.Max(speed, 0.01f));
+			playing = null;
+			onComplete();
+		}
 
 		/// <summary>
 		/// Shows the sprite on the named slot instead of the skeleton's own attachment.

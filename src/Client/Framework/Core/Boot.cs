@@ -3,11 +3,12 @@ using Client.Framework.Dao;
 using Client.Framework.Localization;
 using Client.Framework.Server;
 using Client.Game;
+using com.norriria.gameworks;
 
 namespace Client.Framework.Core
 {
 	/// <summary>
-	/// The app boot that every scene waits for: texts, the wallets, the user ID from the server, the
+	/// The app boot that every scene waits for: texts, the wallets, the ads, the user ID from the server, the
 	/// force-update check and the gem compensation, once a run. Later calls answer at once. A required
 	/// update stops here, at the store dialog, as ForceUpdateManager intends.
 	/// </summary>
@@ -38,6 +39,7 @@ namespace Client.Framework.Core
 			GemManager.Instance.Initialize(bundleId);
 			DeviceChangeManager.Instance.Initialize(bundleId);
 			ForceUpdateManager.Instance.Initialize(bundleId);
+			SingletonMono<GameAdManager>.Instance.Init();
 
 			UserIdManager.Instance.Initialize(bundleId, () =>
 			{

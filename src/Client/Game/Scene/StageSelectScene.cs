@@ -403,6 +403,7 @@ namespace Client.Game.Scene {
     private void OnBuySuccess(string key) {
       if (key == Controller.PurchaserController.NonConsumableItemList[0]) {
         Framework.Core.PlayerPrefsEx.SetString(GameConfig.SaveKey.RemoveAd.ToString(), GameConfig.SaveKey.RemoveAd.ToString(), true);
+        SingletonMono<GameAdManager>.Instance.SetAdRemove(true);
         SingletonMono<GameAdManager>.Instance.RemoveBanner();
 
         Framework.Core.SceneSingleton<Framework.UI.Dialog.DialogManager>.Instance

@@ -31,14 +31,14 @@ namespace Client.Game.View.UI
         {
             stageText.text = stage.ToString();
             stageIndex = stage;
-            // Open shows the score label with no status; Lock clears both; any other result shows
+            // Open shows the score label with no status; Close clears both; any other result shows
             // the score as a percent, for example 85 as "85%", with the status label.
             if (status == StageInfo.Result.Open)
             {
                 scoreText.text = GameSingleton<LocalizeManager>.Instance.GetText("STAGE_SELECT_FRAME_SCORE");
                 statusText.text = string.Empty;
             }
-            else if (status == StageInfo.Result.Lock)
+            else if (status == StageInfo.Result.Close)
             {
                 scoreText.text = string.Empty;
                 statusText.text = string.Empty;

@@ -7,6 +7,7 @@ using Client.Framework.Sounds;
 using Client.Framework.Scripts;
 using Client.Framework.Effects;
 using Client.Framework.UI.Dialog;
+using Client.Framework.Localization;
 
 using Client.Game.Scene.Zombie.Component;
 using Client.Game.Controller.Actors;
