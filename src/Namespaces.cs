@@ -22,7 +22,6 @@ namespace Client.Game.Controller.Dialog { }
 namespace Client.Game.Controller.Map { }
 namespace Client.Game.Controller.Mark { }
 namespace Client.Game.Controller.Objects { }
-namespace Client.Game.Controller.Puzzle.Commands { }
 namespace Client.Game.Controller.Puzzle.Modules { }
 namespace Client.Game.Controller.Route.Serialize { }
 namespace Client.Game.Controller.Routes { }
@@ -39,7 +38,6 @@ namespace Client.Game.Model.Serializable { }
 namespace Client.Game.Model.Stage { }
 namespace Client.Game.Model.Tiled { }
 namespace Client.Game.Properties { }
-namespace Client.Game.Puzzle { }
 namespace Client.Game.Sceane { }
 namespace Client.Game.Scene.Zombie.Component { }
 namespace Client.Game.Scene.Zombie.State { }

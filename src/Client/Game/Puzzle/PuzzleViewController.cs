@@ -346,19 +346,20 @@ namespace Client.Game.Puzzle
 		}
 
 		/// <summary>
-		/// Each child starts only after the previous one reports completion.
+		/// Each child starts only after the previous one reports completion; a finished child has
+		/// already left the list, so the next one is at the same index.
 		/// </summary>
 		void _ExecuteSequentialChild(PuzzleCommand currentCommand, int index, System.Action onCompleted)
 		{
 			_ExecuteCommand(currentCommand.childCommandList[index], () =>
 			{
-				if (index + 1 >= currentCommand.childCommandList.Count)
+				if (index >= currentCommand.childCommandList.Count)
 				{
 					onCompleted();
 				}
 				else
 				{
-					_ExecuteSequentialChild(currentCommand, index + 1, onCompleted);
+					_ExecuteSequentialChild(currentCommand, index, onCompleted);
 				}
 			});
 		}

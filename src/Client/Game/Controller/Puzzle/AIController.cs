@@ -8,6 +8,7 @@ using Client.Game.Model.Master;
 using Client.Game.MathUtil;
 using Client.Game.Puzzle;
 using Client.Game.View.Puzzle;
+using UnityEngine;
 
 namespace Client.Game.Controller.Puzzle
 {

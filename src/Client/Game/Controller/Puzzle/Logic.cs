@@ -549,7 +549,7 @@ namespace Client.Game.Controller.Puzzle
         /// eraceList; lists passed as null skip the matching output. The returned count includes
         /// cells already in eraceList.
         /// </summary>
-        public int CreateEraceList(int exceptGroupId, List<Cell> eraceList, List<Cell> moveCellList, List<UpdateOrCreateDropsCommand> updateAbilityList, Dictionary<Cell, Drops.Ability> eraceType)
+        public int CreateEraceList(int exceptGroupId, List<Cell> eraceList, List<Cell> moveCellList = null, List<UpdateOrCreateDropsCommand> updateAbilityList = null, Dictionary<Cell, Drops.Ability> eraceType = null)
         {
             List<List<Cell>> slideChainList = new List<List<Cell>>();
             for (int y = 0; y < 11; y++)
@@ -579,13 +579,13 @@ namespace Client.Game.Controller.Puzzle
                         }
                     }
 
-                    // The last run in each row is never closed by a following cell, so a run
-                    // touching column 10 is not recorded.
                     if (cell.IsExistFieldDrops() && cell.drops.destructType == Drops.DestructType.Chain && isLock == false)
                     {
                         chainList.Add(cell);
                     }
                 }
+                // The run that reaches column 10 has no following cell to close it.
+                if (chainList.Count >= 3 && (moveCellList == null || moveCellList.Any(cel => chainList.Contains(cel)))) slideChainList.Add(chainList);
             }
 
             List<List<Cell>> holzChainList = new List<List<Cell>>();
@@ -618,6 +618,7 @@ namespace Client.Game.Controller.Puzzle
                         chainList.Add(cell);
                     }
                 }
+                if (chainList.Count >= 3 && (moveCellList == null || moveCellList.Any(cel => chainList.Contains(cel)))) holzChainList.Add(chainList);
             }
 
             // カラー消し能力チェック

@@ -1,0 +1,277 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Client;
+using Client.Game.Controller.Puzzle;
+using Client.Game.Controller.Puzzle.Commands;
+using Client.Game.Puzzle;
+using Client.Game.View.Puzzle;
+using Headless;
+using UnityEngine;
+using Xunit;
+using Cell = Client.Game.Controller.Puzzle.Cell;
+using Color = Client.Game.Controller.Puzzle.Drops.Color;
+using Ability = Client.Game.Controller.Puzzle.Drops.Ability;
+
+namespace Game.Tests
+{
+	/// <summary>The match-3 engine driven as a puzzle scene would: the controllers, the view and the frame loop.</summary>
+	public class PuzzleTests : EngineTest
+	{
+		const string Stage1 = "Texts/Tiled/Puzzle/puzzle1", Stage2 = "Texts/Tiled/Puzzle/puzzle2";
+		const int Right = 1, Down = 2, Left = 3;
+		PuzzleController pc;
+		PuzzleViewController view;
+		PuzzleContainer container;
+
+		static void Set(object target, string field, object value) =>
+			target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public).SetValue(target, value);
+
+		/// <summary>The scene: effect prefabs as its file would wire them, the stage built and its view shown.</summary>
+		void Start(string stage)
+		{
+			Random.InitState(7);
+			Set(Client.Framework.Core.SceneSingleton<EffectManager>.Instance, "effectPrefabList",
+				Enumerable.Range(0, (int)EffectManager.Effect.Num).Select(i => Resources.Load<GameObject>("Effects/effect" + i)).ToList());
+			Set(Client.Framework.Core.SceneSingleton<UIEffectManager>.Instance, "effectPrefabList",
+				new List<GameObject> { Resources.Load<GameObject>("Effects/point"), Resources.Load<GameObject>("Effects/combo") });
+			view = Engine.BuildSceneObject<PuzzleViewController>();
+			container = (PuzzleContainer)view.GetType().GetField("puzzleContainer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view);
+			pc = Engine.BuildSceneObject<PuzzleController>();
+			pc.puzzleContainer = container;
+			pc.Initialize();
+			pc.CreateStageData(stage);
+			view.Initialize(pc.board, pc.commandController, pc.lockController, pc.logic, pc.puzzleParam);
+			view.CreateStageView(pc.tiled);
+			view.OnExecutedCommand(PuzzleViewController.Execute.Slide, () => pc.ExecuteFall());
+			view.OnExecutedCommand(PuzzleViewController.Execute.Erace, () => pc.ExecuteFall());
+			Settle();
+		}
+
+		RootCommand[] Roots => new[] { pc.commandController.intervalCommandRoot, pc.commandController.slideCommandRoot, pc.commandController.eraceCommandRoot, pc.commandController.fallCommandRoot };
+
+		/// <summary>Frames until every command is shown and nothing is left to fall; the view then matches the board.</summary>
+		void Settle()
+		{
+			for (int i = 0; i < 3000 && (Roots.Any(r => r.ChildCount() > 0) || pc.logic.IsFreeSpace()); i++)
+			{
+				pc.OnUpdate();
+				view.OnUpdate();
+				Engine.Frame();
+			}
+			Assert.All(Roots, r => Assert.Equal(0, r.ChildCount()));
+			Assert.Empty(pc.commandController.commandDict);
+			foreach (var cell in Field)
+			{
+				Assert.NotNull(cell.drops);
+				var shown = container.GetDrops(cell.drops.uniqId);
+				Assert.Equal(cell.drops.tiledId, shown.tiledId);
+				Assert.Equal(PuzzleContainer.Cell2Position(cell.position), shown.cachedTransform.localPosition);
+			}
+		}
+
+		IEnumerable<Cell> Field => pc.board.GetMovableCellList().Where(c => c.IsNormalField());
+		Drops At(int x, int y) => pc.board.GetCell(new Vector2(x, y)).drops;
+		int Matches() => pc.logic.CreateEraceList(-1, new List<Cell>());
+
+		/// <summary>Turns the piece at (x, y) into a tile, on the board and on screen.</summary>
+		void Paint(int x, int y, int tiledId)
+		{
+			var drops = pc.logic.ExecuteUpdateOrCreateDrops(new Vector2(x, y), tiledId);
+			pc.commandController.UpdateOrCreateDrops(drops.position, tiledId, drops.uniqId, pc.commandController.intervalCommandRoot);
+		}
+
+		/// <summary>Four colours laid so that no swap makes a line; orange and purple are left for the shapes.</summary>
+		void Stuck()
+		{
+			foreach (var cell in Field.ToList())
+				Paint((int)cell.position.x, (int)cell.position.y, ((int)cell.position.x + 2 * ((int)cell.position.y % 2)) % 4 + 1);
+		}
+
+		void Shape(int tiledId, params (int x, int y)[] cells)
+		{
+			Stuck();
+			foreach (var (x, y) in cells) Paint(x, y, tiledId);
+			Settle();
+		}
+
+		[Fact]
+		public void StageIsBuiltFromTheTiledFile()
+		{
+			Start(Stage1);
+			var param = pc.puzzleParam;
+			Assert.Equal((PuzzleParam.LimitType.Move, 20, PuzzleParam.ClearType.Score), (param.limitType, param.RestMove(), param.clearType));
+			Assert.Equal(new[] { 1000, 3000, 6000 }, param.clearPointList);
+			Assert.Equal(49, Field.Count());
+			Assert.Equal(0, Matches());
+			Assert.False(pc.IsClear());
+
+			Start(Stage2);
+			Assert.Equal(PuzzleParam.ClearType.Jelly, pc.puzzleParam.clearType);
+			Assert.Equal(5, pc.logic.GetJellyCount());
+			Assert.Equal(2, pc.board.GetCell(new Vector2(5, 8)).JellyLevel());
+		}
+
+		[Fact]
+		public void RunsReachingTheLastColumnAndRowMatch()
+		{
+			var board = new BoardController();
+			board.Initialize();
+			board.CreateCell(Enumerable.Repeat(1, BoardController.maxIndex).ToList());
+			var edge = new[] { (8, 0), (9, 0), (10, 0), (0, 8), (0, 9), (0, 10) };
+			for (int x = 0; x < 11; x++)
+				for (int y = 0; y < 11; y++)
+					board.CreateDrops(new Vector2(x, y), edge.Contains((x, y)) ? 6 : (x + 2 * (y % 2)) % 4 + 1);
+			var commands = new CommandController();
+			var locks = new LockController();
+			commands.Initialize(board, locks);
+			locks.Initialize(board, commands, null);
+			var logic = new Logic();
+			logic.Initialize(board, locks);
+			Assert.Equal(6, logic.CreateEraceList(Logic.Disable, new List<Cell>()));
+		}
+
+		[Fact]
+		public void SwapClearsARunOrIsUndone()
+		{
+			Start(Stage1);
+			Shape(6, (2, 5), (3, 5), (4, 4));
+			Assert.True(pc.IsSlidable(new Vector2(4, 4), Down));
+			Assert.Equal(3, pc.ExecuteSlide(new Vector2(4, 4), Down));
+			Assert.Equal(19, pc.puzzleParam.restMoveCount);
+			Assert.True(pc.IsLockCell(new Vector2(3, 5)));
+			Settle();
+			Assert.True(pc.puzzleParam.totalPoint >= 90);
+			Assert.Equal(0, Matches());
+
+			Stuck();
+			Settle();
+			var before = Field.Select(c => c.drops.tiledId).ToList();
+			Assert.Equal(0, pc.ExecuteSlide(new Vector2(4, 4), Right));
+			Assert.Equal(19, pc.puzzleParam.restMoveCount);
+			Settle();
+			Assert.Equal(before, Field.Select(c => c.drops.tiledId).ToList());
+		}
+
+		[Fact]
+		public void LongRunsAndCrossingsMakeSpecialPieces()
+		{
+			Start(Stage1);
+			// a row of 4 gives a vertical stripe, a column of 4 a horizontal one, 5 a rainbow, an L a bomb; each at the moved cell
+			var cases = new (Ability ability, int erased, (int x, int y)[] cells, int dir)[]
+			{
+				(Ability.VerticalErase, 4, new[] { (2, 5), (3, 5), (5, 5), (4, 4) }, Down),
+				(Ability.HorizonErase, 4, new[] { (4, 2), (4, 3), (4, 5), (3, 4) }, Right),
+				(Ability.ColorErace, 5, new[] { (2, 5), (3, 5), (5, 5), (6, 5), (4, 4) }, Down),
+				(Ability.AroundErase, 5, new[] { (2, 5), (3, 5), (4, 6), (4, 7), (4, 4) }, Down),
+			};
+			foreach (var (ability, erased, cells, dir) in cases)
+			{
+				Shape(6, cells);
+				var moved = new Vector2(cells.Last().x, cells.Last().y);
+				Assert.Equal(erased, pc.ExecuteSlide(moved, dir));
+				var made = ability == Ability.HorizonErase ? At(4, 4) : At(4, 5);
+				Assert.Equal(ability, made.ability);
+				Assert.Equal(TiledConfig.Ability2TiledId(ability, Color.Purple), made.tiledId);
+				Settle();
+			}
+		}
+
+		[Fact]
+		public void SwappedSpecialPiecesCombine()
+		{
+			Start(Stage1);
+			// two stripes clear the row and the column through the target
+			Stuck();
+			Paint(4, 5, TiledConfig.Ability2TiledId(Ability.HorizonErase, Color.Purple));
+			Paint(5, 5, TiledConfig.Ability2TiledId(Ability.VerticalErase, Color.Orange));
+			Settle();
+			pc.ExecuteSlide(new Vector2(4, 5), Right);
+			Assert.All(Field.Where(c => c.position.x == 5 || c.position.y == 5), c => Assert.Null(c.drops));
+			Settle();
+
+			// a rainbow and a plain piece clear that colour
+			Stuck();
+			Paint(4, 5, TiledConfig.Ability2TiledId(Ability.ColorErace, Color.None));
+			Settle();
+			var color = At(5, 5).color;
+			pc.ExecuteSlide(new Vector2(4, 5), Right);
+			Assert.DoesNotContain(Field, c => c.drops != null && c.drops.color == color);
+			Settle();
+
+			// a rainbow and a bomb turn that colour into bombs, which all go off
+			Stuck();
+			Paint(4, 5, TiledConfig.Ability2TiledId(Ability.ColorErace, Color.None));
+			Paint(5, 5, TiledConfig.Ability2TiledId(Ability.AroundErase, Color.Red));
+			Settle();
+			pc.ExecuteSlide(new Vector2(4, 5), Right);
+			Assert.DoesNotContain(Field, c => c.drops != null && c.drops.color == Color.Red);
+			Settle();
+
+			// two bombs clear the 5x5 square around the target
+			Stuck();
+			Paint(4, 5, TiledConfig.Ability2TiledId(Ability.AroundErase, Color.Purple));
+			Paint(5, 5, TiledConfig.Ability2TiledId(Ability.AroundErase, Color.Orange));
+			Settle();
+			pc.ExecuteSlide(new Vector2(4, 5), Right);
+			Assert.All(Field.Where(c => Mathf.Abs(c.position.x - 5) <= 2 && Mathf.Abs(c.position.y - 5) <= 2), c => Assert.Null(c.drops));
+			Settle();
+		}
+
+		[Fact]
+		public void ClearAndGameOver()
+		{
+			Start(Stage2);
+			// a run of 5 over the jelly row: four jellies go, the double one drops a level under the new rainbow
+			Shape(6, (3, 8), (4, 8), (6, 8), (7, 8), (5, 7));
+			Assert.Equal(5, pc.ExecuteSlide(new Vector2(5, 7), Down));
+			Settle();
+			Assert.Equal(1, pc.logic.GetJellyCount());
+			Assert.True(pc.puzzleParam.totalPoint >= pc.puzzleParam.clearPointList[0]);
+			Assert.False(pc.IsClear());
+			pc.ExecuteSlide(new Vector2(5, 8), Left);
+			Settle();
+			Assert.Equal(0, pc.logic.GetJellyCount());
+			Assert.True(pc.IsClear());
+
+			pc.puzzleParam.restMoveCount = 1;
+			Shape(6, (2, 5), (3, 5), (4, 4));
+			pc.ExecuteSlide(new Vector2(4, 4), Down);
+			Assert.Equal(0, pc.puzzleParam.RestMove());
+			Assert.False(pc.IsGameOver());
+			Settle();
+			Assert.True(pc.IsGameOver());
+		}
+
+		[Fact]
+		public void ShuffleWhenStuck()
+		{
+			Start(Stage1);
+			Stuck();
+			Settle();
+			Assert.Empty(pc.logic.GetSlidableList(false));
+			Assert.True(pc.Shaffle() > 0);
+			Settle();
+			Assert.NotEmpty(pc.logic.GetSlidableList(false));
+			Assert.Equal(0, Matches());
+		}
+
+		[Fact]
+		public void AIPicksTheBestScoringSlide()
+		{
+			Start(Stage1);
+			PlayerPrefs.SetInt("PuzzleDebugCalcAI", 1);
+			// a run of 3 in purple and a run of 4 in orange: the 4 scores more
+			Shape(6, (2, 3), (3, 3), (4, 2));
+			Paint(2, 7, 5); Paint(3, 7, 5); Paint(5, 7, 5); Paint(4, 8, 5);
+			Settle();
+			var ai = new GameObject("AI").AddComponent<AIController>();
+			ai.Initialize(pc.board, container, pc.puzzleParam);
+			var best = ai.Think(pc.board);
+			var pair = new[] { best.cell.position, best.cell.position + Client.Game.MathUtil.Dir.Dir2Vector2(best.dir) };
+			Assert.Contains(new Vector2(4, 8), pair);
+			Assert.Contains(new Vector2(4, 7), pair);
+			Assert.Equal(5, At(4, 8).tiledId);
+		}
+	}
+}
