@@ -39,7 +39,6 @@ namespace Client.Game.Model.Tiled { }
 namespace Client.Game.Properties { }
 namespace Client.Game.Sceane { }
 namespace Client.Game.Scene.Zombie.Component { }
-namespace Client.Game.Scene.Zombie.State { }
 namespace Client.Game.Services { }
 namespace Client.Game.SheetFlag { }
 namespace Client.Game.View.Dungeon { }
