@@ -73,7 +73,7 @@ static class Program
 				break;
 			case "release":
 				HostInput.Release();
-				Engine.Frames(1);
+				Engine.Frames(2);
 				break;
 			case "back":
 				HostInput.Key(KeyCode.Escape);
@@ -124,14 +124,20 @@ static class Program
 		Console.Write(text);
 	}
 
-	static void Describe(Transform t, int depth, StringBuilder text)
+	/// <summary>Writes the object if it shows a text or can be tapped, and its children; false when nothing in it can be seen.</summary>
+	static bool Describe(Transform t, int depth, StringBuilder text)
 	{
 		var go = t.gameObject;
-		if (!go.activeInHierarchy) return;
+		if (!go.activeInHierarchy) return false;
 		var label = go.GetComponents<Text>().Select(x => x.text).FirstOrDefault(s => !string.IsNullOrEmpty(s));
 		bool tappable = go.GetComponents<UnityEngine.EventSystems.IEventSystemHandler>().Length > 0;
-		if (label != null || tappable || depth == 0)
-			text.AppendLine(new string(' ', depth * 2) + go.name + (tappable ? " [tap]" : "") + (label != null ? " \"" + label + "\"" : ""));
-		foreach (Transform child in t) Describe(child, depth + 1, text);
+		var line = new string(' ', depth * 2) + go.name + (tappable ? " [tap]" : "") + (label != null ? " \"" + label + "\"" : "");
+		var children = new StringBuilder();
+		bool shown = false;
+		foreach (Transform child in t) shown |= Describe(child, depth + 1, children);
+		if (label == null && !tappable && !shown) return false;
+		text.AppendLine(line);
+		text.Append(children);
+		return true;
 	}
 }

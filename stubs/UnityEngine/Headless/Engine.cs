@@ -325,6 +325,13 @@ namespace Headless
 
 		static Type FindSceneType(string name)
 		{
+			// The program's own assemblies beside the host, loaded if nothing has used them yet.
+			foreach (var file in System.IO.Directory.GetFiles(AppContext.BaseDirectory, "*.dll"))
+			{
+				var assemblyName = System.IO.Path.GetFileNameWithoutExtension(file);
+				if (AppDomain.CurrentDomain.GetAssemblies().Any(a => a.GetName().Name == assemblyName)) continue;
+				try { Assembly.Load(new AssemblyName(assemblyName)); } catch (Exception) { }
+			}
 			foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
 			{
 				if (asm == typeof(Object).Assembly || asm.IsDynamic) continue;

@@ -5,8 +5,8 @@ using UnityEngine;
 namespace Client.Framework.Vender
 {
 	/// <summary>
-	/// Runs a callback later from a hidden behaviour that outlives scene loads. Waits are in game
-	/// time, so they stretch with Time.timeScale.
+	/// Runs a callback later from a hidden behaviour of the current scene, so waits end with the
+	/// scene. Waits are in game time, so they stretch with Time.timeScale.
 	/// </summary>
 	public static class CoroutineCommon
 	{
@@ -22,9 +22,7 @@ namespace Client.Framework.Vender
 			{
 				if (runner == null)
 				{
-					GameObject go = new GameObject("CoroutineCommon");
-					UnityEngine.Object.DontDestroyOnLoad(go);
-					runner = go.AddComponent<Runner>();
+					runner = new GameObject("CoroutineCommon").AddComponent<Runner>();
 				}
 				return runner;
 			}
