@@ -25,7 +25,7 @@ static class Program
 		Environment.SetEnvironmentVariable("UNITY_HOST_MAP", ServerHost + "=127.0.0.1:" + port);
 		Engine.SceneBuilt += SceneFile.Apply;
 		Engine.LoadScene(FirstScene);
-		Engine.Frames(2);
+		Engine.Seconds(0.5f);
 		Print();
 
 		TextReader input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;

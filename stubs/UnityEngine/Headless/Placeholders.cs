@@ -1,6 +1,7 @@
 // Stand-in for the scene and asset files that the project does not hold: each unset serialized reference of
 // a scene root, a loaded prefab or a scene object is a blank placeholder of its declared type; serialized
-// lists and arrays start empty. Nothing is drawn: a placeholder only lets the project's code run.
+// lists and arrays start empty. A placeholder's transform is a RectTransform, which serves UI and world
+// objects alike. Nothing is drawn: a placeholder only lets the project's code run.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -18,7 +19,7 @@ namespace Headless
 		/// <summary>A GameObject named <paramref name="name"/> carrying a filled component of <paramref name="type"/>.</summary>
 		internal static GameObject Build(string name, Type type, bool asset)
 		{
-			var go = new GameObject(name, type == typeof(RectTransform), false) { m_IsPlaceholder = true, m_IsAsset = asset };
+			var go = new GameObject(name, true, false) { m_IsPlaceholder = true, m_IsAsset = asset };
 			if (typeof(Component).IsAssignableFrom(type) && !typeof(Transform).IsAssignableFrom(type))
 				Attach(go, type, 0, new List<Type> { type });
 			return go;
@@ -66,7 +67,7 @@ namespace Headless
 			if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
 			{
 				if (type.IsAbstract || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour)) return null;
-				var go = new GameObject(field, type == typeof(RectTransform), false) { m_IsPlaceholder = true, m_IsAsset = prefab };
+				var go = new GameObject(field, true, false) { m_IsPlaceholder = true, m_IsAsset = prefab };
 				if (!prefab)
 				{
 					go.m_Transform.m_Parent = owner.m_Transform;
