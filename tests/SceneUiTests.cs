@@ -1,0 +1,98 @@
+using System.Collections.Generic;
+using Client;
+using Client.Framework.Core;
+using Client.Framework.Sounds;
+using Client.Framework.UI.Dialog;
+using Client.Game;
+using Client.Game.Controller.Actors;
+using Client.Game.Controller.Infection;
+using Headless;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class SceneUiTests : SceneTest
+	{
+		static void Tap(string name) => Assert.True(HostUI.Tap(GameObject.Find(name)), name + " is not there to tap");
+
+		static void Back()
+		{
+			HostInput.Key(KeyCode.Escape);
+			Engine.Frames(20);
+		}
+
+		[Fact]
+		public void TheBackKeyClosesTheOpenDialogBeforeAnythingElse()
+		{
+			Load("StageSelectScene");
+			var scene = Object.FindObjectOfType<Client.Game.Scene.StageSelectScene>();
+			typeof(Client.Game.Scene.StageSelectScene).GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(scene, new object[] { 1 });
+			Engine.Frames(20);
+			SceneSingleton<DialogManager>.Instance.ShowOkDialog("", "Hello");
+			Engine.Frames(20);
+			var startDialog = GameObject.Find("stageStartDialog");
+			Back();
+			Assert.False(SceneSingleton<DialogManager>.Instance.IsActive(true));
+			Assert.True(startDialog.activeSelf);
+			Back();
+			Assert.False(startDialog.activeSelf);
+			Assert.Null(GameObject.Find("button2"));
+			Back();
+			Assert.NotNull(GameObject.Find("button2"));
+		}
+
+		[Fact]
+		public void InGameMenuButtonsDoWhatTheySay()
+		{
+			StageInfo.Instance.SetForwordStage(1);
+			StageInfo.Instance.SetCurrentStage(1);
+			PlayerPrefsEx.SetInt("ScriptEngineReadedLabel_GameSceneStage1", 1);
+			Load("ZombieScene");
+			MenuContainer menu = null;
+			for (int i = 0; i < 600 && menu == null; i++)
+			{
+				Engine.Frame();
+				menu = Object.FindObjectOfType<MenuContainer>();
+			}
+			menu.OnMenuButton();
+			Text Label(MenuContainer.ButtonType type) => GameObject.Find("button" + (int)type).GetComponent<Text>();
+
+			var sound = GameSingleton<SoundManager>.Instance;
+			float bgm = sound.volume.BGM;
+			menu.OnClick((int)MenuContainer.ButtonType.BGM);
+			Assert.Equal(bgm + 0.25f > 1f ? 0f : bgm + 0.25f, sound.volume.BGM);
+			Assert.StartsWith("BGM: ", Label(MenuContainer.ButtonType.BGM).text);
+
+			int vibration = PlayerPrefsEx.GetInt(GameConfig.SaveKey.Vibration.ToString());
+			menu.OnClick((int)MenuContainer.ButtonType.Vibration);
+			Assert.Equal(1 - vibration, PlayerPrefsEx.GetInt(GameConfig.SaveKey.Vibration.ToString()));
+			Assert.Equal(vibration == 0, SceneSingleton<HumanActorManager>.Instance.VibrationActive);
+			Assert.Equal(vibration == 0 ? "Vibration: ON" : "Vibration: OFF", Label(MenuContainer.ButtonType.Vibration).text);
+
+			int input = PlayerPrefsEx.GetInt(GameConfig.SaveKey.InputArrowType.ToString());
+			menu.OnClick((int)MenuContainer.ButtonType.InputType);
+			Assert.Equal(1 - input, PlayerPrefsEx.GetInt(GameConfig.SaveKey.InputArrowType.ToString()));
+
+			menu.OnClick((int)MenuContainer.ButtonType.Retry);
+			Engine.Frames(20);
+			Tap("noButton");
+			Engine.Seconds(1f);
+			Assert.Equal("ZombieScene", Engine.ActiveScene);
+			Assert.NotNull(Object.FindObjectOfType<MenuContainer>());
+
+			menu.OnClick((int)MenuContainer.ButtonType.StageSelect);
+			Engine.Frames(20);
+			Tap("yesButton");
+			Engine.Seconds(1f);
+			Assert.Equal("StageSelectScene", Engine.ActiveScene);
+
+			Engine.Quit();
+			Engine.Reset();
+			GameSingleton<SoundManager>.Instance.volume.Initialize();
+			Assert.Equal(bgm + 0.25f > 1f ? 0f : bgm + 0.25f, GameSingleton<SoundManager>.Instance.volume.BGM);
+			Assert.Equal(1 - vibration, PlayerPrefsEx.GetInt(GameConfig.SaveKey.Vibration.ToString()));
+		}
+	}
+}
