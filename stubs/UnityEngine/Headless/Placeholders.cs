@@ -1,7 +1,8 @@
 // Stand-in for the scene and asset files that the project does not hold: each unset serialized reference of
-// a scene root, a loaded prefab or a scene object is a blank placeholder of its declared type; serialized
-// lists and arrays start empty. A placeholder's transform is a RectTransform, which serves UI and world
-// objects alike. Nothing is drawn: a placeholder only lets the project's code run.
+// a scene root, a loaded prefab or a scene object is a blank placeholder of its declared type, save one hidden
+// from the inspector, which no scene file sets; serialized lists and arrays start empty. A placeholder's
+// transform is a RectTransform, which serves UI and world objects alike. Nothing is drawn: a placeholder only
+// lets the project's code run.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -43,7 +44,7 @@ namespace Headless
 				object value = f.GetValue(target);
 				if (typeof(Object).IsAssignableFrom(f.FieldType))
 				{
-					if (references && value == null) f.SetValue(target, Make(owner, f.Name, f.FieldType, depth + 1, chain));
+					if (references && value == null && !f.IsDefined(typeof(HideInInspector), true)) f.SetValue(target, Make(owner, f.Name, f.FieldType, depth + 1, chain));
 				}
 				else if (value == null)
 					f.SetValue(target, Empty(f.FieldType, depth + 1, chain, references));

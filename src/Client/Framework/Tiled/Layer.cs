@@ -1,10 +1,14 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
 using LitJson;
 
 namespace Client.Framework.Tiled
 {
 	/// <summary>
-	/// A tile layer: width × height global tile ids, row by row from the top; 0 is an empty cell.
+	/// A tile layer: width × height global tile ids, row by row from the top; 0 is an empty cell. Tiled
+	/// writes the ids as a JSON array, or as base64 of little-endian 32-bit ids, zlib- or gzip-compressed.
 	/// </summary>
 	public class Layer
 	{
@@ -23,14 +27,45 @@ namespace Client.Framework.Tiled
 			name = (string)json["name"];
 			width = (int)json["width"];
 			height = (int)json["height"];
-			foreach (JsonData id in json["data"])
+			if (json["data"].IsString)
 			{
-				data.Add((int)id);
+				data = Decode((string)json["data"], json.Keys.Contains("compression") ? (string)json["compression"] : "");
+			}
+			else
+			{
+				foreach (JsonData id in json["data"])
+				{
+					data.Add((int)id);
+				}
 			}
 			if (json.Keys.Contains("properties"))
 			{
 				properties = new Property(json["properties"]);
 			}
+		}
+
+		private static List<int> Decode(string base64, string compression)
+		{
+			Stream stream = new MemoryStream(Convert.FromBase64String(base64));
+			if (compression == "zlib")
+			{
+				stream = new ZLibStream(stream, CompressionMode.Decompress);
+			}
+			else if (compression == "gzip")
+			{
+				stream = new GZipStream(stream, CompressionMode.Decompress);
+			}
+			var ids = new List<int>();
+			var bytes = new byte[4];
+			using (stream)
+			{
+				while (stream.ReadAtLeast(bytes, 4, false) == 4)
+				{
+					// The top bits of a gid flag flipped tiles.
+					ids.Add(BitConverter.ToInt32(bytes, 0) & 0x1FFFFFFF);
+				}
+			}
+			return ids;
 		}
 
 		public int GetSerialtileId(int x, int y)

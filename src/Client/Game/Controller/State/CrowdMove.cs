@@ -26,6 +26,16 @@ namespace Client.Game.Controller.State
 		}
 
 		/// <summary>
+		/// The human the actor touched in the last collision pass, unless it has since got out of
+		/// reach (an exiting human turns invincible before the next pass).
+		/// </summary>
+		public static HumanActor Touched(HumanActor actor)
+		{
+			var white = actor.WhiteHitCheck();
+			return white != null && !white.invincible ? white : null;
+		}
+
+		/// <summary>
 		/// Moves toward target by at most step and faces it; true once it is reached.
 		/// </summary>
 		public static bool Toward(HumanActor actor, Vector3 target, float step)

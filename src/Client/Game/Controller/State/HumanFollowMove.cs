@@ -33,7 +33,7 @@ namespace Client.Game.Controller.State
 			{
 				return;
 			}
-			var white = actor.WhiteHitCheck();
+			var white = CrowdMove.Touched(actor);
 			if (white != null)
 			{
 				actor.targetActor = white;

@@ -48,7 +48,7 @@ namespace Client.Game.Controller.State
 				actor.ChangeState(actor.requestState);
 				return;
 			}
-			var white = actor.WhiteHitCheck();
+			var white = CrowdMove.Touched(actor);
 			if (white != null)
 			{
 				actor.targetActor = white;

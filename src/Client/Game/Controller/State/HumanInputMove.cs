@@ -57,7 +57,7 @@ namespace Client.Game.Controller.State
 				_Enter(actor, from);
 			}
 
-			var white = actor.WhiteHitCheck();
+			var white = CrowdMove.Touched(actor);
 			if (white != null)
 			{
 				actor.targetActor = white;

@@ -39,7 +39,7 @@ namespace Client.Game.Controller.State
 			{
 				return;
 			}
-			var white = actor.WhiteHitCheck();
+			var white = CrowdMove.Touched(actor);
 			if (white != null)
 			{
 				actor.lockonedActor = null;
