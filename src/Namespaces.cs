@@ -35,13 +35,11 @@ namespace Client.Game.Model.Data.VO.UI { }
 namespace Client.Game.Model.Puzzle { }
 namespace Client.Game.Model.Serializable { }
 namespace Client.Game.Model.Stage { }
-namespace Client.Game.Model.Tiled { }
 namespace Client.Game.Properties { }
 namespace Client.Game.Sceane { }
 namespace Client.Game.Scene.Zombie.Component { }
 namespace Client.Game.Services { }
 namespace Client.Game.SheetFlag { }
-namespace Client.Game.View.Dungeon { }
 namespace Client.Game.View.Route { }
 namespace Scenarios.Uis.Scenario { }
 namespace Spine.Unity { }

@@ -4,6 +4,7 @@ using Client.Framework.Core;
 using System.Collections.Generic; 
 using Client.Game.Model;
 using System.Linq;
+using UnityEngine;
 
 namespace Client.Game.Controller.Actors
 {
@@ -171,6 +172,7 @@ namespace Client.Game.Controller.Actors
         public void SelectDeck(int deckId)
         {
             playerList = new List<CharaActorModel>();
+            PlayerPrefsEx.SetInt(SaveKey.SelectedDeckId.ToString(), deckId);
 
             foreach (var uniqId in deckDict[deckId])
             {

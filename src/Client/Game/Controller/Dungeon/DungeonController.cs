@@ -91,6 +91,10 @@ namespace Client.Game.Controller.Dungeon
 		/// <param name="startY">タイルの開始座標</param>
 		public void CreateData(int mapX, int mapY, int startX, int startY)
 		{
+			this.mapX = mapX;
+			this.mapY = mapY;
+			this.startX = startX;
+			this.startY = startY;
 		}
 
 		/// <summary>
