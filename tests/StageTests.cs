@@ -1,7 +1,9 @@
+using System.Collections.Generic;
 using System.Linq;
 using Client.Framework.Core;
 using Client.Game.Controller.Actors;
 using Client.Game.Controller.Infection;
+using Client.Game.Controller.Route;
 using Client.Game.Scene.Zombie;
 using Headless;
 using UnityEngine;
@@ -24,7 +26,17 @@ namespace Game.Tests
 			Engine.Frames(30);
 		}
 
-		/// <summary>Slides the finger from the screen's middle toward the nearest person, as a player leads the zombie.</summary>
+		/// <summary>Slides the finger from the screen's middle toward a map point, as a player leads the zombie.</summary>
+		static void Lead(Vector3 toward)
+		{
+			var d = (toward - SceneSingleton<HumanActorManager>.Instance.inputActor.currentDataPosition).normalized;
+			HostInput.Drag(320, 568, 320 + (d.x - d.y) * 60, 568 - (d.x + d.y) * 30);
+			while (HostInput.Pending) Engine.Frame();
+			Engine.Seconds(0.3f);
+			HostInput.Release();
+			Engine.Frames(2);
+		}
+
 		static void LeadToNearestPerson()
 		{
 			var manager = SceneSingleton<HumanActorManager>.Instance;
@@ -36,12 +48,24 @@ namespace Game.Tests
 				Engine.Seconds(0.3f);
 				return;
 			}
-			var d = (person.currentDataPosition - leader.currentDataPosition).normalized;
-			HostInput.Drag(320, 568, 320 + (d.x - d.y) * 60, 568 - (d.x + d.y) * 30);
-			while (HostInput.Pending) Engine.Frame();
-			Engine.Seconds(0.3f);
-			HostInput.Release();
-			Engine.Frames(2);
+			Lead(person.currentDataPosition);
+		}
+
+		/// <summary>The next tile on the shortest way from the player's tile to an exit.</summary>
+		static Tile NextTileToAnExit()
+		{
+			var leader = SceneSingleton<HumanActorManager>.Instance.inputActor;
+			List<Tile> best = null;
+			foreach (var tile in leader.routeController.tiles)
+			{
+				var route = new List<Tile>();
+				if (tile != null && tile.isMove && Utility.IsBit(tile.flag, (int)Tile.FLAG.EXIT)
+					&& leader.routeController.SerchRoute(leader.currentTile, tile, ref route) && (best == null || route.Count < best.Count))
+				{
+					best = route;
+				}
+			}
+			return best[best.Count > 1 ? 1 : 0];
 		}
 
 		[Fact]
@@ -82,6 +106,26 @@ namespace Game.Tests
 			Assert.Equal("Result", StageState);
 			Assert.Equal(2, Stage.clearFlag);
 			Assert.NotEqual(StageInfo.Result.Clear, StageInfo.Instance.GetResult(23));
+		}
+
+		[Fact]
+		public void TheLastStageEndsWhenThePlayerGetsOutAndTheEndingGoesBackToTheTitle()
+		{
+			StageInfo.Instance.SetForwordStage(StageInfo.MaxStage);
+			StageInfo.Instance.SetCurrentStage(StageInfo.MaxStage);
+			Load("ZombieScene");
+			for (int i = 0; i < 40 && StageState != "Idle"; i++) TapScreen();
+			Assert.True(Stage.lastStage);
+			for (int i = 0; i < 200 && StageState == "Idle"; i++) Lead(NextTileToAnExit().position);
+			Assert.Equal("Ending", StageState);
+			Assert.Equal(StageInfo.Result.Clear, StageInfo.Instance.GetResult(StageInfo.MaxStage));
+
+			for (int i = 0; i < 40 && Engine.ActiveScene == "ZombieScene"; i++)
+			{
+				Engine.Seconds(2f);
+				TapScreen();
+			}
+			Assert.Equal("TitleScene", Engine.ActiveScene);
 		}
 	}
 }
