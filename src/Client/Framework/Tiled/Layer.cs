@@ -8,7 +8,7 @@ namespace Client.Framework.Tiled
 {
 	/// <summary>
 	/// A tile layer: width × height global tile ids, row by row from the top; 0 is an empty cell. Tiled
-	/// writes the ids as a JSON array, or as base64 of little-endian 32-bit ids, zlib- or gzip-compressed.
+	/// writes the ids as a JSON array, or as base64 of little-endian 32-bit ids, zlib-compressed or not.
 	/// </summary>
 	public class Layer
 	{
@@ -50,10 +50,6 @@ namespace Client.Framework.Tiled
 			if (compression == "zlib")
 			{
 				stream = new ZLibStream(stream, CompressionMode.Decompress);
-			}
-			else if (compression == "gzip")
-			{
-				stream = new GZipStream(stream, CompressionMode.Decompress);
 			}
 			var ids = new List<int>();
 			var bytes = new byte[4];
