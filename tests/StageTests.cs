@@ -1,12 +1,15 @@
 using System.Collections.Generic;
 using System.Linq;
+using Client.Framework.Behaviours;
 using Client.Framework.Core;
+using Client.Game;
 using Client.Game.Controller.Actors;
 using Client.Game.Controller.Infection;
 using Client.Game.Controller.Route;
 using Client.Game.Scene.Zombie;
 using Headless;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -91,6 +94,32 @@ namespace Game.Tests
 			Engine.Seconds(2f);
 			Assert.Equal("ZombieScene", Engine.ActiveScene);
 			Assert.Equal(2, Stage.currentStage);
+		}
+
+		[Fact]
+		public void InReplayModeThePlayersBitesAreRecordedAndAClipIsSavedAsAGif()
+		{
+			PlayerPrefsEx.SetInt(GameConfig.SaveKey.ReplayMode.ToString(), 1);
+			PlayerPrefsEx.SetInt("ScriptEngineReadedLabel_GameSceneStage1", 1);
+			StageInfo.Instance.SetForwordStage(1);
+			StageInfo.Instance.SetCurrentStage(1);
+			Load("ZombieScene");
+			for (int i = 0; i < 60 && StageState != "Idle"; i++) Engine.Frames(10);
+			for (int i = 0; i < 200 && StageState == "Idle"; i++) LeadToNearestPerson();
+			Engine.Seconds(6f);
+			var records = SceneSingleton<RecordManager>.Instance;
+			Assert.InRange(records.RecordCount(), 1, 4);
+
+			Stage.resultContainer.OnClickRecord();
+			Engine.Frames(10);
+			Assert.True(GameObject.Find("thumbnail0").activeSelf);
+			Assert.Matches(@"^\d:\d\d - \d:\d\d$", GameObject.Find("time0").GetComponent<Text>().text);
+			Stage.resultContainer.recordFrame.OnClickThumbnail(0);
+			// The clip is encoded away from the frames: wait for it, and for its preview, in real time.
+			var until = System.DateTime.Now.AddSeconds(60);
+			while (!GameObject.Find("preview0").GetComponent<UniGifImageCustom>().loaded && System.DateTime.Now < until) Engine.Frame();
+			var gif = System.IO.File.ReadAllBytes(System.IO.Path.Combine(Application.persistentDataPath, "RecordGif0.gif"));
+			Assert.Equal("GIF89a", System.Text.Encoding.ASCII.GetString(gif, 0, 6));
 		}
 
 		[Fact]

@@ -143,7 +143,7 @@ namespace Client.Framework.Behaviours
 				animation.Add(new GifAnimationFrame(rgba, TimeSpan.FromSeconds(FrameInterval)));
 				progress = (i + 1f) / (frames.Count + 1f);
 			}
-			var gif = GifEncoder.EncodeAnimation(animation, FrameWidth, FrameHeight, FrameWidth * 4, new GifEncodeOptions());
+			var gif = GifEncoder.EncodeAnimation(animation, FrameWidth, FrameHeight, 4, new GifEncodeOptions());
 			progress = 1f;
 			return gif;
 		}

@@ -1,4 +1,5 @@
 using Client.Framework.Actor;
+using Client.Framework.Behaviours;
 using Client.Framework.Core;
 using Client.Framework.Native;
 using Client.Framework.Sounds;
@@ -34,6 +35,11 @@ namespace Client.Game.Controller.State
 				if (manager.VibrationActive)
 				{
 					GameSingleton<NativeManager>.Instance.Vibration(1);
+				}
+				// In replay mode the player's bite starts a clip, labelled with the stage's second.
+				if (SceneSingleton<RecordManager>.Instance.StartClip())
+				{
+					actor.recordTimeList.Add((int)manager.elapsedTime);
 				}
 			}
 			if (actor.routeController.bloodEffect)
