@@ -2,7 +2,6 @@
 // scene (TitleScene), runs frames and takes typed commands from standard input (or a file named as the
 // argument), printing what the game logged after each.
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;

@@ -12,9 +12,9 @@ namespace DG.Tweening
 {
 	public enum Ease { Linear, OutQuad, OutExpo }
 
-	public enum LoopType { Restart, Yoyo, Incremental }
+	public enum LoopType { Restart, Yoyo }
 
-	public enum LogBehaviour { Default, Verbose, ErrorsOnly }
+	public enum LogBehaviour { ErrorsOnly }
 
 	public delegate void TweenCallback();
 
@@ -77,7 +77,7 @@ namespace DG.Tweening
 		internal Sequence parent;
 		internal TweenCallback onComplete;
 
-		/// <summary>The length of all loops (one loop of a tween in a sequence that loops forever).</summary>
+		/// <summary>The length of all loops.</summary>
 		internal float Full { get { return loops < 0 ? float.PositiveInfinity : loops * duration; } }
 
 		internal virtual bool TargetDestroyed { get { return false; } }
@@ -151,7 +151,7 @@ namespace DG.Tweening
 			int index = Index(to);
 			float e = Evaluate(duration > 0 ? Map(index, to - index * duration) / duration : 1f);
 			if (shake != null) setter(from + Sample(e));
-			else setter(from + change * (e + (loopType == LoopType.Incremental ? index : 0)));
+			else setter(from + change * e);
 		}
 
 		float Evaluate(float x)
@@ -190,7 +190,6 @@ namespace DG.Tweening
 		{
 			tween.parent = this;
 			tween.start = lastStart = atPosition;
-			if (tween.loops < 0) tween.loops = 1;
 			int i = children.Count;
 			while (i > 0 && children[i - 1].start > atPosition) i--;
 			children.Insert(i, tween);
@@ -218,7 +217,7 @@ namespace DG.Tweening
 			if (!forward) loop = Index(to);
 			// Going forward, each loop passed in this step is run to its end first, so callbacks come in order.
 			else
-				while (duration > 0 && (loops < 0 || loop + 1 < loops) && to >= (loop + 1) * duration)
+				while (duration > 0 && loop + 1 < loops && to >= (loop + 1) * duration)
 				{
 					Move(Map(loop, duration));
 					loop++;

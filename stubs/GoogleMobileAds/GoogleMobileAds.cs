@@ -15,14 +15,10 @@ namespace GoogleMobileAds.Api
 
 	public class AdSize
 	{
-		public static readonly AdSize Banner = new AdSize(320, 50);
-		public static readonly AdSize MediumRectangle = new AdSize(300, 250);
+		public static readonly AdSize Banner = new AdSize();
+		public static readonly AdSize MediumRectangle = new AdSize();
 		/// <summary>As wide as the screen.</summary>
-		public static readonly AdSize SmartBanner = new AdSize(-1, 50);
-
-		public AdSize(int width, int height) { Width = width; Height = height; }
-		public int Width { get; }
-		public int Height { get; }
+		public static readonly AdSize SmartBanner = new AdSize();
 	}
 
 	public class AdRequest

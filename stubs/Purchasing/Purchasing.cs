@@ -1,4 +1,4 @@
-// Stand-in for Unity IAP (UnityEngine.Purchasing), a billing stand-in: the store initializes at once with the
+// Stand-in for Unity IAP (UnityEngine.Purchasing): the store initializes at once with the
 // products asked for; every purchase answers PaymentDeclined (unpaid) unless the host (a test) has called
 // Headless.HostStore.Pay for that product first; restoring reports success and restores nothing. No price is
 // known here, so localized prices are empty. Only the members the project calls.
@@ -9,16 +9,16 @@ using Headless;
 
 namespace UnityEngine.Purchasing
 {
-	public enum ProductType { Consumable, NonConsumable, Subscription }
+	public enum ProductType { Consumable, NonConsumable }
 
 	public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
 
 	public enum PurchaseFailureReason
 	{
-		PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown
+		PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, Unknown
 	}
 
-	public enum PurchaseProcessingResult { Complete, Pending }
+	public enum PurchaseProcessingResult { Complete }
 
 	public interface IPurchasingModule { }
 
@@ -57,7 +57,7 @@ namespace UnityEngine.Purchasing
 	{
 		internal readonly List<ProductDefinition> m_Products = new List<ProductDefinition>();
 
-		public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest) { return new ConfigurationBuilder(); }
+		public static ConfigurationBuilder Instance(IPurchasingModule module) { return new ConfigurationBuilder(); }
 
 		public ConfigurationBuilder AddProduct(string id, ProductType type)
 		{
@@ -76,7 +76,6 @@ namespace UnityEngine.Purchasing
 	public class ProductMetadata
 	{
 		public string localizedPriceString { get; } = "";
-		public string isoCurrencyCode { get; } = "";
 	}
 
 	public class Product

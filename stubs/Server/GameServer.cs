@@ -1,7 +1,8 @@
 // Stand-in for the game's own server (the https://studio.example/api/ endpoints): an HTTP server on
 // 127.0.0.1 that answers the form POSTs the game sends, in the reply texts its callers parse
 // ("value=...", "url=...", "invalid_password"), keeping users, gem balances, transfer passwords,
-// compensation grants, the latest app version and stage progress in memory for the run.
+// compensation grants and the latest app version in memory for the run; stage progress reports are
+// accepted.
 // UNITY_HOST_MAP="studio.example=127.0.0.1:PORT" sends the game's requests here.
 using System;
 using System.Collections.Generic;
@@ -20,26 +21,21 @@ namespace Headless
 		readonly Dictionary<string, int> m_Grants = new Dictionary<string, int>();
 		readonly Random m_Random = new Random();
 		HttpListener m_Listener;
-		Thread m_Thread;
 		int m_NextUser;
 		string m_LatestVersion, m_StoreUrl;
 
-		/// <summary>Stage results reported by the game: user, stage, success, progress version (0 without one).</summary>
-		public List<(string userId, int stage, bool success, int version)> StageProgress { get; } = new List<(string, int, bool, int)>();
-
-		/// <summary>Starts listening on 127.0.0.1 (a free port when port is 0) and returns the port.</summary>
-		public int Start(int port = 0)
+		/// <summary>Starts listening on a free port of 127.0.0.1 and returns the port.</summary>
+		public int Start()
 		{
 			for (int attempt = 0; ; attempt++)
 			{
-				int p = port != 0 ? port : FreePort();
+				int p = FreePort();
 				var listener = new HttpListener();
 				listener.Prefixes.Add("http://127.0.0.1:" + p + "/");
 				try { listener.Start(); }
-				catch (HttpListenerException) when (port == 0 && attempt < 5) { continue; }
+				catch (HttpListenerException) when (attempt < 5) { continue; }
 				m_Listener = listener;
-				m_Thread = new Thread(Serve) { IsBackground = true, Name = "GameServer" };
-				m_Thread.Start();
+				new Thread(Serve) { IsBackground = true, Name = "GameServer" }.Start();
 				return p;
 			}
 		}
@@ -111,9 +107,7 @@ namespace Headless
 			switch (path)
 			{
 				case "/api/common/create_userid.php":
-					string id = DateTime.Now.ToString("yyMMdd-HHmm-") + (++m_NextUser).ToString("D4");
-					m_Gems[id] = 0;
-					return "value=" + id;
+					return "value=" + DateTime.Now.ToString("yyMMdd-HHmm-") + (++m_NextUser).ToString("D4");
 				case "/api/common/operationgemcheck.php":
 					return "value=" + (m_Grants.TryGetValue(user, out int grant) ? grant : 0);
 				case "/api/common/operationgemdelete.php":
@@ -140,9 +134,6 @@ namespace Headless
 					return m_LatestVersion != null && Older(Field("current_version"), m_LatestVersion) ? "url=" + m_StoreUrl : "";
 				case "/api/infection/stageprogress.php":
 				case "/api/infection/stageprogress_version.php":
-					int.TryParse(Field("stage"), out int stage);
-					int.TryParse(Field("version"), out int version);
-					StageProgress.Add((user, stage, Field("result") == "1", version));
 					return "ok";
 				default:
 					return null;

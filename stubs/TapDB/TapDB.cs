@@ -7,6 +7,6 @@ public static class TapDB
 {
 	public static void onEvent(string eventName, Dictionary<string, object> properties)
 	{
-		Debug.Log("TapDB " + eventName + " " + string.Join(",", (properties ?? new Dictionary<string, object>()).Select(p => p.Key + "=" + p.Value)));
+		Debug.Log("TapDB " + eventName + " " + string.Join(",", properties.Select(p => p.Key + "=" + p.Value)));
 	}
 }
