@@ -1,5 +1,4 @@
-// Namespaces that the project's files name in a using while no joined file declares them yet; each
-// goes from here once a class lands in it.
+// Namespaces that the project's files name in a using and where no type is declared.
 namespace Client.Framework.Analitics { }
 namespace Client.Framework.Analytics { }
 namespace Client.Framework.Animations { }
@@ -41,6 +40,7 @@ namespace Client.Game.Scene.Zombie.Component { }
 namespace Client.Game.Services { }
 namespace Client.Game.SheetFlag { }
 namespace Client.Game.View.Route { }
+namespace GWCoreUtils { }
 namespace Scenarios.Uis.Scenario { }
 namespace Spine.Unity { }
 namespace Stores { }

@@ -15,11 +15,6 @@ namespace Client
         public enum LayerName
         {
             cell,
-            drops,
-            jelly,
-            present,
-            objects,
-            gumi,
         }
 
         public enum ParamKey

@@ -1,27 +1,23 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using Client.Framework.Core;
 using UnityEngine;
 
 namespace Client.Framework.Behaviours
 {
 	/// <summary>
-	/// The Spine skeleton of a character: its skin, the sprites put on its slots (hat, neck...) and
-	/// the animation it plays; one that does not loop ends after animationLength seconds at its speed.
+	/// The Spine skeleton of a character and the animation it plays; one that does not loop ends after
+	/// animationLength seconds at its speed. Its skin and the sprites on its slots are the skeleton's to draw.
 	/// </summary>
 	public class SpineObserver : SystemBehaviour
 	{
 		[SerializeField] private float animationLength = 1f;
 
-		private readonly Dictionary<string, Sprite> slotSprites = new Dictionary<string, Sprite>();
-		private string skin;
 		private float speed = 1f;
 		private Coroutine playing;
 
 		public void SetSkin(string skin)
 		{
-			this.skin = skin;
 		}
 
 		public void SetAnimationSpeed(float speed)
@@ -54,7 +50,6 @@ namespace Client.Framework.Behaviours
 		/// </summary>
 		public void ReplaceSprite(string slotName, Sprite sprite)
 		{
-			slotSprites[slotName] = sprite;
 		}
 	}
 }

@@ -10,7 +10,7 @@ namespace Client.Framework.Behaviours
 	{
 		private SpriteRenderer _spriteRenderer;
 
-		private SpriteRenderer spriteRenderer
+		protected SpriteRenderer spriteRenderer
 		{
 			get
 			{

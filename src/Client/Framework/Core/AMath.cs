@@ -34,12 +34,12 @@ namespace Client.Framework.Core
 		/// </summary>
 		public static int Range(int min, int value, int max)
 		{
-			return value < min ? min : (value > max ? max : value);
+			return Mathf.Clamp(value, min, max);
 		}
 
 		public static float Range(float min, float value, float max)
 		{
-			return value < min ? min : (value > max ? max : value);
+			return Mathf.Clamp(value, min, max);
 		}
 
 		/// <summary>

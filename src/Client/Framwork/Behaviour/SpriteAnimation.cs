@@ -1,19 +1,13 @@
-using System.Collections.Generic;
-using UnityEngine;
-
 namespace Client.Framwork.Behaviour
 {
 	/// <summary>
-	/// Sprite frames shared by the sprite animations, kept until a scene that no longer needs them
-	/// clears them.
+	/// The sprite animations take their frames from ResourceManager's sheets, so no frames are cached
+	/// here to clear.
 	/// </summary>
 	public static class SpriteAnimation
 	{
-		private static readonly Dictionary<string, Sprite> spriteCache = new Dictionary<string, Sprite>();
-
 		public static void ClearSpriteCache()
 		{
-			spriteCache.Clear();
 		}
 	}
 }

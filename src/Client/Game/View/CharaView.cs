@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Client.Framework.Core;
+using Client.Framework.Behaviours;
 using Client.Framework.Dao.Model;
 using UnityEngine;
 
@@ -10,7 +10,7 @@ namespace Client.Game.View
 	/// Draws an actor from a sprite sheet: plays its sprite animations frame by frame (once, looping
 	/// or back and forth) and reports when a one-shot animation ends.
 	/// </summary>
-	public class CharaView : SystemBehaviour
+	public class CharaView : SpriteBehaviour
 	{
 		public Action onAnimationFinished = () => { };
 
@@ -22,19 +22,6 @@ namespace Client.Game.View
 		private float frameTime;
 		private float speed = 1f;
 		private bool finished;
-		private SpriteRenderer _spriteRenderer;
-
-		private SpriteRenderer spriteRenderer
-		{
-			get
-			{
-				if (_spriteRenderer == null)
-				{
-					_spriteRenderer = GetComponent<SpriteRenderer>();
-				}
-				return _spriteRenderer;
-			}
-		}
 
 		public void Initialize(string sheetPath, float scale)
 		{
@@ -67,12 +54,7 @@ namespace Client.Game.View
 		public void SetSprite(string spriteName)
 		{
 			current = null;
-			spriteRenderer.sprite = GameSingleton<ResourceManager>.Instance.GetSprite(sheetPath, spriteName);
-		}
-
-		public void SetColor(Color color)
-		{
-			spriteRenderer.color = color;
+			CreateSprite(sheetPath, spriteName);
 		}
 
 		public void OnUpdate()
@@ -122,7 +104,7 @@ namespace Client.Game.View
 
 		private void ShowFrame()
 		{
-			spriteRenderer.sprite = GameSingleton<ResourceManager>.Instance.GetSprite(sheetPath, current.spriteNameList[frame]);
+			CreateSprite(sheetPath, current.spriteNameList[frame]);
 			spriteRenderer.flipX = current.flipXList[frame];
 			spriteRenderer.flipY = current.flipYList[frame];
 		}

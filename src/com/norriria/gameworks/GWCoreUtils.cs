@@ -35,14 +35,8 @@ namespace com.norriria.gameworks
 
             private static readonly string[] AddonAssemblies = { "0Harmony", "HarmonySharedState", "MonoMod.RuntimeDetour", "MonoMod.Core" };
 
-            private bool disposed;
-
             public int VerifyAddon()
             {
-                if (disposed)
-                {
-                    throw new ObjectDisposedException("GWSafeGuard");
-                }
                 foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
                 {
                     if (Array.IndexOf(AddonAssemblies, assembly.GetName().Name) >= 0)
@@ -60,13 +54,7 @@ namespace com.norriria.gameworks
 
             public void Dispose()
             {
-                disposed = true;
             }
         }
     }
-}
-
-/// The framework's files also name GWCoreUtils in a using, as a namespace; it holds nothing.
-namespace GWCoreUtils
-{
 }

@@ -42,7 +42,6 @@ namespace Client.Game.Controller.Actors
             damaged = false;
             destroyed = false;
             offsetDamagePosition = Vector3.zero;
-            offsetAttackPosition = Vector3.zero;
             SetPosition(QuarterView.Instance.DataToQuarterPosition(currentDataPosition, 0));
         }
 

@@ -66,7 +66,6 @@ namespace Client.Game.Controller.Puzzle
         public DestructType destructType { get; private set; }
         public bool slidable { get; private set; }
         public int evolutionId { get; private set; }
-        public int param { get; private set; }
 
         // ----------------------------------------
         // Method
@@ -81,7 +80,6 @@ namespace Client.Game.Controller.Puzzle
             this.destructType = destructType;
             this.slidable = slidable;
             this.evolutionId = evolutionId;
-            this.param = param;
         }
 
         /// <summary> 能力も無く、色で消える通常のドロップか </summary>

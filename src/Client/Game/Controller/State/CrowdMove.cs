@@ -26,17 +26,24 @@ namespace Client.Game.Controller.State
 		}
 
 		/// <summary>
-		/// The human the actor touched in the last collision pass, unless it has since got out of
-		/// reach (an exiting human turns invincible before the next pass).
+		/// Bites (Attack) the human the actor touched in the last collision pass, unless it has since
+		/// got out of reach (an exiting human turns invincible before the next pass); true on a bite.
 		/// </summary>
-		public static HumanActor Touched(HumanActor actor)
+		public static bool Bite(HumanActor actor)
 		{
 			var white = actor.WhiteHitCheck();
-			return white != null && !white.invincible ? white : null;
+			if (white == null || white.invincible)
+			{
+				return false;
+			}
+			actor.targetActor = white;
+			actor.ChangeState(HumanActor.State.Attack);
+			return true;
 		}
 
 		/// <summary>
-		/// Moves toward target by at most step and faces it; true once it is reached.
+		/// Moves toward target by at most step and faces it, the playing animation turning with it; true
+		/// once it is reached.
 		/// </summary>
 		public static bool Toward(HumanActor actor, Vector3 target, float step)
 		{
@@ -44,7 +51,12 @@ namespace Client.Game.Controller.State
 			float distance = delta.magnitude;
 			if (distance > 0.0001f)
 			{
+				int before = actor.currentAnimationDir;
 				Face(actor, delta);
+				if (before != actor.currentAnimationDir)
+				{
+					actor.PlayAnimation(actor.currentAnimationKey);
+				}
 			}
 			if (distance <= step)
 			{

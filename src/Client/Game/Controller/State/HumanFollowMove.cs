@@ -1,7 +1,6 @@
 using Client.Framework.Actor;
 using Client.Framework.Core;
 using Client.Game.Controller.Actors;
-using UnityEngine;
 
 namespace Client.Game.Controller.State
 {
@@ -33,11 +32,8 @@ namespace Client.Game.Controller.State
 			{
 				return;
 			}
-			var white = CrowdMove.Touched(actor);
-			if (white != null)
+			if (CrowdMove.Bite(actor))
 			{
-				actor.targetActor = white;
-				actor.ChangeState(HumanActor.State.Attack);
 				return;
 			}
 			var seen = CrowdMove.FindVisible(actor, HumanActor.Color.White, LockOnRange);
@@ -70,12 +66,7 @@ namespace Client.Game.Controller.State
 				actor.ChangeState(HumanActor.State.Idle);
 				return false;
 			}
-			int before = actor.currentAnimationDir;
 			CrowdMove.Toward(actor, target.position, CrowdMove.Step(actor, speed));
-			if (before != actor.currentAnimationDir)
-			{
-				actor.PlayAnimation(HumanActor.AnimationKey.BlackWalk);
-			}
 			if (!CrowdMove.Walk(actor))
 			{
 				return false;

@@ -4,7 +4,6 @@ using Client.Framework.Sounds;
 using Client.Game.Controller.Actors;
 using Client.Game.Controller.Route;
 using Client.Game.View.Common;
-using UnityEngine;
 
 namespace Client.Game.Controller.State
 {
@@ -48,11 +47,8 @@ namespace Client.Game.Controller.State
 				actor.ChangeState(actor.requestState);
 				return;
 			}
-			var white = CrowdMove.Touched(actor);
-			if (white != null)
+			if (CrowdMove.Bite(actor))
 			{
-				actor.targetActor = white;
-				actor.ChangeState(HumanActor.State.Attack);
 				return;
 			}
 			if (actor.inputUser)

@@ -57,12 +57,7 @@ namespace Client.Game.Controller.State
 				_Enter(actor, from);
 			}
 
-			var white = CrowdMove.Touched(actor);
-			if (white != null)
-			{
-				actor.targetActor = white;
-				actor.ChangeState(HumanActor.State.Attack);
-			}
+			CrowdMove.Bite(actor);
 		}
 
 		public override void OnDestroy(Base3DActor self)

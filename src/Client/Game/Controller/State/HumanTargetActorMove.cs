@@ -29,22 +29,14 @@ namespace Client.Game.Controller.State
 				actor.ChangeState(HumanActor.State.FollowMove);
 				return;
 			}
-			int before = actor.currentAnimationDir;
 			CrowdMove.Toward(actor, target.currentDataPosition, CrowdMove.Step(actor, CrowdMove.RunSpeed));
-			if (before != actor.currentAnimationDir)
-			{
-				actor.PlayAnimation(HumanActor.AnimationKey.BlackWalk);
-			}
 			if (!CrowdMove.Walk(actor))
 			{
 				return;
 			}
-			var white = CrowdMove.Touched(actor);
-			if (white != null)
+			if (CrowdMove.Bite(actor))
 			{
 				actor.lockonedActor = null;
-				actor.targetActor = white;
-				actor.ChangeState(HumanActor.State.Attack);
 			}
 		}
 	}

@@ -24,10 +24,6 @@ namespace Client.Game.Controller.State
 			{
 				actor.routeController.AddRouteLog(target.position, target);
 			}
-			if (actor.doorRouteList.Count > 0 && actor.doorRouteList[0] == target)
-			{
-				actor.doorRouteList.RemoveAt(0);
-			}
 		}
 
 		public override void OnUpdate(Base3DActor self)

@@ -29,12 +29,7 @@ namespace Client.Game.Controller.State
 				actor.ChangeState(HumanActor.State.RobotIdle);
 				return;
 			}
-			int before = actor.currentAnimationDir;
 			CrowdMove.Toward(actor, target.currentDataPosition, CrowdMove.Step(actor, Speed));
-			if (before != actor.currentAnimationDir)
-			{
-				actor.PlayAnimation(HumanActor.AnimationKey.RobotMove);
-			}
 			actor.UpdatePosition();
 			if ((target.currentDataPosition - actor.currentDataPosition).magnitude <= Reach)
 			{

@@ -3,7 +3,6 @@ using Client.Framework.Actor;
 using Client.Framework.Core;
 using Client.Game.Controller.Actors;
 using Client.Game.Controller.Route;
-using UnityEngine;
 
 namespace Client.Game.Controller.State
 {
@@ -42,14 +41,9 @@ namespace Client.Game.Controller.State
 				return;
 			}
 			var next = actor.doorRouteList[0];
-			int before = actor.currentAnimationDir;
 			if (CrowdMove.Toward(actor, next.position, CrowdMove.Step(actor, CrowdMove.RunSpeed)))
 			{
 				actor.doorRouteList.RemoveAt(0);
-			}
-			if (before != actor.currentAnimationDir)
-			{
-				actor.PlayAnimation(Escape(actor.step));
 			}
 			CrowdMove.Walk(actor);
 		}

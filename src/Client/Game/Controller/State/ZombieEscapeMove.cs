@@ -29,12 +29,7 @@ namespace Client.Game.Controller.State
 				actor.ChangeState(HumanActor.State.EscapeIdle);
 				return;
 			}
-			int before = actor.currentAnimationDir;
 			CrowdMove.Toward(actor, target.position, CrowdMove.Step(actor, CrowdMove.RunSpeed * 2f));
-			if (before != actor.currentAnimationDir)
-			{
-				actor.PlayAnimation(HumanActor.AnimationKey.BlackWalk);
-			}
 			if (CrowdMove.Walk(actor))
 			{
 				actor.UpdateTailFollowTile();

@@ -71,7 +71,6 @@ namespace Client.Game.Controller.Puzzle.Commands
             foreach (var root in new[] { intervalCommandRoot, slideCommandRoot, eraceCommandRoot, fallCommandRoot })
             {
                 root.childCommandList.Clear();
-                root.execute = false;
             }
             commandDict.Clear();
         }
