@@ -1,14 +1,12 @@
 // Stand-in for the Unity engine's Android Java bridge (AndroidJavaObject). This is a desktop player with no Java
 // VM: no Java code runs; each call is written to the log and returns the type's default.
-using System;
-
 namespace UnityEngine
 {
-	public class AndroidJavaObject : IDisposable
+	public class AndroidJavaObject
 	{
 		readonly string m_ClassName;
 
-		public AndroidJavaObject(string className, params object[] args) { m_ClassName = className; }
+		public AndroidJavaObject(string className) { m_ClassName = className; }
 
 		public void Call(string methodName, params object[] args) { Debug.Log("AndroidJavaObject (no Java VM): " + m_ClassName + "." + methodName); }
 
@@ -23,7 +21,5 @@ namespace UnityEngine
 			Call(methodName, args);
 			return typeof(ReturnType) == typeof(AndroidJavaObject) ? (ReturnType)(object)this : default;
 		}
-
-		public void Dispose() { }
 	}
 }

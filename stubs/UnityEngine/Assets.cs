@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's assets and scene components. Nothing is drawn or heard: sprites, textures,
-// materials and clips are blank, cameras and renderers keep their values, audio sources only track playing.
+// materials and clips are blank, cameras and renderers keep their values, animators and audio sources do nothing.
 using System.Text;
 
 namespace UnityEngine
@@ -12,11 +12,9 @@ namespace UnityEngine
 	public class TextAsset : Object
 	{
 		readonly byte[] m_Bytes;
-		public TextAsset() : this("") { }
-		public TextAsset(string text) { m_Bytes = Encoding.UTF8.GetBytes(text); }
+		public TextAsset() : this(new byte[0]) { }
 		internal TextAsset(byte[] bytes) { m_Bytes = bytes; }
 		public string text { get { return Encoding.UTF8.GetString(m_Bytes).TrimStart('\uFEFF'); } }
-		public byte[] bytes { get { return m_Bytes; } }
 	}
 
 	public enum FilterMode { Point, Bilinear, Trilinear }
@@ -46,44 +44,32 @@ namespace UnityEngine
 
 	public class RenderTexture : Texture { }
 
-	public class Sprite : Object
-	{
-		public Texture2D texture { get; internal set; }
-	}
+	public class Sprite : Object { }
 
 	public class Material : Object
 	{
-		readonly System.Collections.Generic.Dictionary<string, float> m_Floats = new System.Collections.Generic.Dictionary<string, float>();
-		public Color color { get; set; } = Color.white;
-		public void SetFloat(string name, float value) { m_Floats[name] = value; }
-		public float GetFloat(string name) { return m_Floats.TryGetValue(name, out var v) ? v : 0f; }
+		public void SetFloat(string name, float value) { }
 	}
 
-	public class AudioClip : Object
-	{
-		public float length { get; internal set; }
-	}
+	public class AudioClip : Object { }
 
 	/// <summary>A camera looking along +z; screen points map onto the plane at the given depth.</summary>
 	public class Camera : Behaviour
 	{
 		public float fieldOfView = 60f;
 		public float orthographicSize = 5f;
-		public bool orthographic;
 
-		/// <summary>The scene's camera tagged MainCamera, else its first active camera.</summary>
+		/// <summary>The scene's first active camera.</summary>
 		public static Camera main
 		{
 			get
 			{
-				var cameras = FindObjectsOfType<Camera>();
-				foreach (var c in cameras) if (c.CompareTag("MainCamera") && c.enabled) return c;
-				foreach (var c in cameras) if (c.enabled) return c;
+				foreach (var c in FindObjectsOfType<Camera>()) if (c.enabled) return c;
 				return null;
 			}
 		}
 
-		float HalfHeight(float depth) { return orthographic ? orthographicSize : depth * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad); }
+		float HalfHeight(float depth) { return depth * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad); }
 
 		public Vector3 ScreenToWorldPoint(Vector3 position)
 		{
@@ -117,11 +103,8 @@ namespace UnityEngine
 
 	public class Renderer : Component
 	{
-		Material m_Material;
-		public bool enabled { get; set; } = true;
 		public string sortingLayerName { get; set; } = "Default";
-		public int sortingOrder { get; set; }
-		public Material material { get { return m_Material ?? (m_Material = new Material { name = "material" }); } set { m_Material = value; } }
+		public Material material { set { } }
 	}
 
 	public class SpriteRenderer : Renderer
@@ -136,34 +119,22 @@ namespace UnityEngine
 
 	public class SkinnedMeshRenderer : Renderer { }
 
-	/// <summary>Keeps its parameters; no clip runs.</summary>
 	public class Animator : Behaviour
 	{
-		readonly System.Collections.Generic.Dictionary<string, bool> m_Bools = new System.Collections.Generic.Dictionary<string, bool>();
 		public void Play(string stateName) { }
 		public void SetTrigger(string name) { }
-		public void SetBool(string name, bool value) { m_Bools[name] = value; }
-		public bool GetBool(string name) { return m_Bools.TryGetValue(name, out var v) && v; }
+		public void SetBool(string name, bool value) { }
 	}
 
 	public class AudioSource : Behaviour
 	{
-		float m_StartedAt = -1f;
 		public AudioClip clip { get; set; }
 		public float volume { get; set; } = 1f;
 		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
-		public bool mute { get; set; }
 
-		/// <summary>Playing from Play until Stop, or until the clip's length has passed when not looping.</summary>
-		public bool isPlaying
-		{
-			get { return m_StartedAt >= 0f && (loop || Time.unscaledTime - m_StartedAt < (clip != null ? clip.length : 0f)); }
-		}
-
-		public void Play() { m_StartedAt = Time.unscaledTime; }
-		public void Stop() { m_StartedAt = -1f; }
-		public void PlayOneShot(AudioClip clip) { }
+		public void Play() { }
+		public void Stop() { }
 	}
 
 	public class Collider : Component { }

@@ -11,8 +11,7 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.All)]
 	public sealed class HeaderAttribute : Attribute
 	{
-		public readonly string header;
-		public HeaderAttribute(string header) { this.header = header; }
+		public HeaderAttribute(string header) { }
 	}
 
 	[AttributeUsage(AttributeTargets.All)]
@@ -24,8 +23,7 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.All)]
 	public sealed class RangeAttribute : Attribute
 	{
-		public readonly float min, max;
-		public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
+		public RangeAttribute(float min, float max) { }
 	}
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
@@ -33,15 +31,11 @@ namespace UnityEngine
 	{
 		public readonly Type[] types;
 		public RequireComponent(Type requiredComponent) { types = new[] { requiredComponent }; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2) { types = new[] { requiredComponent, requiredComponent2 }; }
 	}
 }
 
 namespace UnityEngine.Assertions
 {
 	/// <summary>Stand-in for Unity's assertions; the project only names the namespace.</summary>
-	public static class Assert
-	{
-		public static void IsTrue(bool condition, string message) { if (!condition) Debug.LogError("Assertion failed: " + message); }
-	}
+	public static class Assert { }
 }

@@ -6,8 +6,6 @@ using Headless;
 
 namespace UnityEngine
 {
-	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
-
 	public sealed class GameObject : Object
 	{
 		internal readonly List<Component> m_Components = new List<Component>();
@@ -18,11 +16,6 @@ namespace UnityEngine
 		internal bool m_IsPlaceholder;
 		/// <summary>A loaded prefab: not in the scene, never updated.</summary>
 		internal bool m_IsAsset;
-
-		public int layer;
-		public string tag = "Untagged";
-
-		public GameObject() : this("New Game Object") { }
 
 		public GameObject(string name) : this(name, false, true) { }
 
@@ -62,8 +55,6 @@ namespace UnityEngine
 			Engine.ActivityChanged(this, before);
 		}
 
-		public bool CompareTag(string value) { return tag == value; }
-
 		// ---- components ----
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
@@ -92,7 +83,7 @@ namespace UnityEngine
 			c.m_GameObject = this;
 			m_Components.Add(c);
 			foreach (var child in Placeholders.FillNew(c))
-				if (!m_IsAsset) Engine.Register(child, true);
+				Engine.Register(child, true);
 			Engine.ComponentAdded(c);
 			return c;
 		}
@@ -114,61 +105,48 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
-		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
-
-		public T GetComponentInChildren<T>(bool includeInactive)
+		public T GetComponentInChildren<T>()
 		{
-			var found = Find(this, typeof(T), includeInactive);
+			var found = Find(this, typeof(T));
 			if (found == null) return (T)(object)Placeholders.Blank(this, typeof(T));
 			return (T)(object)found;
 		}
 
-		static Component Find(GameObject go, Type type, bool includeInactive)
+		static Component Find(GameObject go, Type type)
 		{
-			if (!includeInactive && !go.activeInHierarchy && !go.m_IsAsset) return null;
+			if (!go.activeInHierarchy && !go.m_IsAsset) return null;
 			foreach (var c in go.m_Components)
 				if (!c.m_Destroyed && type.IsInstanceOfType(c)) return c;
 			foreach (var child in go.m_Transform.m_Children)
 			{
-				var r = Find(child.gameObject, type, includeInactive);
+				var r = Find(child.gameObject, type);
 				if (r != null) return r;
 			}
 			return null;
 		}
 
-		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
-
-		public T[] GetComponentsInChildren<T>(bool includeInactive)
+		public T[] GetComponentsInChildren<T>()
 		{
 			var list = new List<T>();
-			Collect(this, list, includeInactive);
+			Collect(this, list);
 			return list.ToArray();
 		}
 
-		static void Collect<T>(GameObject go, List<T> list, bool includeInactive)
+		static void Collect<T>(GameObject go, List<T> list)
 		{
-			if (!includeInactive && !go.activeInHierarchy && !go.m_IsAsset) return;
+			if (!go.activeInHierarchy && !go.m_IsAsset) return;
 			foreach (var c in go.m_Components)
 				if (!c.m_Destroyed && c is T t) list.Add(t);
 			foreach (var child in go.m_Transform.m_Children)
-				Collect(child.gameObject, list, includeInactive);
-		}
-
-		public T GetComponentInParent<T>()
-		{
-			for (var t = m_Transform; t != null; t = t.m_Parent)
-				foreach (var c in t.gameObject.m_Components)
-					if (!c.m_Destroyed && c is T found) return found;
-			return (T)(object)Placeholders.Blank(this, typeof(T));
+				Collect(child.gameObject, list);
 		}
 
 		// ---- messages ----
 
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
+		public void SendMessage(string methodName) { SendMessage(methodName, null); }
 
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		/// <summary>Calls the method on each behaviour of the object that has it; an error when none has.</summary>
+		public void SendMessage(string methodName, object value)
 		{
 			bool received = false;
 			foreach (var c in m_Components.ToArray())
@@ -180,7 +158,7 @@ namespace UnityEngine
 				var args = m.GetParameters().Length == 0 ? null : new[] { value };
 				Engine.Call(c, m, args);
 			}
-			if (!received && options == SendMessageOptions.RequireReceiver)
+			if (!received)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
 
@@ -190,19 +168,7 @@ namespace UnityEngine
 		{
 			foreach (var go in Engine.SceneObjects())
 			{
-				if (!go.activeInHierarchy) continue;
-				if (name.Contains("/"))
-				{
-					if (go.m_Transform.m_Parent != null) continue;
-					var path = name.TrimStart('/');
-					int slash = path.IndexOf('/');
-					if (slash < 0 ? go.name == path : go.name == path.Substring(0, slash))
-					{
-						var t = slash < 0 ? go.m_Transform : go.m_Transform.Find(path.Substring(slash + 1));
-						if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
-					}
-				}
-				else if (go.name == name) return go;
+				if (go.activeInHierarchy && go.name == name) return go;
 			}
 			return null;
 		}

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Input: the touch, mouse and keys that the host (player/ or a test) feeds
+// Stand-in for the Unity engine's Input: the touch and keys that the host (player/ or a test) feeds
 // through Headless.HostInput, one change a frame.
 using System.Collections.Generic;
 
@@ -10,9 +10,7 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
@@ -21,26 +19,19 @@ namespace UnityEngine
 		internal static readonly List<Touch> s_Touches = new List<Touch>();
 		internal static readonly Queue<System.Action> s_Queue = new Queue<System.Action>();
 		static readonly HashSet<KeyCode> s_KeysDown = new HashSet<KeyCode>();
-		static bool s_ButtonDown, s_ButtonUp;
 
 		public static int touchCount { get { return s_Touches.Count; } }
 		public static Touch GetTouch(int index) { return s_Touches[index]; }
-		public static Vector3 mousePosition { get; private set; }
-		public static bool GetMouseButton(int button) { return button == 0 && s_Touches.Count > 0 && s_Touches[0].phase != TouchPhase.Ended; }
-		public static bool GetMouseButtonDown(int button) { return button == 0 && s_ButtonDown; }
-		public static bool GetMouseButtonUp(int button) { return button == 0 && s_ButtonUp; }
 		public static bool GetKeyDown(KeyCode key) { return s_KeysDown.Contains(key); }
 
 		internal static void NextFrame()
 		{
-			s_ButtonDown = s_ButtonUp = false;
 			s_KeysDown.Clear();
 			for (int i = s_Touches.Count - 1; i >= 0; i--)
 			{
 				var t = s_Touches[i];
 				if (t.phase == TouchPhase.Ended) { s_Touches.RemoveAt(i); continue; }
 				t.phase = TouchPhase.Stationary;
-				t.deltaPosition = Vector2.zero;
 				s_Touches[i] = t;
 			}
 			if (s_Queue.Count > 0) s_Queue.Dequeue()();
@@ -51,26 +42,21 @@ namespace UnityEngine
 			s_Touches.Clear();
 			s_Queue.Clear();
 			s_KeysDown.Clear();
-			s_ButtonDown = s_ButtonUp = false;
 		}
 
 		internal static void Press(Vector2 p)
 		{
 			s_Touches.Clear();
-			s_Touches.Add(new Touch { fingerId = 0, position = p, phase = TouchPhase.Began });
-			mousePosition = p;
-			s_ButtonDown = true;
+			s_Touches.Add(new Touch { position = p, phase = TouchPhase.Began });
 		}
 
 		internal static void Move(Vector2 p)
 		{
 			if (s_Touches.Count == 0) return;
 			var t = s_Touches[0];
-			t.deltaPosition = p - t.position;
 			t.position = p;
 			t.phase = TouchPhase.Moved;
 			s_Touches[0] = t;
-			mousePosition = p;
 		}
 
 		internal static void Release()
@@ -79,7 +65,6 @@ namespace UnityEngine
 			var t = s_Touches[0];
 			t.phase = TouchPhase.Ended;
 			s_Touches[0] = t;
-			s_ButtonUp = true;
 		}
 
 		internal static void Key(KeyCode key) { s_KeysDown.Add(key); }
@@ -96,8 +81,9 @@ namespace Headless
 		public static void Touch(float x, float y) { Input.s_Queue.Enqueue(() => Input.Press(new Vector2(x, y))); }
 
 		/// <summary>Touches at the first point and moves to the second over a few frames, still held.</summary>
-		public static void Drag(float x1, float y1, float x2, float y2, int steps = 5)
+		public static void Drag(float x1, float y1, float x2, float y2)
 		{
+			const int steps = 5;
 			Touch(x1, y1);
 			for (int i = 1; i <= steps; i++)
 			{

@@ -22,8 +22,6 @@ namespace UnityEngine
 			set { if (this is Component c) c.gameObject.name = value; else m_Name = value; }
 		}
 
-		public int GetInstanceID() { return m_InstanceId; }
-
 		static bool IsNull(Object o) { return (object)o == null || o.m_Destroyed; }
 
 		public static implicit operator bool(Object o) { return !IsNull(o); }
@@ -49,26 +47,14 @@ namespace UnityEngine
 
 		// ---- Instantiate ----
 
-		public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, null, null, false); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, parent, null, null, false); }
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Clone(original, parent, null, null, worldPositionStays); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Clone(original, null, position, rotation, true); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Clone(original, parent, position, rotation, true); }
-		public static Object Instantiate(Object original) { return Clone(original, null, null, null, false); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, null, position, rotation, true); }
+		public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, null); }
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Clone(original, position, rotation); }
 
-		static Object Clone(Object original, Transform parent, Vector3? position, Quaternion? rotation, bool worldPositionStays)
+		/// <summary>Clones a prefab's or scene object's hierarchy.</summary>
+		static Object Clone(Object original, Vector3? position, Quaternion? rotation)
 		{
 			if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
 			var map = new Dictionary<Object, Object>();
-			if (original is ScriptableObject || !(original is GameObject || original is Component))
-			{
-				var copy = (Object)CreateInstance(original.GetType());
-				map[original] = copy;
-				Serialization.CopyFields(original, copy, map);
-				copy.m_Name = original.name + "(Clone)";
-				return copy;
-			}
 			GameObject source = original as GameObject ?? ((Component)original).gameObject;
 			GameObject clone = CloneHierarchy(source, map);
 			clone.name = source.name + "(Clone)";
@@ -76,7 +62,6 @@ namespace UnityEngine
 				if (pair.Key is Component)
 					Serialization.CopyFields(pair.Key, pair.Value, map);
 			Transform t = clone.transform;
-			if (parent != null) t.SetParent(parent, false);
 			if (position.HasValue) t.position = position.Value;
 			if (rotation.HasValue) t.rotation = rotation.Value;
 			Engine.Register(clone, true);
@@ -89,8 +74,6 @@ namespace UnityEngine
 			map[source] = go;
 			go.m_ActiveSelf = source.m_ActiveSelf;
 			go.m_IsPlaceholder = source.m_IsPlaceholder;
-			go.layer = source.layer;
-			go.tag = source.tag;
 			map[source.m_Transform] = go.m_Transform;
 			go.m_Transform.CopyLocal(source.m_Transform);
 			foreach (var c in source.m_Components)
@@ -118,18 +101,10 @@ namespace UnityEngine
 
 		// ---- Destroy ----
 
-		public static void Destroy(Object obj) { Destroy(obj, 0f); }
-
-		public static void Destroy(Object obj, float t)
+		public static void Destroy(Object obj)
 		{
 			if (IsNull(obj)) return;
-			Engine.ScheduleDestroy(obj, t);
-		}
-
-		public static void DestroyImmediate(Object obj)
-		{
-			if (IsNull(obj)) return;
-			Engine.DestroyNow(obj);
+			Engine.ScheduleDestroy(obj);
 		}
 
 		public static void DontDestroyOnLoad(Object target)
@@ -140,7 +115,7 @@ namespace UnityEngine
 
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 
-		public static Object FindObjectOfType(Type type)
+		static Object FindObjectOfType(Type type)
 		{
 			foreach (var go in Engine.SceneObjects())
 			{
@@ -201,39 +176,38 @@ namespace UnityEngine
 			{
 				object v = f.GetValue(from);
 				if (v == null && !typeof(Object).IsAssignableFrom(f.FieldType)) continue;
-				if (TryClone(v, f.FieldType, map, 0, out object copy)) f.SetValue(to, copy);
+				if (TryClone(v, map, 0, out object copy)) f.SetValue(to, copy);
 			}
 		}
 
-		static bool TryClone(object v, Type type, Dictionary<Object, Object> map, int depth, out object copy)
+		static bool TryClone(object v, Dictionary<Object, Object> map, int depth, out object copy)
 		{
 			copy = null;
 			if (v == null) return true;
 			if (v is Object o) { copy = map.TryGetValue(o, out var m) ? m : o; return true; }
 			Type vt = v.GetType();
-			if (vt.IsPrimitive || vt.IsEnum || v is string || vt.IsValueType) { copy = v; return true; }
+			if (v is string || vt.IsValueType) { copy = v; return true; }
 			if (depth > 10) return false;
 			if (v is Array arr)
 			{
 				var et = vt.GetElementType();
 				var na = Array.CreateInstance(et, arr.Length);
 				for (int i = 0; i < arr.Length; i++)
-					if (TryClone(arr.GetValue(i), et, map, depth + 1, out var e)) na.SetValue(e, i);
+					if (TryClone(arr.GetValue(i), map, depth + 1, out var e)) na.SetValue(e, i);
 				copy = na; return true;
 			}
 			if (vt.IsGenericType && vt.GetGenericTypeDefinition() == typeof(List<>))
 			{
-				var et = vt.GetGenericArguments()[0];
 				var nl = (IList)Activator.CreateInstance(vt);
 				foreach (var item in (IList)v)
-					nl.Add(TryClone(item, et, map, depth + 1, out var e) ? e : null);
+					nl.Add(TryClone(item, map, depth + 1, out var e) ? e : null);
 				copy = nl; return true;
 			}
 			if (IsSerializableClass(vt))
 			{
 				var n = Object.CreateInstance(vt);
 				foreach (var f in SerializedFields(vt))
-					if (TryClone(f.GetValue(v), f.FieldType, map, depth + 1, out var e)) f.SetValue(n, e);
+					if (TryClone(f.GetValue(v), map, depth + 1, out var e)) f.SetValue(n, e);
 				copy = n; return true;
 			}
 			return false;

@@ -46,7 +46,6 @@ namespace UnityEngine
 		public static void LogException(Exception exception) { Engine.Write("[Exception] " + exception); }
 		public static void LogAssertionFormat(string format, params object[] args) { Engine.Write("[Assert] " + string.Format(format, args)); }
 
-		public static void Assert(bool condition) { if (!condition) Engine.Write("[Assert] Assertion failed"); }
 		public static void Assert(bool condition, object message) { if (!condition) Engine.Write("[Assert] " + Text(message)); }
 		public static void AssertFormat(bool condition, string format, params object[] args) { if (!condition) LogAssertionFormat(format, args); }
 

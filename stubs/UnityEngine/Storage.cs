@@ -26,7 +26,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>Reads the saved file again, dropping what was not saved: what a restart of the player sees.</summary>
-		public static void Reload()
+		internal static void Reload()
 		{
 			s_Values = new Dictionary<string, object>();
 			if (!File.Exists(FilePath)) return;
@@ -46,18 +46,14 @@ namespace UnityEngine
 		}
 
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { Values.Remove(key); }
 		public static void DeleteAll() { Values.Clear(); }
 
-		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { return Values.TryGetValue(key, out var v) && v is int i ? i : defaultValue; }
 		public static void SetInt(string key, int value) { Values[key] = value; }
 
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
 		public static float GetFloat(string key, float defaultValue) { return Values.TryGetValue(key, out var v) && v is float f ? f : defaultValue; }
 		public static void SetFloat(string key, float value) { Values[key] = value; }
 
-		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { return Values.TryGetValue(key, out var v) && v is string s ? s : defaultValue; }
 		public static void SetString(string key, string value) { Values[key] = value; }
 	}
@@ -118,13 +114,10 @@ namespace UnityEngine
 			return result;
 		}
 
-		/// <summary>The assets of a folder or sheet. No art is held here, so a sprite sheet has no sprites.</summary>
+		/// <summary>The sprites of a sheet. No art is held here, so a sheet has none.</summary>
 		public static T[] LoadAll<T>(string path) where T : Object
 		{
-			var dir = Path.Combine(Root, path);
-			if (typeof(T) != typeof(TextAsset) || !Directory.Exists(dir)) return new T[0];
-			return Directory.GetFiles(dir).Where(IsText).OrderBy(f => f)
-				.Select(f => (T)(Object)new TextAsset(File.ReadAllBytes(f)) { name = Path.GetFileNameWithoutExtension(f) }).ToArray();
+			return new T[0];
 		}
 
 		static bool IsText(string file)

@@ -18,13 +18,12 @@ namespace UnityEngine
 			m_LocalPosition = from.m_LocalPosition;
 			m_LocalRotation = from.m_LocalRotation;
 			m_LocalScale = from.m_LocalScale;
-			if (from is RectTransform a && this is RectTransform b) b.CopyRect(a);
+			if (from is RectTransform a && this is RectTransform b) b.sizeDelta = a.sizeDelta;
 		}
 
 		public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
 		public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
 		public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
-		public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { m_LocalRotation = Quaternion.Euler(value); } }
 
 		public Vector3 position
 		{
@@ -58,10 +57,6 @@ namespace UnityEngine
 
 		public Transform root { get { var t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }
 
-		public int childCount { get { return m_Children.Count; } }
-
-		public Transform GetChild(int index) { return m_Children[index]; }
-
 		public void SetParent(Transform p) { SetParent(p, true); }
 
 		public void SetParent(Transform p, bool worldPositionStays)
@@ -83,35 +78,12 @@ namespace UnityEngine
 			Engine.ActivityChanged(gameObject, before);
 		}
 
-		public void SetAsLastSibling()
+		/// <summary>Finds a child by name, inactive ones included.</summary>
+		public Transform Find(string name)
 		{
-			if (m_Parent == null) return;
-			m_Parent.m_Children.Remove(this);
-			m_Parent.m_Children.Add(this);
-		}
-
-		public void SetAsFirstSibling()
-		{
-			if (m_Parent == null) return;
-			m_Parent.m_Children.Remove(this);
-			m_Parent.m_Children.Insert(0, this);
-		}
-
-		public int GetSiblingIndex() { return m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this); }
-
-		/// <summary>Finds a child by name, or by a path of names separated by '/', inactive ones included.</summary>
-		public Transform Find(string path)
-		{
-			Transform t = this;
-			foreach (var part in path.Split('/'))
-			{
-				Transform next = null;
-				foreach (var child in t.m_Children)
-					if (!child.m_Destroyed && child.gameObject.name == part) { next = child; break; }
-				if (next == null) return null;
-				t = next;
-			}
-			return t;
+			foreach (var child in m_Children)
+				if (!child.m_Destroyed && child.gameObject.name == name) return child;
+			return null;
 		}
 
 		public IEnumerator GetEnumerator() { return m_Children.ToArray().GetEnumerator(); }
@@ -119,40 +91,13 @@ namespace UnityEngine
 
 	public sealed class RectTransform : Transform
 	{
-		public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
-		public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
-		public Vector2 pivot = new Vector2(0.5f, 0.5f);
 		public Vector2 sizeDelta = new Vector2(100f, 100f);
 
-		internal void CopyRect(RectTransform from)
-		{
-			anchorMin = from.anchorMin;
-			anchorMax = from.anchorMax;
-			pivot = from.pivot;
-			sizeDelta = from.sizeDelta;
-		}
-
-		/// <summary>The position of the pivot relative to the anchors; with the anchors together it is the local position.</summary>
+		/// <summary>The position of the pivot relative to the anchors; the anchors stand together, so it is the local position.</summary>
 		public Vector2 anchoredPosition
 		{
 			get { return new Vector2(localPosition.x, localPosition.y); }
 			set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
-		}
-
-		public Rect rect
-		{
-			get
-			{
-				Vector2 size = sizeDelta;
-				if (m_Parent is RectTransform p)
-				{
-					Rect pr = p.rect;
-					size += new Vector2((anchorMax.x - anchorMin.x) * pr.width, (anchorMax.y - anchorMin.y) * pr.height);
-				}
-				else
-					size += new Vector2((anchorMax.x - anchorMin.x) * Screen.width, (anchorMax.y - anchorMin.y) * Screen.height);
-				return new Rect(-pivot.x * size.x, -pivot.y * size.y, size.x, size.y);
-			}
 		}
 	}
 }

@@ -12,36 +12,29 @@ namespace UnityEngine
 	{
 		readonly List<KeyValuePair<string, string>> m_Fields = new List<KeyValuePair<string, string>>();
 		public void AddField(string fieldName, string value) { m_Fields.Add(new KeyValuePair<string, string>(fieldName, value)); }
-		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
 		public byte[] data { get { return new FormUrlEncodedContent(m_Fields).ReadAsByteArrayAsync().Result; } }
 	}
 
-	public class WWW : CustomYieldInstruction, IDisposable
+	public class WWW : CustomYieldInstruction
 	{
 		static readonly HttpClient s_Client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 		readonly Task m_Task;
 		byte[] m_Bytes = new byte[0];
 		string m_Error;
 
-		public WWW(string url) : this(url, (byte[])null, null) { }
-		public WWW(string url, WWWForm form) : this(url, form.data, new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } }) { }
-		public WWW(string url, byte[] postData) : this(url, postData, null) { }
+		/// <summary>A GET of the URL.</summary>
+		public WWW(string url) : this(url, (byte[])null) { }
 
-		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
+		/// <summary>A POST of the form's fields, url-encoded.</summary>
+		public WWW(string url, WWWForm form) : this(url, form.data) { }
+
+		WWW(string url, byte[] postData)
 		{
-			this.url = url;
 			var request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, Redirect(url));
-			string contentType = null;
-			if (headers != null)
-				foreach (var h in headers)
-				{
-					if (string.Equals(h.Key, "Content-Type", StringComparison.OrdinalIgnoreCase)) contentType = h.Value;
-					else request.Headers.TryAddWithoutValidation(h.Key, h.Value);
-				}
 			if (postData != null)
 			{
 				request.Content = new ByteArrayContent(postData);
-				request.Content.Headers.TryAddWithoutValidation("Content-Type", contentType ?? "application/x-www-form-urlencoded");
+				request.Content.Headers.TryAddWithoutValidation("Content-Type", "application/x-www-form-urlencoded");
 			}
 			m_Task = Task.Run(async () =>
 			{
@@ -69,13 +62,10 @@ namespace UnityEngine
 			return url;
 		}
 
-		public string url { get; }
 		/// <summary>Asked for the first time, it waits for the answer: the game sees a reply within a frame, so runs repeat.</summary>
 		public bool isDone { get { m_Task.Wait(TimeSpan.FromSeconds(30)); return m_Task.IsCompleted; } }
 		public override bool keepWaiting { get { return !isDone; } }
 		public string error { get { return isDone ? m_Error : null; } }
-		public byte[] bytes { get { return isDone ? m_Bytes : new byte[0]; } }
 		public string text { get { return isDone ? Encoding.UTF8.GetString(m_Bytes) : ""; } }
-		public void Dispose() { }
 	}
 }

@@ -13,13 +13,13 @@ namespace Headless
 	public static class Engine
 	{
 		static readonly List<GameObject> s_Objects = new List<GameObject>();
-		static readonly List<(Object obj, float at)> s_PendingDestroy = new List<(Object, float)>();
+		static readonly List<Object> s_PendingDestroy = new List<Object>();
 		static readonly List<string> s_Log = new List<string>();
 		static string s_PendingScene;
 		static bool s_InFrame;
 
 		/// <summary>Seconds of one frame (60 frames a second).</summary>
-		public const float FrameTime = 1f / 60f;
+		const float FrameTime = 1f / 60f;
 
 		/// <summary>Runs after LateUpdate each frame: the tween update.</summary>
 		internal static event Action LateFrame;
@@ -31,9 +31,6 @@ namespace Headless
 		public static bool QuitRequested { get; internal set; }
 
 		public static string ActiveScene { get; private set; } = "";
-
-		/// <summary>Echo each log line to standard error as it is written.</summary>
-		public static bool EchoLog;
 
 		// ---- frames ----
 
@@ -67,11 +64,10 @@ namespace Headless
 				}
 				Send(behaviours, "LateUpdate");
 				LateFrame?.Invoke();
-				foreach (var d in s_PendingDestroy.ToArray())
+				foreach (var obj in s_PendingDestroy.ToArray())
 				{
-					if (d.at > Time.time) continue;
-					s_PendingDestroy.Remove(d);
-					DestroyNow(d.obj);
+					s_PendingDestroy.Remove(obj);
+					DestroyNow(obj);
 				}
 			}
 			finally { s_InFrame = false; }
@@ -92,9 +88,7 @@ namespace Headless
 		{
 			foreach (var b in behaviours)
 			{
-				if (!b.m_Started || !Alive(b) || !b.isActiveAndEnabled) continue;
-				var m = Messages.Find(b.GetType(), message);
-				if (m != null) Call(b, m, null);
+				if (b.m_Started && Alive(b) && b.isActiveAndEnabled) Message(b, message);
 			}
 		}
 
@@ -132,12 +126,6 @@ namespace Headless
 		{
 			while (!co.m_Done)
 			{
-				if (co.m_WaitFor != null)
-				{
-					bool ready = co.m_WaitFor is Coroutine other ? other.m_Done : ((AsyncOperation)co.m_WaitFor).isDone;
-					if (!ready) return;
-					co.m_WaitFor = null;
-				}
 				if (co.m_WaitFrame >= 0)
 				{
 					if (Time.frameCount <= co.m_WaitFrame) return;
@@ -145,7 +133,7 @@ namespace Headless
 				}
 				if (co.m_WaitUntil >= 0)
 				{
-					if ((co.m_Realtime ? Time.realtimeSinceStartup : Time.time) < co.m_WaitUntil - 0.00001f) return;
+					if (Time.time < co.m_WaitUntil - 0.00001f) return;
 					co.m_WaitUntil = -1;
 				}
 				var top = co.m_Stack.Peek();
@@ -161,10 +149,7 @@ namespace Headless
 				switch (top.Current)
 				{
 					case IEnumerator nested: co.m_Stack.Push(nested); continue;
-					case WaitForSeconds w: co.m_WaitUntil = Time.time + w.m_Seconds; co.m_Realtime = false; break;
-					case WaitForSecondsRealtime w: co.m_WaitUntil = Time.realtimeSinceStartup + w.m_Seconds; co.m_Realtime = true; break;
-					case Coroutine other: co.m_WaitFor = other; continue;
-					case AsyncOperation op: co.m_WaitFor = op; continue;
+					case WaitForSeconds w: co.m_WaitUntil = Time.time + w.m_Seconds; break;
 				}
 				co.m_WaitFrame = Time.frameCount;
 				return;
@@ -260,9 +245,9 @@ namespace Headless
 			}
 		}
 
-		internal static void ScheduleDestroy(Object obj, float t)
+		internal static void ScheduleDestroy(Object obj)
 		{
-			s_PendingDestroy.Add((obj, Time.time + t));
+			s_PendingDestroy.Add(obj);
 		}
 
 		internal static void DestroyNow(Object obj)
@@ -310,7 +295,7 @@ namespace Headless
 		{
 			foreach (var go in s_Objects.ToArray())
 				if (!go.m_Destroyed && go.m_Transform.m_Parent == null && !go.m_DontDestroyOnLoad) DestroyNow(go);
-			s_PendingDestroy.RemoveAll(d => d.obj.m_Destroyed);
+			s_PendingDestroy.RemoveAll(o => o.m_Destroyed);
 			ActiveScene = name;
 			Type type = FindSceneType(name);
 			if (type == null)
@@ -359,7 +344,6 @@ namespace Headless
 		internal static void Write(string line)
 		{
 			lock (s_Log) s_Log.Add(line);
-			if (EchoLog) Console.Error.WriteLine(line);
 		}
 
 		/// <summary>Returns and clears what Debug wrote since the last call.</summary>
@@ -373,7 +357,7 @@ namespace Headless
 			}
 		}
 
-		/// <summary>Lists the active objects of the scene, indented by depth: the headless screen.</summary>
+		/// <summary>The active root objects of the scene.</summary>
 		public static IEnumerable<GameObject> ActiveRoots()
 		{
 			return s_Objects.Where(o => !o.m_Destroyed && o.m_Transform.m_Parent == null && o.activeInHierarchy).ToArray();
@@ -398,7 +382,7 @@ namespace Headless
 			Resetting?.Invoke();
 		}
 
-		/// <summary>Static state outside the engine that a fresh player starts without (tweens).</summary>
+		/// <summary>Static state outside the engine that a fresh player starts without (tweens, the store, the ads).</summary>
 		internal static event Action Resetting;
 	}
 }

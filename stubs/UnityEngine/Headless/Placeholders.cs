@@ -4,7 +4,6 @@
 // transform is a RectTransform, which serves UI and world objects alike. Nothing is drawn: a placeholder only
 // lets the project's code run.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -92,7 +91,7 @@ namespace Headless
 			if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
 			{
 				var go = Build(name, type, true);
-				return type == typeof(GameObject) ? go : typeof(Transform).IsAssignableFrom(type) ? (Object)go.m_Transform : go.GetComponent(type);
+				return type == typeof(GameObject) ? go : (Object)go.GetComponent(type);
 			}
 			var asset = (Object)Object.CreateInstance(type);
 			asset.name = name;

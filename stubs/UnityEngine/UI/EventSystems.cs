@@ -1,6 +1,5 @@
 // Stand-in for Unity's UnityEngine.EventSystems: EventTrigger with its entries, the pointer events and the
 // handler interfaces. The host raises them on the object it taps (Headless.HostUI).
-using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
 
@@ -10,16 +9,7 @@ namespace UnityEngine.EventSystems
 
 	public class BaseEventData { }
 
-	public enum PointerButton { Left, Right, Middle }
-
-	public class PointerEventData : BaseEventData
-	{
-		public Vector2 position { get; set; }
-		public Vector2 delta { get; set; }
-		public Vector2 pressPosition { get; set; }
-		public GameObject pointerPress { get; set; }
-		public PointerButton button { get; set; }
-	}
+	public class PointerEventData : BaseEventData { }
 
 	public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Drag, Drop, Scroll, UpdateSelected, Select, Deselect, Move, InitializePotentialDrag, BeginDrag, EndDrag, Submit, Cancel }
 
@@ -27,11 +17,8 @@ namespace UnityEngine.EventSystems
 	public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
 	public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
 	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
-	public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
-	public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
-	public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
 
-	public class EventTrigger : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
+	public class EventTrigger : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler
 	{
 		public class TriggerEvent : UnityEvent<BaseEventData> { }
 
@@ -76,7 +63,7 @@ namespace Headless
 		public static bool Tap(GameObject target)
 		{
 			if (target == null || !target.activeInHierarchy) return false;
-			var data = new PointerEventData { pointerPress = target };
+			var data = new PointerEventData();
 			var handlers = target.GetComponents<IEventSystemHandler>();
 			foreach (var h in handlers) if (h is IPointerDownHandler d && ((Behaviour)h).isActiveAndEnabled) d.OnPointerDown(data);
 			foreach (var h in handlers) if (h is IPointerUpHandler u && ((Behaviour)h).isActiveAndEnabled) u.OnPointerUp(data);
@@ -87,16 +74,11 @@ namespace Headless
 		/// <summary>Types into the active InputField and ends the edit; false when none is open.</summary>
 		public static bool Type(string text)
 		{
-			foreach (var go in Engine.SceneObjects())
-			{
-				if (!go.activeInHierarchy) continue;
-				var field = go.GetComponents<InputField>();
-				if (field.Length == 0 || !field[0].isActiveAndEnabled) continue;
-				field[0].text = text;
-				field[0].onEndEdit.Invoke(field[0].text);
-				return true;
-			}
-			return false;
+			var field = System.Linq.Enumerable.FirstOrDefault(Object.FindObjectsOfType<InputField>(), f => f.isActiveAndEnabled);
+			if (field == null) return false;
+			field.text = text;
+			field.onEndEdit.Invoke(field.text);
+			return true;
 		}
 	}
 }

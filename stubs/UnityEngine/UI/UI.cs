@@ -1,6 +1,5 @@
-// Stand-in for Unity's UI (UnityEngine.UI) and UnityEngine.Events: the widgets keep their values, Button and
-// Toggle raise their events when the host clicks them, InputField takes the host's typing. Nothing is drawn.
-using System;
+// Stand-in for Unity's UI (UnityEngine.UI) and UnityEngine.Events: the widgets keep their values, Button
+// raises its event when the host clicks it, InputField takes the host's typing. Nothing is drawn.
 using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -14,8 +13,6 @@ namespace UnityEngine.Events
 	{
 		readonly List<UnityAction> m_Calls = new List<UnityAction>();
 		public void AddListener(UnityAction call) { m_Calls.Add(call); }
-		public void RemoveListener(UnityAction call) { m_Calls.Remove(call); }
-		public void RemoveAllListeners() { m_Calls.Clear(); }
 		public void Invoke() { foreach (var c in m_Calls.ToArray()) c(); }
 	}
 
@@ -23,8 +20,6 @@ namespace UnityEngine.Events
 	{
 		readonly List<UnityAction<T0>> m_Calls = new List<UnityAction<T0>>();
 		public void AddListener(UnityAction<T0> call) { m_Calls.Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { m_Calls.Remove(call); }
-		public void RemoveAllListeners() { m_Calls.Clear(); }
 		public void Invoke(T0 arg0) { foreach (var c in m_Calls.ToArray()) c(arg0); }
 	}
 }
@@ -59,7 +54,6 @@ namespace UnityEngine.UI
 	public class Image : MaskableGraphic
 	{
 		public Sprite sprite { get; set; }
-		public float fillAmount { get; set; } = 1f;
 	}
 
 	public class RawImage : MaskableGraphic
@@ -70,8 +64,7 @@ namespace UnityEngine.UI
 	public class Selectable : UIBehaviour
 	{
 		public bool interactable { get; set; } = true;
-		public Graphic targetGraphic { get; set; }
-		public Image image { get { return targetGraphic as Image ?? GetComponent<Image>(); } set { targetGraphic = value; } }
+		public Image image { get { return GetComponent<Image>(); } }
 	}
 
 	public class Button : Selectable, IPointerClickHandler
@@ -87,54 +80,23 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public class Toggle : Selectable, IPointerClickHandler
-	{
-		public class ToggleEvent : UnityEvent<bool> { }
-
-		bool m_IsOn;
-		public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
-		public bool isOn
-		{
-			get { return m_IsOn; }
-			set { if (m_IsOn == value) return; m_IsOn = value; onValueChanged.Invoke(value); }
-		}
-
-		public virtual void OnPointerClick(PointerEventData eventData)
-		{
-			if (isActiveAndEnabled && interactable) isOn = !isOn;
-		}
-	}
-
 	public class InputField : Selectable
 	{
 		public class SubmitEvent : UnityEvent<string> { }
 
 		string m_Text = "";
 		public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
-		public int characterLimit { get; set; }
-		public string text
-		{
-			get { return m_Text; }
-			set { m_Text = value ?? ""; if (characterLimit > 0 && m_Text.Length > characterLimit) m_Text = m_Text.Substring(0, characterLimit); }
-		}
+		public string text { get { return m_Text; } set { m_Text = value ?? ""; } }
 	}
 
 	public class ScrollRect : UIBehaviour
 	{
-		public RectTransform content { get; set; }
 		public float verticalNormalizedPosition { get; set; } = 1f;
-		public float horizontalNormalizedPosition { get; set; }
 	}
 
-	public class Mask : UIBehaviour
-	{
-		public bool showMaskGraphic { get; set; } = true;
-	}
+	public class Mask : UIBehaviour { }
 
-	public class Shadow : UIBehaviour
-	{
-		public Color effectColor { get; set; } = new Color(0f, 0f, 0f, 0.5f);
-	}
+	public class Shadow : UIBehaviour { }
 
 	public class Outline : Shadow { }
 }
