@@ -13,12 +13,6 @@ namespace Game.Tests
 {
 	public class CoreTests : EngineTest
 	{
-		/// <summary>A restart of the player: Unity saves PlayerPrefs on quit, the new run reads them back.</summary>
-		static void Restart()
-		{
-			Engine.Quit();
-			Engine.Reset();
-		}
 
 		[Fact]
 		public void CollisionManagerReportsOverlapsOfAllowedAttributesOnly()

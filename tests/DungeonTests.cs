@@ -32,9 +32,6 @@ namespace Game.Tests
 
 		DungeonController dungeon;
 
-		static void Set(object target, string field, object value) =>
-			target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
-
 		/// <summary>The scene: a map with a "Ground" and an "Object" layer, the enemy states (the first commit has none, so plain ones), the grid of the maze.</summary>
 		public DungeonTests()
 		{

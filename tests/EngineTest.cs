@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Reflection;
 using Headless;
+using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -23,5 +25,18 @@ namespace Game.Tests
 			Engine.Reset();
 			try { Directory.Delete(dataPath, true); } catch (IOException) { }
 		}
+
+		/// <summary>A restart of the player: Unity saves PlayerPrefs on quit, the new run reads them back.</summary>
+		protected static void Restart()
+		{
+			Engine.Quit();
+			Engine.Reset();
+		}
+
+		/// <summary>Sets a field as the scene file would.</summary>
+		protected static void Set(object target, string field, object value) =>
+			target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public).SetValue(target, value);
+
+		protected static void Tap(string name) => Assert.True(HostUI.Tap(GameObject.Find(name)), name + " is not there to tap");
 	}
 }

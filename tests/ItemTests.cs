@@ -39,20 +39,14 @@ namespace Game.Tests
 			Engine.Frame();
 		}
 
-		static void Restart()
+		static new void Restart()
 		{
-			Engine.Quit();
-			Engine.Reset();
+			EngineTest.Restart();
 			Boot();
 		}
 
-		static void Set(object target, string field, object value) =>
-			target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
-
 		static List<T> Make<T>(int count) where T : Component =>
 			Enumerable.Range(0, count).Select(i => new GameObject(typeof(T).Name + i).AddComponent<T>()).ToList();
-
-		static void Tap(string name) => Assert.True(HostUI.Tap(GameObject.Find(name)), name + " is not there to tap");
 
 		static List<(int itemId, int count, string comment)> Mailbox() =>
 			ItemInventory.Instance.GetItemInventryList().Select(m => (m.itemId, m.count, m.comment)).ToList();

@@ -24,9 +24,6 @@ namespace Game.Tests
 		PuzzleViewController view;
 		PuzzleContainer container;
 
-		static void Set(object target, string field, object value) =>
-			target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public).SetValue(target, value);
-
 		/// <summary>The scene: effect prefabs as its file would wire them, the stage built and its view shown.</summary>
 		void Start(string stage)
 		{

@@ -15,8 +15,6 @@ namespace Game.Tests
 {
 	public class SceneUiTests : SceneTest
 	{
-		static void Tap(string name) => Assert.True(HostUI.Tap(GameObject.Find(name)), name + " is not there to tap");
-
 		static void Back()
 		{
 			HostInput.Key(KeyCode.Escape);

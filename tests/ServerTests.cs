@@ -36,8 +36,6 @@ namespace Game.Tests
 			foreach (var dir in devices) try { Directory.Delete(dir, true); } catch (IOException) { }
 		}
 
-		static void Restart() { Engine.Quit(); Engine.Reset(); }
-
 		/// <summary>A second phone: a fresh player with its own saved data.</summary>
 		void NewDevice()
 		{

@@ -17,8 +17,6 @@ namespace Game.Tests
 {
 	public class UiTests : EngineTest
 	{
-		static void Tap(string name) => Assert.True(HostUI.Tap(GameObject.Find(name)), name + " is not there to tap");
-
 		[Fact]
 		public void YesNoDialogAnswersOnceWithYesAsOne()
 		{
