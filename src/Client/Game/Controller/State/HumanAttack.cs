@@ -10,7 +10,8 @@ namespace Client.Game.Controller.State
 	/// <summary>
 	/// A zombie bites the human it touched: the human turns (Dead), blood is left where the blood
 	/// setting allows, and the zombie stands for the bite before it moves on. The player's bite
-	/// also shakes the camera and, where set, the device.
+	/// also shakes the camera and, where set, the device; in replay mode it starts a clip, labelled
+	/// with the stage's second.
 	/// </summary>
 	public class HumanAttack : BaseFSM
 	{
@@ -36,7 +37,6 @@ namespace Client.Game.Controller.State
 				{
 					GameSingleton<NativeManager>.Instance.Vibration(1);
 				}
-				// In replay mode the player's bite starts a clip, labelled with the stage's second.
 				if (SceneSingleton<RecordManager>.Instance.StartClip())
 				{
 					actor.recordTimeList.Add((int)manager.elapsedTime);
