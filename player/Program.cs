@@ -1,5 +1,5 @@
 // The start: plays the part of the Unity host. It starts the game server's stand-in, loads the first
-// scene (TitleScene), runs frames and takes typed commands from standard input (or a file named as the
+// scene (BootScene), runs frames and takes typed commands from standard input (or a file named as the
 // argument), printing what the game logged after each.
 using System;
 using System.Globalization;
@@ -14,7 +14,7 @@ using Object = UnityEngine.Object;
 
 static class Program
 {
-	const string FirstScene = "TitleScene";
+	const string FirstScene = "BootScene";
 	const string ServerHost = "studio.example";
 
 	static int Main(string[] args)
