@@ -71,10 +71,11 @@ namespace Headless
 			return handlers.Length > 0;
 		}
 
-		/// <summary>Types into the active InputField and ends the edit; false when none is open.</summary>
+		/// <summary>Types into the active InputField (the one tapped last, else the first) and ends the edit; false when none is open.</summary>
 		public static bool Type(string text)
 		{
-			var field = System.Linq.Enumerable.FirstOrDefault(Object.FindObjectsOfType<InputField>(), f => f.isActiveAndEnabled);
+			var field = InputField.s_Focused != null && InputField.s_Focused.isActiveAndEnabled ? InputField.s_Focused
+				: System.Linq.Enumerable.FirstOrDefault(Object.FindObjectsOfType<InputField>(), f => f.isActiveAndEnabled);
 			if (field == null) return false;
 			field.text = text;
 			field.onEndEdit.Invoke(field.text);

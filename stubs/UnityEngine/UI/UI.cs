@@ -80,13 +80,17 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public class InputField : Selectable
+	public class InputField : Selectable, IPointerClickHandler
 	{
 		public class SubmitEvent : UnityEvent<string> { }
+
+		/// <summary>The field the host tapped last: typing goes there while it is shown.</summary>
+		internal static InputField s_Focused;
 
 		string m_Text = "";
 		public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
 		public string text { get { return m_Text; } set { m_Text = value ?? ""; } }
+		public virtual void OnPointerClick(PointerEventData eventData) { s_Focused = this; }
 	}
 
 	public class ScrollRect : UIBehaviour
