@@ -92,5 +92,41 @@ namespace Game.Tests
 			Assert.Equal(bgm + 0.25f > 1f ? 0f : bgm + 0.25f, GameSingleton<SoundManager>.Instance.volume.BGM);
 			Assert.Equal(1 - vibration, PlayerPrefsEx.GetInt(GameConfig.SaveKey.Vibration.ToString()));
 		}
+
+		[Fact]
+		public void TheBootSceneGoesOnToTheTitle()
+		{
+			Load("BootScene");
+			Engine.Seconds(1f);
+			Assert.Equal("TitleScene", Engine.ActiveScene);
+			Assert.Equal("Language : English", GameObject.Find("menuLanguage").GetComponent<Text>().text);
+		}
+
+		[Fact]
+		public void TheTitleDebugMenuResetsTheProgress()
+		{
+			StageInfo.Instance.SetForwordStage(12);
+			StageInfo.Instance.SetCurrentStage(12);
+			Load("TitleScene");
+			Object.FindObjectOfType<Client.Game.Scene.TitleScene>().OnClickMenu(0);
+			Tap("進捗Reset");
+			Engine.Seconds(2f);
+			Assert.Equal("TitleScene", Engine.ActiveScene);
+			Assert.Equal(1, StageInfo.Instance.GetForwordStage());
+			Assert.Equal(1, StageInfo.Instance.GetCurrentStage());
+			Assert.Null(GameObject.Find("進捗Reset"));
+		}
+
+		[Fact]
+		public void TheBackKeyClosesTheShop()
+		{
+			Load("StageSelectScene");
+			Object.FindObjectOfType<Client.Game.Scene.StageSelectScene>().OnClickBuy();
+			Engine.Frames(20);
+			Assert.NotNull(GameObject.Find("PurchaseButton1"));
+			Back();
+			Assert.Null(GameObject.Find("PurchaseButton1"));
+			Assert.Null(GameObject.Find("button2"));
+		}
 	}
 }
