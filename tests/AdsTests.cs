@@ -135,6 +135,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void DesktopStoreRefusesAnUnpaidBuy()
+		{
+			const string item = "com.obvotix.infection.item0";
+			var answers = new List<string>();
+			GameIAPManager.Init();
+			void Buy()
+			{
+				GameIAPManager.BuyItem(item, id => answers.Add("paid " + id), answers.Add);
+				Engine.Seconds(1);
+				Object.FindObjectOfType<FakeStoreDialog>().OnClickBuy();
+			}
+			Buy();
+			HostStore.Pay(item);
+			Buy();
+			Assert.Equal(new[] { "unpaid " + item, "paid " + item }, answers);
+		}
+
+		[Fact]
 		public void PurchasesAnswerUnpaidUnlessTheStoreIsMadeToPay()
 		{
 			var controller = Engine.BuildSceneObject<PurchaserController>();

@@ -156,6 +156,7 @@ namespace Headless
 		/// <summary>The next purchase of <paramref name="productId"/> is paid; any other purchase still answers unpaid.</summary>
 		public static void Pay(string productId) { s_Paid.Add(productId); }
 
-		internal static bool TakePayment(string productId) { return s_Paid.Remove(productId); }
+		/// <summary>True, once for each Pay, when the host has paid for the product; a store takes the payment through this.</summary>
+		public static bool TakePayment(string productId) { return s_Paid.Remove(productId); }
 	}
 }

@@ -1,12 +1,12 @@
 using System;
+using Headless;
 using UnityEngine;
 
 namespace com.norriria.gameworks
 {
     /// <summary>
     /// The desktop store's purchase dialog: it asks for Buy or Cancel and answers once, then goes.
-    /// No money can be taken here, so Buy sells only in a development build; a release build answers
-    /// unpaid.
+    /// No money can be taken here, so Buy answers unpaid unless the host has paid for the product.
     /// </summary>
     public class FakeStoreDialog : MonoBehaviour
     {
@@ -24,7 +24,7 @@ namespace com.norriria.gameworks
 
         public void OnClickBuy()
         {
-            if (Debug.isDebugBuild)
+            if (HostStore.TakePayment(productId))
             {
                 Answer(onBought, "purchased " + productId);
             }
