@@ -23,27 +23,11 @@ using Xunit;
 
 namespace Game.Tests
 {
-	public class ItemTests : EngineTest
+	public class ItemTests : SceneTest
 	{
-		public ItemTests() { Boot(); }
+		public ItemTests() { Load("TitleScene"); }
 
-		/// <summary>A new run: the plain singletons start empty and the boot initializes the item services.</summary>
-		static void Boot()
-		{
-			foreach (var type in new[] { typeof(Singleton<ProductController>), typeof(Singleton<ItemPossession>), typeof(Singleton<ItemInventory>) })
-				type.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-			GameSingleton<CoinManager>.Instance.Initialize("bundle");
-			GameSingleton<GemManager>.Instance.Initialize("bundle");
-			ItemThumbnailController.Instance.Initialize();
-			ItemInventory.Instance.Initialize();
-			Engine.Frame();
-		}
-
-		static new void Restart()
-		{
-			EngineTest.Restart();
-			Boot();
-		}
+		static new void Restart() => Restart("TitleScene");
 
 		static List<T> Make<T>(int count) where T : Component =>
 			Enumerable.Range(0, count).Select(i => new GameObject(typeof(T).Name + i).AddComponent<T>()).ToList();

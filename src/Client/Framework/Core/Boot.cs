@@ -3,14 +3,15 @@ using Client.Framework.Dao;
 using Client.Framework.Localization;
 using Client.Framework.Server;
 using Client.Game;
+using Client.Game.Controller.Items;
 using com.norriria.gameworks;
 
 namespace Client.Framework.Core
 {
 	/// <summary>
-	/// The app boot that every scene waits for: texts, the wallets, the ads, the user ID from the server, the
-	/// force-update check and the gem compensation, once a run. Later calls answer at once. A required
-	/// update stops here, at the store dialog, as ForceUpdateManager intends.
+	/// The app boot that every scene waits for: texts, the wallets, the items and the mailbox, the ads, the
+	/// user ID from the server, the force-update check and the gem compensation, once a run. Later calls answer
+	/// at once. A required update stops here, at the store dialog, as ForceUpdateManager intends.
 	/// </summary>
 	public class Boot : GameSingleton<Boot>
 	{
@@ -37,6 +38,8 @@ namespace Client.Framework.Core
 			LocalizeManager.Instance.Initialize();
 			CoinManager.Instance.Initialize(bundleId);
 			GemManager.Instance.Initialize(bundleId);
+			ItemThumbnailController.Instance.Initialize();
+			ItemInventory.Instance.Initialize();
 			DeviceChangeManager.Instance.Initialize(bundleId);
 			ForceUpdateManager.Instance.Initialize(bundleId);
 			SingletonMono<GameAdManager>.Instance.Init();
