@@ -103,6 +103,8 @@ public class GameAdManager : com.norriria.gameworks.SingletonMono<GameAdManager>
     /// </summary>
     public void RemoveBanner()
     {
+        Debug.Log("[GameAdManager]Remove Banner ad");
+        com.norriria.gameworks.SingletonMono<com.norriria.gameworks.GameworksAdMgr>.Instance.GetBannerPlugin().HideBanner();
     }
 
     /// <summary>

@@ -42,6 +42,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void BuyingTheAdRemovalHidesTheBanner()
+		{
+			Load("StageSelectScene");
+			var removeAd = Client.Game.Controller.PurchaserController.NonConsumableItemList[0];
+			HostStore.Pay(removeAd);
+			Object.FindObjectOfType<Client.Game.Scene.StageSelectScene>().OnClickBuy();
+			Engine.Frames(5);
+			Engine.TakeLog();
+			Object.FindObjectOfType<Client.Game.Dialog.PurchaseDialog>().OnClickButtons(removeAd);
+			Engine.Frames(20);
+			Assert.True(GameAdManager.Instance.IsAdRemoved());
+			Assert.Contains("[GameAdManager]Remove Banner ad", Engine.TakeLog());
+		}
+
+		[Fact]
 		public void InGameMenuButtonsDoWhatTheySay()
 		{
 			StageInfo.Instance.SetForwordStage(1);
