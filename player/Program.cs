@@ -5,6 +5,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Linq.Expressions;
 using System.Reflection;
 using System.Text;
 using Headless;
@@ -87,26 +88,63 @@ static class Program
 
 	static float Number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
-	/// <summary>Calls a handler on the active component of that class, as a button or event wired in the scene would.</summary>
+	/// <summary>
+	/// Calls a handler on the active component of that class, as a button or event wired in the scene would: the
+	/// overload taking as many plain arguments as given (space-separated, converted to each parameter's type), each
+	/// delegate parameter filled with one that logs its call.
+	/// </summary>
 	static void Press(string arg)
 	{
-		var parts = arg.Split(' ', 2);
+		var parts = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 		var names = parts[0].Split('.');
-		if (names.Length != 2) throw new Exception("press Class.Method [arg]");
+		if (names.Length != 2) throw new Exception("press Class.Method [args]");
 		var component = Object.FindObjectsOfType<MonoBehaviour>().FirstOrDefault(c => c.GetType().Name == names[0]);
 		if (component == null) throw new Exception("no active " + names[0]);
-		var methods = component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-			.Where(m => m.Name == names[1]).ToArray();
-		var method = methods.FirstOrDefault(m => m.GetParameters().Length == (parts.Length > 1 ? 1 : 0));
-		if (method == null) throw new Exception(names[0] + " has no " + names[1] + " taking " + (parts.Length > 1 ? "one argument" : "none"));
-		object[] values = null;
-		if (parts.Length > 1)
+		var args = parts.Skip(1).ToArray();
+		var method = component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+			.Where(m => m.Name == names[1])
+			.Select(m => (m, plain: m.GetParameters().Where(p => !typeof(Delegate).IsAssignableFrom(p.ParameterType)).ToArray()))
+			.Where(x => x.plain.Length == args.Length || x.plain.Length > 0 && x.plain[^1].IsDefined(typeof(ParamArrayAttribute)) && args.Length >= x.plain.Length - 1)
+			.OrderByDescending(x => x.m.GetParameters().Length).Select(x => x.m).FirstOrDefault();
+		if (method == null) throw new Exception(names[0] + " has no " + names[1] + " taking " + args.Length + " argument(s)");
+		int next = 0;
+		var values = method.GetParameters().Select(p =>
 		{
-			var type = method.GetParameters()[0].ParameterType;
-			values = new[] { type.IsEnum ? Enum.Parse(type, parts[1]) : Convert.ChangeType(parts[1], type, CultureInfo.InvariantCulture) };
-		}
-		method.Invoke(component, values);
+			var type = p.ParameterType;
+			if (typeof(Delegate).IsAssignableFrom(type)) return Callback(type, parts[0] + " " + p.Name);
+			if (p.IsDefined(typeof(ParamArrayAttribute)))
+			{
+				var rest = args.Skip(next).Select(a => Value(type.GetElementType(), a)).ToArray();
+				var array = Array.CreateInstance(type.GetElementType(), rest.Length);
+				Array.Copy(rest, array, rest.Length);
+				return array;
+			}
+			return Value(type, args[next++]);
+		}).ToArray();
+		var result = method.Invoke(component, BindingFlags.DoNotWrapExceptions, null, values, CultureInfo.InvariantCulture);
+		if (method.ReturnType != typeof(void)) Debug.Log(parts[0] + " = " + (result is System.Collections.IEnumerable list && !(result is string) ? string.Join(", ", list.Cast<object>()) : result));
 		Engine.Frames(1);
+	}
+
+	static object Value(Type type, string text)
+	{
+		return type.IsEnum ? Enum.Parse(type, text) : Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+	}
+
+	/// <summary>A delegate of that type that logs its call and its arguments, and answers the default.</summary>
+	static Delegate Callback(Type type, string label)
+	{
+		var invoke = type.GetMethod("Invoke");
+		var parameters = invoke.GetParameters().Select(p => Expression.Parameter(p.ParameterType, p.Name)).ToArray();
+		var log = typeof(Program).GetMethod(nameof(LogCall), BindingFlags.NonPublic | BindingFlags.Static);
+		var call = Expression.Call(log, Expression.Constant(label),
+			Expression.NewArrayInit(typeof(object), parameters.Select(p => Expression.Convert(p, typeof(object)))));
+		return Expression.Lambda(type, Expression.Block(call, Expression.Default(invoke.ReturnType)), parameters).Compile();
+	}
+
+	static void LogCall(string label, object[] args)
+	{
+		Debug.Log("called back: " + label + "(" + string.Join(", ", args) + ")");
 	}
 
 	static void Print()

@@ -18,9 +18,15 @@ namespace Client.Framework.Behaviours.UI.Dialog
 		private bool opened;
 		private bool closing;
 
+		/// <summary>
+		/// A dialog that sets onClosed itself before calling Show(null) keeps it.
+		/// </summary>
 		public virtual void Show(Action onClosed = null)
 		{
-			this.onClosed = onClosed;
+			if (onClosed != null)
+			{
+				this.onClosed = onClosed;
+			}
 			opened = true;
 			closing = false;
 			cachedGameObject.SetActive(true);
@@ -42,6 +48,7 @@ namespace Client.Framework.Behaviours.UI.Dialog
 				return;
 			}
 			opened = false;
+			onClosed = null;
 			closing = true;
 			cachedTransform.DOScale(ClosedScale, AnimationTime).OnComplete(() =>
 			{
