@@ -9,14 +9,16 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Each test starts a fresh headless player with its own persistent data folder.</summary>
+	/// <summary>Each test starts a fresh headless player with its own persistent data folder, and a fresh server data folder.</summary>
 	public abstract class EngineTest : IDisposable
 	{
 		readonly string dataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+		readonly string serverPath = Path.Combine(Path.GetTempPath(), "game-tests-server-" + Guid.NewGuid().ToString("N"));
 
 		protected EngineTest()
 		{
 			Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dataPath);
+			Environment.SetEnvironmentVariable("UNITY_SERVER_DATA_PATH", serverPath);
 			Engine.Reset();
 		}
 
@@ -24,6 +26,7 @@ namespace Game.Tests
 		{
 			Engine.Reset();
 			try { Directory.Delete(dataPath, true); } catch (IOException) { }
+			try { Directory.Delete(serverPath, true); } catch (IOException) { }
 		}
 
 		/// <summary>A restart of the player: Unity saves PlayerPrefs on quit, the new run reads them back.</summary>

@@ -20,7 +20,7 @@ namespace Game.Tests
 			public override void Initialize() { base.Initialize(); initializations++; }
 		}
 
-		readonly GameServer server = new GameServer();
+		GameServer server = new GameServer();
 		readonly List<string> devices = new List<string>();
 
 		public ServerTests()
@@ -43,6 +43,14 @@ namespace Game.Tests
 			devices.Add(Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
 			Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", devices[^1]);
 			Engine.Reset();
+		}
+
+		/// <summary>The server stand-in stopped and started again, as by the next player run.</summary>
+		void RestartServer()
+		{
+			server.Stop();
+			server = new GameServer();
+			Environment.SetEnvironmentVariable("UNITY_HOST_MAP", "studio.example=127.0.0.1:" + server.Start());
 		}
 
 		static ProbeScene StartScene()
@@ -94,6 +102,7 @@ namespace Game.Tests
 			Engine.Frames(4);
 			Assert.Matches(@"^\d{8}$", password);
 
+			RestartServer();
 			NewDevice();
 			StartScene();
 			Assert.NotEqual(oldId, UserIdManager.Instance.userId);

@@ -1,32 +1,59 @@
 // Stand-in for the game's own server (the https://studio.example/api/ endpoints): an HTTP server on
 // 127.0.0.1 that answers the form POSTs the game sends, in the reply texts its callers parse
 // ("value=...", "url=...", "invalid_password"), keeping users, gem balances, transfer passwords,
-// compensation grants and the latest app version in memory for the run; stage progress reports are
-// accepted.
+// compensation grants and the latest app version in server.json, in a folder of its own
+// (UNITY_SERVER_DATA_PATH points it elsewhere), read on Start and written when they change; stage
+// progress reports are accepted.
 // UNITY_HOST_MAP="studio.example=127.0.0.1:PORT" sends the game's requests here.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.Json;
 using System.Threading;
 
 namespace Headless
 {
 	public class GameServer
 	{
+		/// <summary>What the server keeps between runs.</summary>
+		class State
+		{
+			public Dictionary<string, int> Gems = new Dictionary<string, int>();
+			public Dictionary<string, string> Passwords = new Dictionary<string, string>();
+			public Dictionary<string, int> Grants = new Dictionary<string, int>();
+			public int NextUser;
+			public string LatestVersion, StoreUrl;
+		}
+
+		static readonly JsonSerializerOptions Json = new JsonSerializerOptions { IncludeFields = true, WriteIndented = true };
 		readonly object m_Lock = new object();
-		readonly Dictionary<string, int> m_Gems = new Dictionary<string, int>();
-		readonly Dictionary<string, string> m_Passwords = new Dictionary<string, string>();
-		readonly Dictionary<string, int> m_Grants = new Dictionary<string, int>();
 		readonly Random m_Random = new Random();
 		HttpListener m_Listener;
-		int m_NextUser;
-		string m_LatestVersion, m_StoreUrl;
+		State m_State = new State();
+		string m_File, m_Saved;
+
+		/// <summary>The server's own folder: UNITY_SERVER_DATA_PATH, else one beside the device's saved data.</summary>
+		static string DataPath
+		{
+			get
+			{
+				var path = Environment.GetEnvironmentVariable("UNITY_SERVER_DATA_PATH");
+				if (string.IsNullOrEmpty(path))
+					path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "zombie-crowd-server");
+				Directory.CreateDirectory(path);
+				return path;
+			}
+		}
 
 		/// <summary>Starts listening on a free port of 127.0.0.1 and returns the port.</summary>
 		public int Start()
 		{
+			m_File = Path.Combine(DataPath, "server.json");
+			m_Saved = File.Exists(m_File) ? File.ReadAllText(m_File) : null;
+			if (m_Saved != null) m_State = JsonSerializer.Deserialize<State>(m_Saved, Json);
 			for (int attempt = 0; ; attempt++)
 			{
 				int p = FreePort();
@@ -49,13 +76,23 @@ namespace Headless
 		/// <summary>Queues gems that the user's next compensation check receives.</summary>
 		public void QueueGemGrant(string userId, int gems)
 		{
-			lock (m_Lock) m_Grants[userId] = (m_Grants.TryGetValue(userId, out int g) ? g : 0) + gems;
+			lock (m_Lock) { m_State.Grants[userId] = (m_State.Grants.TryGetValue(userId, out int g) ? g : 0) + gems; Save(); }
 		}
 
 		/// <summary>The version in the store: apps below it are asked to update at storeUrl.</summary>
 		public void SetLatestVersion(string version, string storeUrl)
 		{
-			lock (m_Lock) { m_LatestVersion = version; m_StoreUrl = storeUrl; }
+			lock (m_Lock) { m_State.LatestVersion = version; m_State.StoreUrl = storeUrl; Save(); }
+		}
+
+		/// <summary>Writes the state to its file when it differs from what was last read or written.</summary>
+		void Save()
+		{
+			if (m_File == null) return;
+			string text = JsonSerializer.Serialize(m_State, Json);
+			if (text == m_Saved) return;
+			File.WriteAllText(m_File, text);
+			m_Saved = text;
 		}
 
 		static int FreePort()
@@ -79,7 +116,7 @@ namespace Headless
 				using (var reader = new System.IO.StreamReader(context.Request.InputStream, Encoding.UTF8))
 				{
 					var form = ParseForm(reader.ReadToEnd());
-					lock (m_Lock) reply = Answer(context.Request.Url.AbsolutePath, form);
+					lock (m_Lock) { reply = Answer(context.Request.Url.AbsolutePath, form); Save(); }
 				}
 				context.Response.StatusCode = reply == null ? 404 : 200;
 				byte[] body = Encoding.UTF8.GetBytes(reply ?? "not found");
@@ -107,31 +144,31 @@ namespace Headless
 			switch (path)
 			{
 				case "/api/common/create_userid.php":
-					return "value=" + DateTime.Now.ToString("yyMMdd-HHmm-") + (++m_NextUser).ToString("D4");
+					return "value=" + DateTime.Now.ToString("yyMMdd-HHmm-") + (++m_State.NextUser).ToString("D4");
 				case "/api/common/operationgemcheck.php":
-					return "value=" + (m_Grants.TryGetValue(user, out int grant) ? grant : 0);
+					return "value=" + (m_State.Grants.TryGetValue(user, out int grant) ? grant : 0);
 				case "/api/common/operationgemdelete.php":
-					m_Grants.Remove(user);
+					m_State.Grants.Remove(user);
 					return "ok";
 				case "/api/common/devicechangegenerate.php":
 					if (user == "") return "invalid_user";
 					string password;
-					do password = m_Random.Next(10000000, 100000000).ToString(); while (m_Passwords.ContainsKey(password));
-					m_Passwords[password] = user;
+					do password = m_Random.Next(10000000, 100000000).ToString(); while (m_State.Passwords.ContainsKey(password));
+					m_State.Passwords[password] = user;
 					return "value=" + password;
 				case "/api/common/gemset.php":
 					if (!int.TryParse(Field("value"), out int gems)) return null;
-					m_Gems[user] = gems;
+					m_State.Gems[user] = gems;
 					return "ok";
 				case "/api/common/devicechangeexecute.php":
-					return m_Passwords.TryGetValue(Field("password"), out string owner) ? "value=" + owner : "invalid_password";
+					return m_State.Passwords.TryGetValue(Field("password"), out string owner) ? "value=" + owner : "invalid_password";
 				case "/api/common/getgembalance.php":
-					return "value=" + (m_Gems.TryGetValue(user, out int balance) ? balance : 0);
+					return "value=" + (m_State.Gems.TryGetValue(user, out int balance) ? balance : 0);
 				case "/api/common/devciechangedelete.php":
-					m_Passwords.Remove(Field("password"));
+					m_State.Passwords.Remove(Field("password"));
 					return "ok";
 				case "/api/common/forceupdate.php":
-					return m_LatestVersion != null && Older(Field("current_version"), m_LatestVersion) ? "url=" + m_StoreUrl : "";
+					return m_State.LatestVersion != null && Older(Field("current_version"), m_State.LatestVersion) ? "url=" + m_State.StoreUrl : "";
 				case "/api/infection/stageprogress.php":
 				case "/api/infection/stageprogress_version.php":
 					return "ok";
