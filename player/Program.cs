@@ -16,10 +16,10 @@ static class Program
 {
 	const string FirstScene = "TitleScene";
 	const string ServerHost = "studio.example";
+	static readonly GameServer server = new GameServer();
 
 	static int Main(string[] args)
 	{
-		var server = new GameServer();
 		int port = server.Start();
 		Environment.SetEnvironmentVariable("UNITY_HOST_MAP", ServerHost + "=127.0.0.1:" + port);
 		Engine.SceneBuilt += SceneFile.Apply;
@@ -81,11 +81,30 @@ static class Program
 			case "load": Engine.LoadScene(arg); Engine.Frames(1); break;
 			case "screen": Screen(); break;
 			case "quit": Application.Quit(); break;
+			case "latest": Latest(numbers); break;
+			case "grant": Grant(int.Parse(arg)); break;
 			default: throw new Exception("unknown command " + parts[0]);
 		}
 	}
 
 	static float Number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+
+	/// <summary>The server's side: the version in the store (and the store's URL), asked at the next start.</summary>
+	static void Latest(string[] words)
+	{
+		string url = words.Length > 1 ? words[1] : Client.Game.GameConfig.StoreURL;
+		server.SetLatestVersion(words[0], url);
+		Console.WriteLine("server: latest version " + words[0] + " at " + url);
+	}
+
+	/// <summary>The server's side: gems for the current user, credited at the next compensation check.</summary>
+	static void Grant(int gems)
+	{
+		string user = Client.Framework.Server.UserIdManager.Instance.userId;
+		if (string.IsNullOrEmpty(user)) throw new Exception("the game has no user id yet");
+		server.QueueGemGrant(user, gems);
+		Console.WriteLine("server: " + gems + " gems queued for " + user);
+	}
 
 	/// <summary>Calls a handler on the active component of that class, as a button or event wired in the scene would.</summary>
 	static void Press(string arg)
