@@ -42,14 +42,15 @@ namespace Client.Game.Model
 		}
 
 		/// <summary>
-		/// The level is the base level plus the doping level; hit points grow with it in step, and
-		/// hit points above the new maximum are cut down to it.
+		/// The level is the base level plus the doping level; hit points and attack grow with it in
+		/// step, and hit points above the new maximum are cut down to it.
 		/// </summary>
 		public void UpdateValue()
 		{
 			_charaModel = MasterManager.Instance.Get<CharaMaster>().Get(charaId);
 			_paramModel = new CharaParamModel();
 			_paramModel.maxHp = _charaModel.hp * (baseLevel + dopingLevel);
+			_paramModel.attack = _charaModel.attack * (baseLevel + dopingLevel);
 			_paramModel.attackLength = _charaModel.attackLength;
 			if (hp > _paramModel.maxHp)
 			{

@@ -6,6 +6,7 @@ namespace Client.Game.Model
 	public class CharaParamModel
 	{
 		public int maxHp;
+		public int attack;
 		public int attackLength;
 	}
 }
