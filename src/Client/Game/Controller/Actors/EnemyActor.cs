@@ -21,7 +21,7 @@ namespace Client.Game.Controller.Actors
     {
         public CharaActor targetActor;
 
-        List<Tile> attackAreaList;
+        public List<Tile> attackAreaList;
 
         public void Initialize(DungeonController dungeonController, CharaActorModel model, Tile tile)
         {

@@ -8,6 +8,8 @@ namespace Client.Game.Controller.Dungeon
     using Client.Framework.Tiled;
     using Client.Game.Model.Tiled;
     using Client.Game.View.Tiled;
+    using Client.Game.Controller.Actors;
+    using Client.Game.Controller.State;
     
 
 	/// <summary>
@@ -61,6 +63,13 @@ namespace Client.Game.Controller.Dungeon
 
 			routeController = new RouteController();
 			objectController = new ObjectController();
+
+			// 敵の状態遷移の追加
+			FSMManager.Instance.AddState(EnemyActor.State.EnemyInit.ToString(), new EnemyInit());
+			FSMManager.Instance.AddState(EnemyActor.State.EnemyIdle.ToString(), new EnemyIdle());
+			FSMManager.Instance.AddState(EnemyActor.State.EnemyAttack.ToString(), new EnemyAttack());
+			FSMManager.Instance.AddState(EnemyActor.State.EnemyDamage.ToString(), new EnemyDamage());
+			FSMManager.Instance.AddState(EnemyActor.State.EnemyDead.ToString(), new EnemyDead());
 			initialized = true;
 		}
 		
