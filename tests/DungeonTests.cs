@@ -1,76 +1,32 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using Client.Framework.Actor;
 using Client.Framework.Core;
 using Client.Framework.Pools;
-using Client.Game.Controller;
 using Client.Game.Controller.Actors;
 using Client.Game.Controller.CameraPlugin;
 using Client.Game.Controller.Dungeon;
-using Client.Game.Controller.State;
 using Client.Game.MathUtil;
-using Client.Game.Model;
 using Client.Game.View.Dungeon;
-using Client.Game.View.Tiled;
+using Client.Game.Scene;
 using Headless;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>The dungeon prototype driven as its scene would: the map from the route grid, the floor's enemies, the party, the camera.</summary>
-	public class DungeonTests : EngineTest
+	/// <summary>The dungeon prototype as DungeonScene starts it: stage 1's route grid, the first deck on the start tile, the floor's enemies nearest to it, the camera.</summary>
+	public class DungeonTests : SceneTest
 	{
-		static readonly List<int> Maze = new List<int>
-		{
-			0, 0, 0, 0, 0,
-			0, 1, 1, 1, 0,
-			0, 1, 1, 1, 0,
-			0, 0, 0, 0, 0,
-		};
-
 		DungeonController dungeon;
 
-		/// <summary>The scene: a map with a "Ground" and an "Object" layer, the enemy states (the first commit has none, so plain ones), the grid of the maze.</summary>
-		public DungeonTests()
+		void LoadDungeon()
 		{
-			dungeon = Engine.BuildSceneObject<DungeonController>();
-			var layers = new[] { "Ground", "Object" }.Select(name =>
-			{
-				var layer = Engine.BuildSceneObject<Map2DLayer>();
-				layer.name = name;
-				return layer;
-			}).ToList();
-			Set(dungeon.mapContainer, "mapLayerList", layers);
-			foreach (var state in System.Enum.GetNames(typeof(EnemyActor.State)))
-				SceneSingleton<FSMManager>.Instance.AddState(state, new BaseFSM());
-			dungeon.Initialize();
-			dungeon.routeController.CreateWorld(5, 4, 1, 0, 1, 4, 3, 5, 2, 6);
-			dungeon.routeController.CreateFloor(Maze, 0, RouteController.RouteType.Right);
-			dungeon.CreateData(5, 4, 1, 1);
+			Load("DungeonScene");
+			dungeon = Object.FindObjectOfType<DungeonController>();
 		}
 
-		EnemyActor PlaceEnemy(CharaActorModel model, int x, int y)
-		{
-			var enemy = ObjectPool.Instance.CreateGameObject<EnemyActor>(Resources.Load<GameObject>("Prefabs/Enemy"));
-			enemy.Initialize(dungeon, model, dungeon.routeController.GetTile(x, y));
-			dungeon.objectController.AddEnemy(enemy);
-			return enemy;
-		}
-
-		CharaActor PlaceChara(int charaId, int x, int y, int progress)
-		{
-			var chara = Engine.BuildSceneObject<CharaActor>();
-			chara.Initialize(dungeon.mapContainer.charaLayer);
-			chara.model = GameSingleton<CharaActorManager>.Instance.CreateActorModel(charaId);
-			chara.model.FullRecovery();
-			chara.currentTile = dungeon.routeController.GetTile(x, y);
-			chara.SetDataPosition(chara.currentTile.position);
-			chara.progress = progress;
-			dungeon.objectController.AddChara(chara);
-			return chara;
-		}
+		EnemyActor Enemy(string name) => dungeon.objectController.enemyList.Single(enemy => enemy.name == name);
 
 		[Fact]
 		public void CharaActorManagerKeepsCharactersDecksAndTheChosenDeckAcrossARestart()
@@ -126,25 +82,25 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void DungeonBuildsItsMapFromTheRouteGridAndPlacesTheFloorsEnemies()
+		public void DungeonSceneBuildsTheFloorFromTheStageMapAndPlacesThePartyAndTheFloorsEnemies()
 		{
-			dungeon.CreateTiledMap();
-			Assert.Equal(6, dungeon.mapContainer.GetLayer("Ground").GetTileChipList().Count);
-			Assert.Equal(14, dungeon.mapContainer.GetLayer("Object").GetTileChipList().Count);
+			LoadDungeon();
+			// Stage 1 has 61 floor tiles; the rest of its 32x32 grid is the Object layer's ground.
+			Assert.Equal(61, dungeon.mapContainer.GetLayer("Ground").GetTileChipList().Count);
+			Assert.Equal(1024 - 61, dungeon.mapContainer.GetLayer("Object").GetTileChipList().Count);
 
-			var stage = SceneSingleton<StageInfoManager>.Instance;
-			stage.Initialize();
-			var info = stage.GetCurrentInfomation();
-			var enemies = info.enemyIds.Split(',').Select((id, i) =>
-				PlaceEnemy(GameSingleton<CharaActorManager>.Instance.CreateActorModel(int.Parse(id), 0, info.level), 1 + i, 2)).ToList();
-			Engine.Frame();
+			var start = dungeon.routeController.GetTile(7, 1);
+			Assert.Equal(new[] { 1001, 1002, 1003 }, GameSingleton<CharaActorManager>.Instance.GetSelectedList().Select(model => model.charaId));
+			Assert.All(dungeon.objectController.charaList, chara => Assert.Same(start, chara.currentTile));
 
+			var enemies = dungeon.objectController.enemyList;
+			Assert.Equal(new[] { "enemy1001", "enemy1002", "enemy1003" }, enemies.Select(enemy => enemy.name));
 			Assert.Equal(new[] { 30, 50, 40 }, enemies.Select(enemy => enemy.model.GetHp()));
+			Assert.Equal(new[] { new Vector3(8, 1, 0), new Vector3(9, 1, 0), new Vector3(8, 2, 0) }, enemies.Select(enemy => enemy.currentTile.position));
 			Assert.All(enemies, enemy =>
 			{
 				Assert.Same(dungeon.mapContainer.charaLayer, enemy.cachedTransform.parent);
 				Assert.Equal(QuarterView.Instance.DataToQuarterPosition(enemy.currentTile.position, 0), enemy.cachedTransform.localPosition);
-				Assert.Equal("EnemyInit", enemy.state.key);
 			});
 
 			dungeon.Clear();
@@ -153,9 +109,41 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AnEnemyAttacksTheCharaInItsAreaAndDiesToTaps()
+		{
+			LoadDungeon();
+			var party = dungeon.objectController.charaList;
+			var leader = party[0];
+			var enemy = Enemy("enemy1001");
+			Assert.Contains(leader.currentTile, enemy.attackAreaList);
+			// The enemies in reach attack the first living chara of the tile; the others are not targeted.
+			Assert.True(leader.model.GetHp() < leader.model.paramModel.maxHp);
+			Assert.All(party.Skip(1), chara => Assert.Equal(chara.model.paramModel.maxHp, chara.model.GetHp()));
+			party.ForEach(chara => chara.model.FullRecovery());
+
+			// Each tap takes the party's attack (5 + 8 + 6) off its 30 HP and shakes it; the second kills it.
+			var home = enemy.cachedTransform.localPosition;
+			Tap("enemy1001");
+			Assert.Equal(11, enemy.model.GetHp());
+			Engine.Frame();
+			Assert.NotEqual(home, enemy.cachedTransform.localPosition);
+			Tap("enemy1001");
+			Assert.Equal(-8, enemy.model.GetHp());
+			Engine.Seconds(1f);
+			Assert.DoesNotContain(enemy, dungeon.objectController.enemyList);
+			Assert.False(enemy.cachedGameObject.activeSelf);
+
+			// enemy1003 (reach 2) still strikes the leader, its attack (6) at a time; enemy1002 cannot reach.
+			int hp = leader.model.GetHp();
+			for (int i = 0; i < 120 && leader.model.GetHp() == hp; i++) Engine.Frame();
+			Assert.Equal(hp - 6, leader.model.GetHp());
+		}
+
+		[Fact]
 		public void EnemyShakesRedAndWhiteWhileHitThenDies()
 		{
-			var enemy = PlaceEnemy(GameSingleton<CharaActorManager>.Instance.CreateActorModel(1001), 2, 1);
+			LoadDungeon();
+			var enemy = Enemy("enemy1002");
 			var home = enemy.cachedTransform.localPosition;
 			var sprite = enemy.charaView.GetComponent<SpriteRenderer>();
 			enemy.damageRambleCount = 3;
@@ -181,48 +169,58 @@ namespace Game.Tests
 		[Fact]
 		public void ObjectControllerRanksCharactersByProgressAndPoolsDestroyedEnemies()
 		{
-			var charas = new[] { PlaceChara(1001, 1, 1, 5), PlaceChara(1002, 2, 1, 9), PlaceChara(1003, 3, 1, 1) };
-			var alive = PlaceEnemy(GameSingleton<CharaActorManager>.Instance.CreateActorModel(1001), 1, 2);
-			var dead = PlaceEnemy(GameSingleton<CharaActorManager>.Instance.CreateActorModel(1002), 2, 2);
+			LoadDungeon();
+			var charas = dungeon.objectController.charaList.ToArray();
+			charas[0].progress = 5;
+			charas[1].progress = 9;
+			charas[2].progress = 1;
+			var dead = Enemy("enemy1002");
 			dead.destroyed = true;
 
-			dungeon.objectController.OnUpdate();
 			Engine.Frame();
 
 			Assert.Equal(new[] { 1, 0, 2 }, charas.Select(chara => chara.index));
-			Assert.Equal(new[] { alive }, dungeon.objectController.enemyList);
+			Assert.Equal(new[] { "enemy1001", "enemy1003" }, dungeon.objectController.enemyList.Select(enemy => enemy.name));
 			Assert.False(dead.cachedGameObject.activeSelf);
-			Assert.Same(charas[1], dungeon.objectController.GetCharaByTile(dungeon.routeController.GetTile(2, 1)).Single());
+			Assert.Equal(charas, dungeon.objectController.GetCharaByTile(dungeon.routeController.GetTile(7, 1)));
 
 			// The pool hands the finished enemy out again, placed afresh.
-			Assert.Same(dead, PlaceEnemy(GameSingleton<CharaActorManager>.Instance.CreateActorModel(1003), 3, 2));
-			Assert.False(dead.IsDestory());
+			var prefab = (GameObject)typeof(DungeonScene).GetField("enemyPrefab", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Object.FindObjectOfType<DungeonScene>());
+			var again = ObjectPool.Instance.CreateGameObject<EnemyActor>(prefab);
+			Assert.Same(dead, again);
+			again.Initialize(dungeon, GameSingleton<CharaActorManager>.Instance.CreateActorModel(1003), dungeon.routeController.GetTile(3, 5));
+			Assert.False(again.IsDestory());
 		}
 
 		[Fact]
 		public void CameraFollowsThePartyWeightedTowardTheLeader()
 		{
-			var leader = PlaceChara(1001, 1, 1, 0);
-			var second = PlaceChara(1002, 3, 2, 0);
-			var cameraController = Engine.BuildSceneObject<CameraController>();
-			var plugin = new CharactorCameraPlugin();
-			plugin.SetCharaActorList(dungeon.objectController.charaList);
-			cameraController.AddPlugin(plugin);
-			cameraController.ChangePlugin(0);
+			LoadDungeon();
+			var camera = Object.FindObjectOfType<CameraController>();
+			var charas = dungeon.objectController.charaList;
+			// Two charas away from the enemies' reach, the third dead.
+			void Move(CharaActor chara, int x, int y)
+			{
+				chara.currentTile = dungeon.routeController.GetTile(x, y);
+				chara.SetDataPosition(chara.currentTile.position);
+			}
+			Move(charas[0], 3, 6);
+			Move(charas[1], 11, 6);
+			charas[2].model.hp = 0;
 
 			void Follow(Vector3 target)
 			{
-				for (int i = 0; i < 120; i++) { cameraController.OnUpdate(); Engine.Frame(); }
-				var at = cameraController.GetCameraPosition();
+				Engine.Seconds(2f);
+				var at = camera.GetCameraPosition();
 				Assert.Equal(target.x, at.x, 3);
 				Assert.Equal(target.y - 1.6f, at.y, 3);
 				Assert.Equal(-10f, at.z);
 			}
 
-			var p1 = leader.cachedTransform.localPosition;
-			var p2 = second.cachedTransform.localPosition;
-			Follow((p1 * 2 + p2) / 3);
-			leader.model.hp = 0;
+			var p1 = charas[0].cachedTransform.localPosition;
+			var p2 = charas[1].cachedTransform.localPosition;
+			Follow((p1 * 3 + p2 * 2) / 5);
+			charas[0].model.hp = 0;
 			Follow(p2);
 		}
 	}
