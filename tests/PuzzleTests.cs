@@ -1,10 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Client;
 using Client.Game.Controller.Puzzle;
 using Client.Game.Controller.Puzzle.Commands;
 using Client.Game.Puzzle;
+using Client.Game.Scene;
 using Client.Game.View.Puzzle;
 using Headless;
 using UnityEngine;
@@ -15,34 +15,41 @@ using Ability = Client.Game.Controller.Puzzle.Drops.Ability;
 
 namespace Game.Tests
 {
-	/// <summary>The match-3 engine driven as a puzzle scene would: the controllers, the view and the frame loop.</summary>
-	public class PuzzleTests : EngineTest
+	/// <summary>The match-3 engine as PuzzleScene plays it: the controllers, the view and the frame loop.</summary>
+	public class PuzzleTests : SceneTest
 	{
 		const string Stage1 = "Texts/Tiled/Puzzle/puzzle1", Stage2 = "Texts/Tiled/Puzzle/puzzle2";
 		const int Right = 1, Down = 2, Left = 3;
 		PuzzleController pc;
 		PuzzleViewController view;
 		PuzzleContainer container;
+		string stage;
 
-		/// <summary>The scene: effect prefabs as its file would wire them, the stage built and its view shown.</summary>
+		public PuzzleTests()
+		{
+			Engine.SceneBuilt += (scene, root) => Set(root.GetComponent<PuzzleScene>(), "stageName", stage);
+		}
+
+		/// <summary>The scene loaded as the player loads it, playing the stage; its board built and shown.</summary>
 		void Start(string stage)
 		{
 			Random.InitState(7);
-			Set(Client.Framework.Core.SceneSingleton<EffectManager>.Instance, "effectPrefabList",
-				Enumerable.Range(0, (int)EffectManager.Effect.Num).Select(i => Resources.Load<GameObject>("Effects/effect" + i)).ToList());
-			Set(Client.Framework.Core.SceneSingleton<UIEffectManager>.Instance, "effectPrefabList",
-				new List<GameObject> { Resources.Load<GameObject>("Effects/point"), Resources.Load<GameObject>("Effects/combo") });
-			view = Engine.BuildSceneObject<PuzzleViewController>();
-			container = (PuzzleContainer)view.GetType().GetField("puzzleContainer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view);
-			pc = Engine.BuildSceneObject<PuzzleController>();
-			pc.puzzleContainer = container;
-			pc.Initialize();
-			pc.CreateStageData(stage);
-			view.Initialize(pc.board, pc.commandController, pc.lockController, pc.logic, pc.puzzleParam);
-			view.CreateStageView(pc.tiled);
-			view.OnExecutedCommand(PuzzleViewController.Execute.Slide, () => pc.ExecuteFall());
-			view.OnExecutedCommand(PuzzleViewController.Execute.Erace, () => pc.ExecuteFall());
+			this.stage = stage;
+			Load("PuzzleScene");
+			pc = Object.FindObjectOfType<PuzzleController>();
+			view = Object.FindObjectOfType<PuzzleViewController>();
+			container = pc.puzzleContainer;
 			Settle();
+		}
+
+		/// <summary>The finger put on the piece at (x, y) (its pointer-down, as the player's tap gives it) and moved by (dx, dy) on the screen.</summary>
+		void Swipe(int x, int y, float dx, float dy)
+		{
+			Assert.True(HostUI.Tap(container.GetDrops(At(x, y).uniqId).gameObject));
+			HostInput.Drag(320, 568, 320 + dx, 568 + dy);
+			while (HostInput.Pending) Engine.Frame();
+			HostInput.Release();
+			Engine.Frames(2);
 		}
 
 		RootCommand[] Roots => new[] { pc.commandController.intervalCommandRoot, pc.commandController.slideCommandRoot, pc.commandController.eraceCommandRoot, pc.commandController.fallCommandRoot };
@@ -51,11 +58,7 @@ namespace Game.Tests
 		void Settle()
 		{
 			for (int i = 0; i < 3000 && (Roots.Any(r => r.ChildCount() > 0) || pc.logic.IsFreeSpace()); i++)
-			{
-				pc.OnUpdate();
-				view.OnUpdate();
 				Engine.Frame();
-			}
 			Assert.All(Roots, r => Assert.Equal(0, r.ChildCount()));
 			Assert.Empty(pc.commandController.commandDict);
 			foreach (var cell in Field)
@@ -148,6 +151,46 @@ namespace Game.Tests
 			Assert.Equal(19, pc.puzzleParam.restMoveCount);
 			Settle();
 			Assert.Equal(before, Field.Select(c => c.drops.tiledId).ToList());
+		}
+
+		[Fact]
+		public void ASwipeOnAPieceSlidesIt()
+		{
+			Start(Stage1);
+			Tap("okButton");
+			Engine.Seconds(0.5f);
+			Shape(6, (2, 5), (3, 5), (4, 4));
+			var before = Field.Select(c => c.drops.uniqId).ToList();
+			Engine.TakeLog();
+			// the right-hand piece swiped right, off the board: not taken
+			Swipe(8, 5, 100, 0);
+			Settle();
+			Assert.Equal(before, Field.Select(c => c.drops.uniqId).ToList());
+			Assert.DoesNotContain(Engine.TakeLog(), l => l.StartsWith("[Exception]"));
+
+			Swipe(4, 4, 0, -100);
+			Assert.Equal(19, pc.puzzleParam.restMoveCount);
+			Settle();
+			Assert.True(pc.puzzleParam.totalPoint >= 90);
+			Assert.Equal(0, Matches());
+		}
+
+		[Fact]
+		public void TheLastMoveEndsThePlay()
+		{
+			Start(Stage1);
+			Tap("okButton");
+			Engine.Seconds(0.5f);
+			pc.puzzleParam.restMoveCount = 1;
+			Shape(6, (2, 5), (3, 5), (4, 4));
+			Swipe(4, 4, 0, -100);
+			Settle();
+			Engine.Frames(10);
+			Assert.Single(Engine.TakeLog(), l => l == "PuzzleScene: game over");
+			Shape(6, (2, 5), (3, 5), (4, 4));
+			// swipes are no longer taken
+			Swipe(4, 4, 0, -100);
+			Assert.Equal(6, At(4, 4).tiledId);
 		}
 
 		[Fact]
