@@ -21,7 +21,7 @@ namespace Game.Tests
 		/// A fresh player is a fresh process: the scene-file values are set, and the scenes' once-a-run setup and
 		/// the run's plain singletons (products, items, mailbox) start over.
 		/// </summary>
-		static void NewRun()
+		protected static void NewRun()
 		{
 			Engine.SceneBuilt += SceneFile.Apply;
 			typeof(Client.Game.Scene.SceneBase).GetField("initalized", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);

@@ -143,5 +143,37 @@ namespace Game.Tests
 			Assert.Null(GameObject.Find("PurchaseButton1"));
 			Assert.Null(GameObject.Find("button2"));
 		}
+
+		[Fact]
+		public void TheMenuMovesTheUserToAnotherDevice()
+		{
+			Load("BootScene");
+			Load("MenuDialog");
+			Object.FindObjectOfType<Client.Game.View.Dialog.MenuDialog>().Show();
+			string oldId = Client.Framework.Server.UserIdManager.Instance.userId;
+			Tap("MenuButton5");
+			Engine.Seconds(1f);
+			string password = GameObject.Find("passwordText").GetComponent<Text>().text;
+
+			// The other device: a new run with saved data of its own.
+			Engine.Quit();
+			System.Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", System.IO.Path.Combine(Application.persistentDataPath, "other"));
+			Engine.Reset();
+			NewRun();
+			Load("BootScene");
+			Load("MenuDialog");
+			Assert.NotEqual(oldId, Client.Framework.Server.UserIdManager.Instance.userId);
+			Object.FindObjectOfType<Client.Game.View.Dialog.MenuDialog>().Show();
+			Tap("MenuButton6");
+			Tap("inputField");
+			Assert.True(HostUI.Type(password));
+			Tap("decideButton");
+			Engine.Seconds(1f);
+			Tap("okButton");
+			Engine.Seconds(2f);
+			Assert.Equal("TitleScene", Engine.ActiveScene);
+			Restart("BootScene");
+			Assert.Equal(oldId, Client.Framework.Server.UserIdManager.Instance.userId);
+		}
 	}
 }

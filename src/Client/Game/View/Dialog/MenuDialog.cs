@@ -155,6 +155,44 @@ namespace Client.Game.View.Dialog
                     {
                         Application.OpenURL(GameConfig.StoreURL);
                     }),
+                new ButtonData(
+                    5,
+                    "機種変更パスワード発行",
+                    () =>
+                    {
+                        GameSingleton<Framework.Server.DeviceChangeManager>.Instance.CreatePassword(password =>
+                        {
+                            if (string.IsNullOrEmpty(password))
+                            {
+                                SceneSingleton<DialogManager>.Instance.ShowOkDialog("エラー", "パスワードを発行できませんでした");
+                                return;
+                            }
+
+                            deviceChangeShowPasswordDialog.Show(password, null);
+                        });
+                    }),
+                new ButtonData(
+                    6,
+                    "機種変更パスワード入力",
+                    () =>
+                    {
+                        deviceChangeInputPasswordDialog.Show(password =>
+                        {
+                            GameSingleton<Framework.Server.DeviceChangeManager>.Instance.ChangeExecute(password, (success, message) =>
+                            {
+                                SceneSingleton<DialogManager>.Instance.ShowOkDialog(
+                                    "機種変更",
+                                    message,
+                                    () =>
+                                    {
+                                        if (success)
+                                        {
+                                            GameSingleton<Framework.Scene.SceneManager>.Instance.Load("BootScene", 0.25f, "ColorFadeTransition");
+                                        }
+                                    });
+                            });
+                        });
+                    }),
             };
 
             if (PlayerPrefsEx.GetInt(GameConfig.SaveKey.YoyakuPresent.ToString()) == 0)
