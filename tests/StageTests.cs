@@ -122,6 +122,50 @@ namespace Game.Tests
 			Assert.Equal("GIF89a", System.Text.Encoding.ASCII.GetString(gif, 0, 6));
 		}
 
+		/// <summary>Starts the stage with its story already read, and runs it until the player can move.</summary>
+		static void Play(int stage)
+		{
+			PlayerPrefsEx.SetInt("ScriptEngineReadedLabel_GameSceneStage" + stage, 1);
+			StageInfo.Instance.SetForwordStage(stage);
+			StageInfo.Instance.SetCurrentStage(stage);
+			Load("ZombieScene");
+			for (int i = 0; i < 60 && StageState != "Idle"; i++) Engine.Frames(10);
+		}
+
+		/// <summary>Leads the player one tile along the shortest way to the tile.</summary>
+		static void LeadAlongTheRouteTo(Tile goal)
+		{
+			var leader = SceneSingleton<HumanActorManager>.Instance.inputActor;
+			var route = new List<Tile>();
+			leader.routeController.SerchRoute(leader.currentTile, goal, ref route);
+			Lead(route.Count > 1 ? route[1].position : goal.position);
+		}
+
+		[Fact]
+		public void TheBittenFollowTheLeaderIntoTheNextRoom()
+		{
+			// Stage 18: off one corridor, an empty room and two rooms of people; the leader bites in the
+			// smaller and goes on to the empty one. A fixed seed plays the same crowd each run.
+			Random.InitState(1);
+			Play(18);
+			var manager = SceneSingleton<HumanActorManager>.Instance;
+			var leader = manager.inputActor;
+			var rooms = leader.routeController.rooms;
+			var people = rooms.OrderBy(r => r.tiles.Sum(t => t.charaWhiteList.Count)).First(r => r.tiles.Any(t => t.charaWhiteList.Count > 0));
+			for (int i = 0; i < 100 && manager.blackActorList.Count < 2; i++)
+			{
+				LeadAlongTheRouteTo(people.tiles.FirstOrDefault(t => t.charaWhiteList.Count > 0) ?? people.centerTile);
+			}
+			Engine.Seconds(1f);
+			var next = rooms.First(r => r.tiles.All(t => t.charaWhiteList.Count == 0) && r != people);
+			for (int i = 0; i < 100 && leader.currentTile != next.centerTile; i++) LeadAlongTheRouteTo(next.centerTile);
+			var followers = manager.blackActorList.Where(a => a != leader).ToList();
+			Assert.NotEmpty(followers);
+			for (int i = 0; i < 600 && !followers.All(a => next.tiles.Contains(a.currentTile)); i++) Engine.Frame();
+			Assert.Equal("Idle", StageState);
+			Assert.All(followers, a => Assert.Contains(a.currentTile, next.tiles));
+		}
+
 		[Fact]
 		public void TheStageFailsWhenTimeRunsOutWithTooFewInfected()
 		{

@@ -71,7 +71,7 @@ namespace Client.Game.Controller.State
 			{
 				return false;
 			}
-			actor.UpdateTailFollowTile();
+			actor.UpdateTailFollowTile(false);
 			if (actor.currentTile.stopPoint && !actor.currentTile.charaBlackList.Exists(b => b != actor && b.currentState == HumanActor.State.Idle))
 			{
 				actor.ChangeState(HumanActor.State.Idle);
