@@ -167,6 +167,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheZombiesPlacedOnTheMapCountAndFollow()
+		{
+			// Stage 40 places four zombies beside the player's in the corridor, and an empty room off it.
+			Random.InitState(1);
+			Play(40);
+			var manager = SceneSingleton<HumanActorManager>.Instance;
+			var leader = manager.inputActor;
+			var placed = manager.blackActorList.Where(a => a != leader).ToList();
+			Assert.Equal(4, placed.Count);
+			Assert.Equal(5, manager.GetBlackCount());
+			var empty = leader.routeController.rooms.First(r => r.tiles.All(t => t.charaWhiteList.Count == 0));
+			for (int i = 0; i < 100 && leader.currentTile != empty.centerTile; i++) LeadAlongTheRouteTo(empty.centerTile);
+			for (int i = 0; i < 600 && !placed.All(a => empty.tiles.Contains(a.currentTile)); i++) Engine.Frame();
+			Assert.All(placed, a => Assert.Contains(a.currentTile, empty.tiles));
+		}
+
+		[Fact]
 		public void TheStageFailsWhenTimeRunsOutWithTooFewInfected()
 		{
 			// Stage 23 starts with one zombie and asks for three.

@@ -1499,6 +1499,7 @@ namespace Client.Game.Scene.Zombie
 									}
 									else
 									{
+										SceneSingleton<HumanActorManager>.Instance.AddActor(actor);
 										SceneSingleton<HumanActorManager>.Instance.AddBlackActor(actor);
 									}
 								}
