@@ -120,6 +120,10 @@ namespace Game.Tests
 			while (!GameObject.Find("preview0").GetComponent<UniGifImageCustom>().loaded && System.DateTime.Now < until) Engine.Frame();
 			var gif = System.IO.File.ReadAllBytes(System.IO.Path.Combine(Application.persistentDataPath, "RecordGif0.gif"));
 			Assert.Equal("GIF89a", System.Text.Encoding.ASCII.GetString(gif, 0, 6));
+			// The preview plays the clip's frames in the record frame.
+			Engine.Seconds(2f);
+			Assert.DoesNotContain(Engine.TakeLog(), line => line.StartsWith("[Exception]"));
+			Assert.NotNull(GameObject.Find("preview0").GetComponent<RawImage>().texture);
 		}
 
 		/// <summary>Starts the stage with its story already read, and runs it until the player can move.</summary>
