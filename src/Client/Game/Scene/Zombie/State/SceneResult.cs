@@ -100,9 +100,9 @@ namespace Client.Game.Scene.Zombie.State
 									int exitCount = 0;
 									if (result)
 									{
-										// The player's own actor is excluded, so a clear with 10
-										// black actors adds 9 to the total.
-										PlayerPrefsEx.AddInt(GameConfig.SaveKey.TotalInfectCount.ToString(), SceneSingleton<HumanActorManager>.Instance.GetBlackCount() -1, true);
+										// The zombies there at the start are excluded, so a clear with 10
+										// black actors, the player's alone at the start, adds 9 to the total.
+										PlayerPrefsEx.AddInt(GameConfig.SaveKey.TotalInfectCount.ToString(), SceneSingleton<HumanActorManager>.Instance.GetBlackCount() - (entity.humanTotalCount - entity.firstWhiteCount), true);
 										if (entity.stageClearStatus == StageInfo.Result.Open)
 										{
 											// A first clear (status Open) rewards every other

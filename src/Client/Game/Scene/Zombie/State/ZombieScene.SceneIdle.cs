@@ -118,8 +118,8 @@ namespace Client.Game.Scene.Zombie.State
 
 					entity.stageClearStatus = Singleton<StageInfo>.Instance.GetResult(entity.currentStage);
 
-					// 感染者数
-					int subtractCount = SceneSingleton<HumanActorManager>.Instance.GetBlackCount() - 1;
+					// 感染者数 (the zombies there at the start, the player's and those the map placed, are not)
+					int subtractCount = SceneSingleton<HumanActorManager>.Instance.GetBlackCount() - (entity.humanTotalCount - entity.firstWhiteCount);
 
 					// 感染割合
 					int infectionPercent = entity.firstWhiteCount == 0 ? 100 : (100 * subtractCount / entity.firstWhiteCount);
