@@ -70,6 +70,13 @@ static class Program
 				HostInput.Drag(Number(numbers[0]), Number(numbers[1]), Number(numbers[2]), Number(numbers[3]));
 				while (HostInput.Pending) Engine.Frame();
 				break;
+			case "pinch":
+				// Nothing is drawn: the pinch reports the zoom it leaves, the main camera's size.
+				float size = Camera.main != null ? Camera.main.orthographicSize : 0f;
+				HostInput.Pinch(Number(numbers[0]), Number(numbers[1]), Number(numbers[2]), Number(numbers[3]));
+				while (HostInput.Pending) Engine.Frame();
+				if (Camera.main != null) Console.WriteLine("camera size " + size.ToString("0.00", CultureInfo.InvariantCulture) + " -> " + Camera.main.orthographicSize.ToString("0.00", CultureInfo.InvariantCulture));
+				break;
 			case "release":
 				HostInput.Release();
 				Engine.Frames(2);

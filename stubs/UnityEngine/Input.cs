@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Input: the touch and keys that the host (player/ or a test) feeds
+// Stand-in for the Unity engine's Input: the touches and keys that the host (player/ or a test) feeds
 // through Headless.HostInput, one change a frame.
 using System.Collections.Generic;
 
@@ -44,27 +44,31 @@ namespace UnityEngine
 			s_KeysDown.Clear();
 		}
 
-		internal static void Press(Vector2 p)
+		internal static void Press(params Vector2[] points)
 		{
 			s_Touches.Clear();
-			s_Touches.Add(new Touch { position = p, phase = TouchPhase.Began });
+			foreach (var p in points) s_Touches.Add(new Touch { position = p, phase = TouchPhase.Began });
 		}
 
-		internal static void Move(Vector2 p)
+		internal static void Move(params Vector2[] points)
 		{
-			if (s_Touches.Count == 0) return;
-			var t = s_Touches[0];
-			t.position = p;
-			t.phase = TouchPhase.Moved;
-			s_Touches[0] = t;
+			for (int i = 0; i < s_Touches.Count && i < points.Length; i++)
+			{
+				var t = s_Touches[i];
+				t.position = points[i];
+				t.phase = TouchPhase.Moved;
+				s_Touches[i] = t;
+			}
 		}
 
 		internal static void Release()
 		{
-			if (s_Touches.Count == 0) return;
-			var t = s_Touches[0];
-			t.phase = TouchPhase.Ended;
-			s_Touches[0] = t;
+			for (int i = 0; i < s_Touches.Count; i++)
+			{
+				var t = s_Touches[i];
+				t.phase = TouchPhase.Ended;
+				s_Touches[i] = t;
+			}
 		}
 
 		internal static void Key(KeyCode key) { s_KeysDown.Add(key); }
@@ -93,6 +97,19 @@ namespace Headless
 			}
 		}
 
+		/// <summary>Two fingers touch on either side of the point, the given distance apart, and move to the second distance over a few frames, still held.</summary>
+		public static void Pinch(float x, float y, float from, float to)
+		{
+			const int steps = 5;
+			for (int i = 0; i <= steps; i++)
+			{
+				float half = (from + (to - from) * i / steps) * 0.5f;
+				var fingers = new[] { new Vector2(x - half, y), new Vector2(x + half, y) };
+				Input.s_Queue.Enqueue(i == 0 ? () => Input.Press(fingers) : () => Input.Move(fingers));
+			}
+		}
+
+		/// <summary>Lifts every finger.</summary>
 		public static void Release() { Input.s_Queue.Enqueue(Input.Release); }
 
 		public static void Key(KeyCode key) { Input.s_Queue.Enqueue(() => Input.Key(key)); }
