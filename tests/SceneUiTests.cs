@@ -172,6 +172,9 @@ namespace Game.Tests
 			Tap("okButton");
 			Engine.Seconds(2f);
 			Assert.Equal("TitleScene", Engine.ActiveScene);
+			Load("MenuDialog");
+			Object.FindObjectOfType<Client.Game.View.Dialog.MenuDialog>().Show();
+			Assert.Equal("ユーザーID : " + oldId, GameObject.Find("userIdText").GetComponent<Text>().text);
 			Restart("BootScene");
 			Assert.Equal(oldId, Client.Framework.Server.UserIdManager.Instance.userId);
 		}

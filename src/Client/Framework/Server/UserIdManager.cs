@@ -66,8 +66,6 @@ namespace Client.Framework.Server
                         userId = strArray[1];
 
                         Debug.Log("UserIdController : [New Create User] = " + userId);
-                        // Saves the ID to PlayerPrefsEx; the in-memory userId was already set on
-                        // the line above.
                         UpdateUserId(userId);
 
                         initalized = true;
@@ -93,6 +91,7 @@ namespace Client.Framework.Server
 
         public void UpdateUserId(string userId)
         {
+            this.userId = userId;
             PlayerPrefsEx.SetString(SaveKey.UserId.ToString(), userId, true);
         }
 
