@@ -59,6 +59,30 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ASecondLoadDuringTheFadeOutLoadsOnce()
+		{
+			var manager = GameSingleton<SceneManager>.Instance;
+			manager.Load("NextScene", 0.25f);
+			Engine.Frames(5);
+			manager.Load("NextScene", 0.25f);
+			Engine.Frame();
+			Assert.Equal("NextScene", Engine.ActiveScene);
+			var placed = new GameObject("placed");
+			Engine.Seconds(0.3f);
+			Assert.True(placed != null);
+		}
+
+		[Fact]
+		public void AFadeOutBeforeAnyLoadOnlyCoversTheScreen()
+		{
+			var manager = GameSingleton<SceneManager>.Instance;
+			manager.FadeOut(0.25f);
+			Engine.Seconds(0.3f);
+			Assert.DoesNotContain(Engine.TakeLog(), line => line.StartsWith("[Error]"));
+			Assert.True(manager.GetTransition("ColorFadeTransition").gameObject.activeSelf);
+		}
+
+		[Fact]
 		public void StageInfoKeepsProgressAcrossARestart()
 		{
 			var info = new StageInfo();

@@ -284,10 +284,11 @@ namespace Headless
 
 		// ---- scenes ----
 
-		/// <summary>Loads a scene by name: at the end of the frame when called from one, else at once.</summary>
+		/// <summary>Loads a scene by name: at the end of the frame when called from one, else at once; no name is an error, as in Unity.</summary>
 		public static void LoadScene(string name)
 		{
-			if (s_InFrame) s_PendingScene = name;
+			if (string.IsNullOrEmpty(name)) Debug.LogError("Cannot load scene: Invalid scene name (empty string) and invalid build index -1");
+			else if (s_InFrame) s_PendingScene = name;
 			else LoadSceneNow(name);
 		}
 

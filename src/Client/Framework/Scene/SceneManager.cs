@@ -70,11 +70,12 @@ namespace Client.Framework.Scene
 		{
 			targetSceneName = targetScene;
 			// steped stays FadeOut only while a fade-out runs, so a Load during one loads at once
-			// instead of fading again.
+			// instead of fading again; the emptied target lets that fade-out end without loading.
 			if (steped != Step.FadeOut) {
 				FadeOut(fade_time, transitionName);
 			} else {
 				_loadScene ();
+				targetSceneName = string.Empty;
 			}
 		}
 
@@ -153,9 +154,9 @@ namespace Client.Framework.Scene
 				}
 			}
 			
-			// After a finished fade-in the target is empty, so a plain fade-out only covers the
-			// screen; the overlay stays active until the next FadeIn.
-			if(targetSceneName != string.Empty)
+			// Before any Load, and after a finished fade-in, the target is null or empty, so a plain
+			// fade-out only covers the screen; the overlay stays active until the next FadeIn.
+			if(!string.IsNullOrEmpty(targetSceneName))
 			{
 				_loadScene();
 			}
