@@ -131,6 +131,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void GemsAddedOrSetBeforeInitializeKeepTheSavedOnes()
+		{
+			var gems = GameSingleton<GemManager>.Instance;
+			gems.Initialize("bundle");
+			gems.Add(10, freeGems: false);
+			Restart();
+			gems = GameSingleton<GemManager>.Instance;
+			gems.Add(5);
+			Assert.Equal(15, gems.Gems);
+			Restart();
+			gems = GameSingleton<GemManager>.Instance;
+			gems.Set(4, true);
+			Assert.Equal(14, gems.Gems);
+		}
+
+		[Fact]
 		public void StageProgressCountsResultsPerStageInAReleaseBuild()
 		{
 			Environment.SetEnvironmentVariable("UNITY_DEVELOPMENT_BUILD", "0");

@@ -1,6 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
 using Client.Framework.Core;
 using Client.Framework.Localization;
 using Client.Framework.Server;
@@ -22,6 +26,7 @@ namespace Game.Tests
 
 		GameServer server = new GameServer();
 		readonly List<string> devices = new List<string>();
+		readonly List<HttpListener> listeners = new List<HttpListener>();
 
 		public ServerTests()
 		{
@@ -31,6 +36,7 @@ namespace Game.Tests
 		void IDisposable.Dispose()
 		{
 			server.Stop();
+			listeners.ForEach(l => l.Close());
 			Environment.SetEnvironmentVariable("UNITY_HOST_MAP", null);
 			Dispose();
 			foreach (var dir in devices) try { Directory.Delete(dir, true); } catch (IOException) { }
@@ -51,6 +57,32 @@ namespace Game.Tests
 			server.Stop();
 			server = new GameServer();
 			Environment.SetEnvironmentVariable("UNITY_HOST_MAP", "studio.example=127.0.0.1:" + server.Start());
+		}
+
+		/// <summary>Sends the game's requests to a server that answers each listed path with its text, and any other with a 404.</summary>
+		void AnswerOnly(Dictionary<string, string> replies)
+		{
+			var probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			var listener = new HttpListener();
+			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+			listener.Start();
+			listeners.Add(listener);
+			Task.Run(async () =>
+			{
+				while (listener.IsListening)
+				{
+					var context = await listener.GetContextAsync();
+					bool known = replies.TryGetValue(context.Request.Url.AbsolutePath, out string reply) && reply != null;
+					context.Response.StatusCode = known ? 200 : 404;
+					byte[] body = Encoding.UTF8.GetBytes(known ? reply : "not found");
+					context.Response.OutputStream.Write(body, 0, body.Length);
+					context.Response.Close();
+				}
+			});
+			Environment.SetEnvironmentVariable("UNITY_HOST_MAP", "studio.example=127.0.0.1:" + port);
 		}
 
 		static ProbeScene StartScene()
@@ -120,6 +152,28 @@ namespace Game.Tests
 			DeviceChangeManager.Instance.ChangeExecute(password, (ok, m) => results.Add((ok, m)));
 			Engine.Frames(4);
 			Assert.Equal((false, "パスワードが違います"), results[2]);
+		}
+
+		[Theory]
+		[InlineData("maintenance", "value=25", "ok")]
+		[InlineData("value=u1", null, "ok")]
+		[InlineData("value=u1", "maintenance", "ok")]
+		[InlineData("value=u1", "value=25", null)]
+		public void DeviceChangeReportsAFailedStepAndKeepsThisDevicesUser(string execute, string balance, string delete)
+		{
+			StartScene();
+			string id = UserIdManager.Instance.userId;
+			AnswerOnly(new Dictionary<string, string>
+			{
+				["/api/common/devicechangeexecute.php"] = execute,
+				["/api/common/getgembalance.php"] = balance,
+				["/api/common/devciechangedelete.php"] = delete,
+			});
+			var results = new List<bool>();
+			DeviceChangeManager.Instance.ChangeExecute("12345678", (ok, m) => results.Add(ok));
+			Engine.Frames(4);
+			Assert.Equal(new[] { false }, results);
+			Assert.Equal(id, UserIdManager.Instance.userId);
 		}
 
 		[Fact]

@@ -31,6 +31,7 @@ namespace Client.Framework.Server
         {
             if (!initialized)
             {
+                onComplete(string.Empty);
                 return;
             }
 
@@ -86,6 +87,7 @@ namespace Client.Framework.Server
         {
             if (!initialized)
             {
+                onComplete(false, "エラーが発生しました。機種変更を中断します。");
                 return;
             }
 
@@ -122,9 +124,12 @@ namespace Client.Framework.Server
                     string gemurl = string.Format("{0}{1}", "https://studio.example/api/", "common/getgembalance.php");
                     Restful.Instance.POST(gemurl, post, (coinwww) =>
                     {
+                        if (!string.IsNullOrEmpty(coinwww.error) || coinwww.text.IndexOf("value=") < 0)
+                        {
+                            onComplete(false, "エラーが発生しました。機種変更を中断します。");
+                            return;
+                        }
                         string[] strArray2 = coinwww.text.Split('=');
-                        // A malformed balance reply throws here, and the callback is never
-                        // invoked.
                         int gems = int.Parse(strArray2[1]);
 
                         // 成功したらデータを削除する
@@ -132,8 +137,7 @@ namespace Client.Framework.Server
                         string deleteURL = string.Format("{0}{1}", "https://studio.example/api/", "common/devciechangedelete.php");
                         Restful.Instance.POST(deleteURL, post, (deletewww) =>
                         {
-                            // The local user ID and gems change only after the delete succeeds. On
-                            // a delete failure onComplete is never called.
+                            // The local user ID and gems change only after the delete succeeds.
                             if (string.IsNullOrEmpty(deletewww.error))
                             {
                                 // ユーザーID設定
@@ -143,8 +147,16 @@ namespace Client.Framework.Server
 
                                 onComplete(true, "機種変更に成功しました。再起動します。");
                             }
+                            else
+                            {
+                                onComplete(false, "エラーが発生しました。機種変更を中断します。");
+                            }
                         });
                     });
+                }
+                else
+                {
+                    onComplete(false, "エラーが発生しました。機種変更を中断します。");
                 }
             });
         }

@@ -57,6 +57,8 @@ namespace Client.Framework.Server
         /// </summary>
         public void Set(int value, bool freeGem, bool updateServer = true)
         {
+            // Loads stored values first if not yet initialized, so the kept side is the saved one.
+            Initialize(bundleId);
             int freeSum = freeGem ? value : _freeGems;
             int purchaseSum = freeGem ? _gems : value;
             _Set(purchaseSum, freeSum, updateServer);
@@ -70,6 +72,8 @@ namespace Client.Framework.Server
         /// </summary>
         public void Add(int value, bool freeGems = true, bool updateServer = true)
         {
+            // Loads stored values first if not yet initialized, so the sums start from them.
+            Initialize(bundleId);
             int sum = _gems;
             int freeSum = _freeGems;
             if (value < 0)
@@ -122,6 +126,7 @@ namespace Client.Framework.Server
         {
             if (!initialized)
             {
+                onComplete(0);
                 return;
             }
 
