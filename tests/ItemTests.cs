@@ -209,5 +209,29 @@ namespace Game.Tests
 			vars.Load(master);
 			Assert.Equal(4, vars.IntParse("$stage$"));
 		}
+
+		[Fact]
+		public void ScriptVarExpandsAFloatVariable()
+		{
+			var master = new ScriptVarMaster();
+			master.Load("[{\"key\":\"delay\",\"type\":\"Float\",\"value\":\"0.5\"}]");
+			var vars = SceneSingleton<ScriptVar>.Instance;
+			vars.Load(master);
+			Assert.Equal(0.5f, vars.FloatParse("$delay$"));
+		}
+
+		[Fact]
+		public void AScriptRowPlaysAnotherLabelWhoseEndEndsTheSequence()
+		{
+			var commands = new ScriptCommandMaster();
+			commands.Load("[{\"command\":\"Label\",\"arg1\":\"A\"},{\"command\":\"PlayLabel\",\"arg1\":\"B\"},"
+				+ "{\"command\":\"Label\",\"arg1\":\"B\"},{\"command\":\"ClearFlag\",\"arg1\":\"B\"},{\"command\":\"End\"}]");
+			var engine = SceneSingleton<ScriptEngine>.Instance;
+			engine.Initialize(Engine.BuildSceneObject<Client.Game.View.Scripts.ScriptEngineContainer>(), commands, new ScriptVarMaster());
+			int ended = 0;
+			engine.Play("A", () => ended++);
+			Assert.Equal(1, engine.GetClearFlagCount("B"));
+			Assert.Equal(1, ended);
+		}
 	}
 }

@@ -9,6 +9,7 @@ namespace Client.Framework.Scripts
     [System.Serializable]
     public class ScriptData
     {
+        [System.Serializable]
         public class Param
         {
             public string command;

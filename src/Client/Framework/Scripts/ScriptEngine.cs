@@ -62,7 +62,7 @@ namespace Client.Framework.Scripts
 			CustumExecute,
 			AllHideCell,
 			HideCell,
-			llSlidable,
+			AllSlidable,
 			SetSlidableCell,
 			WaitSlide,
 			WaitErace,
@@ -208,11 +208,12 @@ namespace Client.Framework.Scripts
 			string nextScene = ScriptVar.Instance.ReplaceString (script.arg1);
 			GameSingleton<SceneManager>.Instance.Load (nextScene);
 		}
-		private void PlayLabel(ScriptCommandModel script, Action onEnded)
+		private void PlayLabel(ScriptCommandModel script)
 		{
 			_Dump(script);
 			string label = ScriptVar.Instance.ReplaceString (script.arg1);
-			Play (label, onEnded);
+			// The jumped-to sequence keeps the running one's onEnded.
+			Play (label, this.onEnded);
 		}
 		private void ClearFlag(ScriptCommandModel script)
 		{
@@ -476,7 +477,7 @@ namespace Client.Framework.Scripts
 		private void Bgm(ScriptCommandModel script)
 		{
 			_Dump(script);
-		   GameSingleton<SoundManager>.Instance.PlayBGM(script.arg1, false);
+		   GameSingleton<SoundManager>.Instance.PlayBGM(ScriptVar.Instance.ReplaceString (script.arg1), false);
 			Finish ();
 		}
 		

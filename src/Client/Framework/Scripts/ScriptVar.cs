@@ -252,8 +252,8 @@ namespace Client.Framework.Scripts
 
         /// <summary>
         /// Replaces each $key$ with the variable's value, for example "$gold$G" with gold 5 gives
-        /// "5G". Int variables are looked up first; any other key, floats included, goes through
-        /// GetString and becomes empty.
+        /// "5G". Int variables are looked up first, then floats; any other key goes through
+        /// GetString, and an unknown one becomes empty. An unclosed $ is kept as text.
         /// </summary>
         public string ReplaceString(string text)
         {
@@ -282,15 +282,24 @@ namespace Client.Framework.Scripts
                         ret += text.Substring(currentIndex, dotIndex - currentIndex);
                     }
 
-                    // The text must close every $ with a second $. Without it termIndex is -1 and
-                    // Substring throws in builds where the assert is stripped.
+                    // The text must close every $ with a second $; Debug.Assert only logs, so an
+                    // unclosed one is kept with the rest of the text as it is.
                     int termIndex = text.IndexOf("$", dotIndex + 1);
                     Debug.Assert(termIndex != -1, "Assert Failed!!");
+                    if (termIndex == -1)
+                    {
+                        ret += text.Substring(dotIndex);
+                        break;
+                    }
 
                     string key = text.Substring(dotIndex + 1, termIndex - dotIndex - 1);
                     if (IsInt(key))
                     {
                         ret += GetInt(key);
+                    }
+                    else if (IsFloat(key))
+                    {
+                        ret += GetFloat(key);
                     }
                     else
                     {
