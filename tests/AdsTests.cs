@@ -86,6 +86,9 @@ namespace Game.Tests
 			dialog.Show(3, 1, results.Add);
 			Assert.False(ButtonOf(dialog, "movieButton").interactable);
 			Assert.Equal("Video in 2 stages", dialog.transform.Find("movieCountText").GetComponent<Text>().text);
+			PlayerPrefsEx.SetInt(GameConfig.SaveKey.MovieInterval.ToString(), 0);
+			dialog.Show(3, 1, results.Add);
+			Assert.True(ButtonOf(dialog, "movieButton").interactable);
 
 			dialog.OnClickMovieFastButton();
 			dialog.OnClickNormalButton();

@@ -108,6 +108,15 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheShopShowsAProductsOwnCommentBeforeItsItemsComment()
+		{
+			Engine.BuildSceneObject<ShopDialog>().Show(null);
+			Text Comment(string row) => GameObject.Find(row).GetComponentsInChildren<Text>().Single(t => t.name == "commentText");
+			Assert.Equal("ショップで購入したハートです", Comment("ShopItemButton1").text);
+			Assert.Equal("ショップで使えるコイン", Comment("ShopItemButton0").text);
+		}
+
+		[Fact]
 		public void GachaListsOpenGachasAndDrawsByWeight()
 		{
 			var gacha = new GameObject("gacha").AddComponent<GachaController>();

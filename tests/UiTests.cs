@@ -86,6 +86,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void FailedAndHeartHealDialogsShownWithoutACallbackTakeTheirButtons()
+		{
+			var failed = Engine.BuildSceneObject<FailedDialog>();
+			failed.Show();
+			failed.OnClickRetry();
+			var heal = Engine.BuildSceneObject<HeartHealDialog>();
+			heal.Show();
+			heal.OnClickCancel();
+			Assert.True(failed.IsActive() && heal.IsActive());
+		}
+
+		[Fact]
 		public void GameDialogsOpenFromShowAndReportTheButtonPressed()
 		{
 			var answers = new List<string>();

@@ -165,12 +165,12 @@ namespace Client.Game.Dialog
                     text = itemModel.name;
                 }
 
-                // Name and comment fall back in opposite orders: the product name wins over the
-                // item name, but the item comment wins over the product comment.
-                string text2 = itemModel.comment;
+                // Name and comment fall back in the same order: the product's own wins over the
+                // item's.
+                string text2 = itemProduct.comment;
                 if (string.IsNullOrEmpty(text2))
                 {
-                    text2 = itemProduct.comment;
+                    text2 = itemModel.comment;
                 }
 
                 bool isLimit = false;

@@ -38,8 +38,8 @@ namespace Client.Game.View.Dialog
         #region private field
         
 		/// <summary>
-		/// Show overwrites this with its argument, so calling Show() with the default null makes
-		/// any button click throw.
+		/// Show overwrites this with its argument, or with one that does nothing when Show() is
+		/// called with the default null.
 		/// </summary>
 		private Action<Result> onSelected = (Result result)=>{};
         #endregion private field
@@ -56,7 +56,7 @@ namespace Client.Game.View.Dialog
 		
         public void Show(Action<Result> onClosed = null)
         {
-            onSelected = onClosed;
+            onSelected = onClosed ?? ((_) => { });
         	base.Show(null);
         }
         

@@ -61,8 +61,7 @@ namespace Client.Game.View.Dialog
             gemButton.interactable = isEnoughMoney;
             gemButton.GetComponent<Image>().raycastTarget = isEnoughMoney;
 
-            // A null callback, which is the default, makes every button click throw.
-            onSelected = onClosed;
+            onSelected = onClosed ?? ((_) => { });
         	base.Show(null);
         }
         

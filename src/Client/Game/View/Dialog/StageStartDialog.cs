@@ -56,6 +56,7 @@ namespace Client.Game.View.Dialog
 #else
             int restSkipFastStart = PlayerPrefsEx.GetInt(GameConfig.SaveKey.MovieInterval.ToString(), 0);
             this.movieCountText.text = GameSingleton<LocalizeManager>.Instance.GetText("STAGE_SELECT_DIALOG_BTN_MOVIE");
+            this.movieButton.interactable = true;
             if (!com.norriria.gameworks.SingletonMono<com.norriria.gameworks.GameworksAdMgr>.Instance.GetRewardPlugin().IsVideoAdAvaliable() || restSkipFastStart > 0)
             {
                 this.movieButton.interactable = false;
