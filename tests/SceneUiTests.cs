@@ -6,6 +6,7 @@ using Client.Framework.UI.Dialog;
 using Client.Game;
 using Client.Game.Controller.Actors;
 using Client.Game.Controller.Infection;
+using DG.Tweening;
 using Headless;
 using UnityEngine;
 using UnityEngine.UI;
@@ -130,6 +131,22 @@ namespace Game.Tests
 			Assert.Equal(1, StageInfo.Instance.GetForwordStage());
 			Assert.Equal(1, StageInfo.Instance.GetCurrentStage());
 			Assert.Null(GameObject.Find("進捗Reset"));
+		}
+
+		[Fact]
+		public void TweensGoOnWhereTheyStoppedWhenTheAppComesBack()
+		{
+			Load("TitleScene");
+			var moved = new GameObject("moved").transform;
+			moved.DOMoveX(10f, 2f);
+			Engine.Seconds(1f);
+			float x = moved.position.x;
+			Engine.SendToAll("OnApplicationPause", true);
+			Engine.Seconds(1f);
+			Assert.Equal(x, moved.position.x);
+			Engine.SendToAll("OnApplicationPause", false);
+			Engine.Frame();
+			Assert.InRange(moved.position.x, x, 10f);
 		}
 
 		[Fact]

@@ -40,6 +40,8 @@ namespace DG.Tweening
 
 		public static void PauseAll() { foreach (var t in s_Tweens) t.playing = false; }
 
+		public static void PlayAll() { foreach (var t in s_Tweens) t.playing = true; }
+
 		/// <summary>Rewinds every tween to its start and plays it again.</summary>
 		public static void RestartAll() { foreach (var t in s_Tweens.ToArray()) if (t.parent == null) t.Restart(); }
 

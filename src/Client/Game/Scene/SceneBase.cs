@@ -74,7 +74,7 @@ namespace Client.Game.Scene
                 {
                     return;
                 }
-                DOTween.RestartAll();
+                DOTween.PlayAll();
 
                 // If booting never completed, for example because the app was paused mid-boot, the
                 // full start-up is retried. Otherwise only the lighter Boot resume runs.
