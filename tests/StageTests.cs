@@ -188,6 +188,27 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AMapOfOneSharedTilesetFillsTheLayersThatMatchAndIsDeletedWhole()
+		{
+			var map = new Client.Framework.Tiled.TiledMap();
+			map.tilesets.Add(new Client.Framework.Tiled.Tileset { name = "tiles" });
+			map.layers.Add(new Client.Framework.Tiled.Layer { name = "bg", width = 1, height = 1, data = { 1 } });
+			map.layers.Add(new Client.Framework.Tiled.Layer { name = "chara", width = 2, height = 1, data = { 2, 0 } });
+			var container = Engine.BuildSceneObject<Client.Game.View.Tiled.MapContainer>();
+			var layers = new List<Client.Game.View.Tiled.Map2DLayer>();
+			foreach (var name in new[] { "chara", "shadow" })
+			{
+				layers.Add(Engine.BuildSceneObject<Client.Game.View.Tiled.Map2DLayer>());
+				layers[layers.Count - 1].name = name;
+			}
+			Set(container, "mapLayerList", layers);
+			container.CreateWorldFromTiledMap(map, Color.white);
+			Assert.Single(layers[0].GetTileChipList());
+			container.DeleteWorld();
+			Assert.Empty(layers[0].GetTileChipList());
+		}
+
+		[Fact]
 		public void TheStageFailsWhenTimeRunsOutWithTooFewInfected()
 		{
 			// Stage 23 starts with one zombie and asks for three.

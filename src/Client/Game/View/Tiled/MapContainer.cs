@@ -93,11 +93,13 @@ namespace Client.Game.View.Tiled
                     if (mapLayerList [i].gameObject.name != tiledMap.layers [j].name) {
                         continue;
                     }
-                    // The tileset is taken at the same index as the Tiled layer, so the map's
-                    // tilesets must be listed in layer order.
+                    // The tileset is the one that holds the layer's tiles: the last one (Tiled lists
+                    // them by firstgid) whose firstgid is at or below the layer's first tile.
+                    int gid = tiledMap.layers [j].data.Find (id => id > 0);
+                    var tileset = tiledMap.tilesets.FindLast (t => t.firstgid <= gid) ?? tiledMap.tilesets [0];
                     mapLayerList [i].CreateSpriteFromTiledMap (tiledMap
                                                              , tiledMap.layers [j].name
-                                                             , tiledMap.tilesets [j].name
+                                                             , tileset.name
                                                              , color);
                     break;
                 }
@@ -112,7 +114,10 @@ namespace Client.Game.View.Tiled
         public void DeleteWorld ()
         {
             foreach (var layer in mapLayerList) {
-                layer.DestroySprite ();
+                // A layer that no Tiled layer filled has no sprites to destroy.
+                if (layer.GetTileChipList () != null) {
+                    layer.DestroySprite ();
+                }
             }
         }
 
