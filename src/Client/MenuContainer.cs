@@ -68,6 +68,7 @@ namespace Client
             this._UpdateSound("SE", (int)ButtonType.SE, GameSingleton<SoundManager>.Instance.volume.SE);
             this._UpdateVibration(PlayerPrefsEx.GetInt(Client.Game.GameConfig.SaveKey.Vibration.ToString(), 0));
             this._UpdateInputType(PlayerPrefsEx.GetInt(Client.Game.GameConfig.SaveKey.InputArrowType.ToString(), 0));
+            this._UpdateArrow(PlayerPrefsEx.GetInt(Client.Game.GameConfig.SaveKey.ActorArrowDisp.ToString(), 0));
         }
 
         public void OnMenuButton()
@@ -80,6 +81,7 @@ namespace Client
             this._UpdateSound("SE", (int)ButtonType.SE, GameSingleton<SoundManager>.Instance.volume.SE);
             this._UpdateVibration(PlayerPrefsEx.GetInt(Client.Game.GameConfig.SaveKey.Vibration.ToString(), 0));
             this._UpdateInputType(PlayerPrefsEx.GetInt(Client.Game.GameConfig.SaveKey.InputArrowType.ToString(), 0));
+            this._UpdateArrow(PlayerPrefsEx.GetInt(Client.Game.GameConfig.SaveKey.ActorArrowDisp.ToString(), 0));
         }
 
 

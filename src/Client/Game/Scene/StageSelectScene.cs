@@ -203,7 +203,7 @@ namespace Client.Game.Scene {
         if (forwardStage >= 20) {
           collectionButton.SetActive(true);
           // 図鑑解放演出
-          if (Framework.Core.SceneSingleton<Framework.Scripts.ScriptEngine>.Instance.GetClearFlagCount("StageSelectSceneStage10") == 0
+          if (Framework.Core.SceneSingleton<Framework.Scripts.ScriptEngine>.Instance.GetClearFlagCount(labelName) == 0
             && Framework.Core.SceneSingleton<Framework.Scripts.ScriptEngine>.Instance.IsExistLabel(labelName) )
           {
             SingletonMono<GameAdManager>.Instance.RemoveBanner();

@@ -270,6 +270,8 @@ namespace Client.Game.Scene
 						this.step = 1;
 						global::Client.Framework.Core.PlayerPrefsEx.SetInt(ZombieScene.SaveKey.SelectPlayer.ToString(), 0, true);
 					}
+					// A press that is not taken now is dropped, not kept for when the lockout ends.
+					this.clickStartButton = false;
 				}
 				break;
 

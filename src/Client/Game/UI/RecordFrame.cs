@@ -171,7 +171,8 @@ namespace Client.Game.UI
 
             selectIndex = -1;
             replaceGifIndex = -1;
-            closeButton.SetActive(true);
+            // Kept hidden while the first-time confirmation above is still open.
+            closeButton.SetActive(PlayerPrefsEx.GetInt(GameConfig.SaveKey.ReplayMode.ToString(), 0) != 0);
             tweetButton.SetActive(false);
 
             selectFrame.gameObject.SetActive(false);

@@ -58,8 +58,9 @@ namespace Client.Game.View.Scripts
         }
 
 		/// <summary>
-		/// arg2 names a scene object and arg3 the message sent to it; onFinished runs here only
-		/// when arg1 is "Imidiate", otherwise the receiver is left to finish the step.
+		/// arg2 names a scene object and arg3 the message sent to it; onFinished runs here when
+		/// arg1 is "Imidiate" or no such object is there, otherwise the receiver is left to finish
+		/// the step.
 		/// </summary>
 		public virtual void CustumExecute(ScriptCommandModel script, Action onFinished)
         {
@@ -72,7 +73,7 @@ namespace Client.Game.View.Scripts
                 // has a method with this name.
                 g.SendMessage(f);
             }
-            if (script.arg1 == "Imidiate")
+            if (script.arg1 == "Imidiate" || g == null)
             {
                 onFinished();
             }
@@ -113,8 +114,11 @@ namespace Client.Game.View.Scripts
 
             Debug.Assert(g != null, "Assert Failed!!");
 
-            // Reusing a name overwrites the entry without returning the earlier object to the
-            // pool.
+            // Reusing a name returns the earlier object to the pool before the entry is replaced.
+            if (objectDict.ContainsKey(objectName))
+            {
+                ObjectPool.Instance.DestroyPool(objectDict[objectName]);
+            }
             objectDict[objectName] = g;
             g.transform.SetParent(objectRoot);
             g.transform.localPosition = Vector3.zero;

@@ -210,6 +210,7 @@ namespace Client.Game.View.UI
                         // about 3 seconds after the delay, with a sound on each step.
                         if (interval >= 0.033333335f)
                         {
+                            interval = 0.0f;
                             ++currentPoint;
                             --addPoint;
 
@@ -243,6 +244,7 @@ namespace Client.Game.View.UI
 
             currentPoint += addPoint;
             addPoint = 0;
+            step = Step.Idle;
 
             currentPointText.text = currentPoint.ToString();
             getPointText.text = addPoint.ToString();

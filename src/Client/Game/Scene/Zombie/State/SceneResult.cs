@@ -80,7 +80,7 @@ namespace Client.Game.Scene.Zombie.State
 									{
 										if(PlayerPrefsEx.GetInt(GameConfig.SaveKey.AndroidReview.ToString(), 0) == 0)
 										{
-											reviewDialog = false;
+											reviewDialog = true;
 											entity.reviewDialog.Show(()=>{
 												PlayerPrefsEx.SetInt(GameConfig.SaveKey.AndroidReview.ToString() , 1, true);
 												Application.OpenURL(GameConfig.StoreURL);
