@@ -112,23 +112,57 @@ namespace Game.Tests
 			Assert.Equal(2, pc.board.GetCell(new Vector2(5, 8)).JellyLevel());
 		}
 
-		[Fact]
-		public void RunsReachingTheLastColumnAndRowMatch()
+		/// <summary>A field over the whole 11 by 11 board, each cell holding the piece that tiledId gives it (no line of three unless placed), and its logic.</summary>
+		static (BoardController board, Logic logic) FullBoard(System.Func<int, int, int> tiledId = null)
 		{
 			var board = new BoardController();
 			board.Initialize();
 			board.CreateCell(Enumerable.Repeat(1, BoardController.maxIndex).ToList());
-			var edge = new[] { (8, 0), (9, 0), (10, 0), (0, 8), (0, 9), (0, 10) };
 			for (int x = 0; x < 11; x++)
 				for (int y = 0; y < 11; y++)
-					board.CreateDrops(new Vector2(x, y), edge.Contains((x, y)) ? 6 : (x + 2 * (y % 2)) % 4 + 1);
+					board.CreateDrops(new Vector2(x, y), tiledId?.Invoke(x, y) ?? (x + 2 * (y % 2)) % 4 + 1);
 			var commands = new CommandController();
 			var locks = new LockController();
 			commands.Initialize(board, locks);
 			locks.Initialize(board, commands, null);
 			var logic = new Logic();
 			logic.Initialize(board, locks);
+			return (board, logic);
+		}
+
+		[Fact]
+		public void RunsReachingTheLastColumnAndRowMatch()
+		{
+			var edge = new[] { (8, 0), (9, 0), (10, 0), (0, 8), (0, 9), (0, 10) };
+			var (_, logic) = FullBoard((x, y) => edge.Contains((x, y)) ? 6 : (x + 2 * (y % 2)) % 4 + 1);
 			Assert.Equal(6, logic.CreateEraceList(Logic.Disable, new List<Cell>()));
+		}
+
+		[Fact]
+		public void AbilitiesFiredOnTheBoardEdgeReachOnlyTheBoard()
+		{
+			var (_, logic) = FullBoard();
+			Vector2[] Range(int x, int y, Ability ability) => logic.GetAbilityRange(new Vector2(x, y), ability).Select(c => c.position).ToArray();
+			// a bomb in the corner and on the left edge: the cells around it on the board, none from the right edge
+			Assert.Equal(3, Range(0, 0, Ability.AroundErase).Length);
+			Assert.Equal(5, Range(0, 5, Ability.AroundErase).Length);
+			Assert.All(Range(0, 5, Ability.AroundErase), p => Assert.True(p.x <= 1));
+			// two bombs in the far corner: the 3 by 3 of the 5 by 5 that is on the board
+			Assert.Equal(8, Range(10, 10, Ability.GroundAroundErase).Length);
+			// a bomb and a stripe from the first column: columns 0 and 1 and rows 4 to 6
+			Assert.Equal(22 + 33 - 6 - 1, Range(0, 5, Ability.GroundCrossErace).Length);
+		}
+
+		[Fact]
+		public void AnEmptyCellInTheFirstColumnTakesThePieceDiagonallyAboveIt()
+		{
+			var (board, logic) = FullBoard();
+			// the corner's piece under a glass box and (0,1) emptied: nothing falls straight into (0,1), so it may take (1,0)'s piece sideways
+			board.CreateBlock(new Vector2(0, 0), 3);
+			board.EracePiece(board.GetCell(new Vector2(0, 1)).drops);
+			logic.UpdateSideLock(board.sideUnLockList);
+			Assert.Contains(board.GetCell(new Vector2(0, 1)), board.sideUnLockList);
+			Assert.True(logic.IsFreeSpace());
 		}
 
 		[Fact]

@@ -981,7 +981,7 @@ namespace Client.Game.Puzzle
             List<int> candidateList = board.GetTiledIdList().Where( id => id < 7 ).ToList();
             Client.Game.Controller.Puzzle.Drops.Color color = Drops.Color.None;
             int reCount = 0;
-            while( reCount < candidateList.Count )
+            while( candidateList.Count > 0 )
             {
                 // A color not in the candidates does not count as a try, so a rotation that never
                 // gives a candidate would keep this loop running forever.
@@ -1272,6 +1272,10 @@ namespace Client.Game.Puzzle
                         }
                     }
                     Client.Game.Controller.Puzzle.Cell upperCell = board.GetCell( new Vector2( x + dirList[ dir ], y - 1 ) );
+                    if( upperCell == null )
+                    {
+                        continue;
+                    }
 
                     // 2クッション移動の場合、上に道があるか探す
                     if( nextDir[ dir ] == 2 )

@@ -403,9 +403,8 @@ namespace Client.Game.Controller.Puzzle
         public Cell GetCell(Vector2 position)
         {
             var index = GetIndex(position);
-            // Only the flat index is range-checked. An x outside 0 to 10 wraps into the next row,
-            // so (11,0) returns the cell at (0,1).
-            if (index < 0 || index >= BoardController.maxIndex)
+            // A position off the board, x or y outside 0 to 10, has no cell.
+            if (index < 0 || index >= BoardController.maxIndex || (int) position.x < 0 || (int) position.x >= BoardController.maxWidth)
             {
                 return null;
             }

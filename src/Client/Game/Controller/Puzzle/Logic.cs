@@ -112,6 +112,9 @@ namespace Client.Game.Controller.Puzzle
 
                     // エッジ先を確認
                     Cell edgeCell = this.board.GetCell (new Vector2 (x + dirs[i], y - 1));
+                    if (edgeCell == null) {
+                        continue;
+                    }
                     // For the straight drop, walk down through free cells until a cell that can
                     // hand a drop upward is found; a gap, an unmovable cell or a block ends this
                     // direction.
@@ -404,6 +407,9 @@ namespace Client.Game.Controller.Puzzle
                 for (int x = -1; x <= 1; x++) {
                     for (int y = -1; y <= 1; y++) {
                         Cell destCell = this.board.GetCell(new Vector2(position.x + x, position.y + y));
+                        if (destCell == null) {
+                            continue;
+                        }
                         if (destCell.position == position) {
                         continue;
                         }
@@ -417,11 +423,13 @@ namespace Client.Game.Controller.Puzzle
                 }
                 break;
             case Drops.Ability.GroundAroundErase: // ボム消し
-                // A 5 by 5 square centred on the piece; GetCell must cover out-of-board offsets,
-                // since the result is dereferenced without a null check.
+                // A 5 by 5 square centred on the piece; offsets off the board have no cell.
                 for (int x = -2; x <= 2; x++) {
                     for (int y = -2; y <= 2; y++) {
                         Cell destCell = this.board.GetCell(new Vector2(position.x + x, position.y + y));
+                        if (destCell == null) {
+                            continue;
+                        }
                         if (destCell.position == position) {
                         continue;
                         }
@@ -469,6 +477,9 @@ namespace Client.Game.Controller.Puzzle
                 for (int y = 0; y < 11; y++) {
                     for (int x = -1; x <= 1; x++) { 
                         Cell destCell = this.board.GetCell(new Vector2(position.x + x, (float)y));
+                        if (destCell == null) {
+                            continue;
+                        }
                         if (destCell.position == position) {
                             continue;
                         }
@@ -483,6 +494,9 @@ namespace Client.Game.Controller.Puzzle
                 for (int x = 0; x < 11; x++) {
                     for (int y = -1; y <= 1; y++) { 
                         Cell destCell = this.board.GetCell(new Vector2((float)x, position.y + y));
+                        if (destCell == null) {
+                            continue;
+                        }
                         if (destCell.position == position) {
                             continue;
                         }
