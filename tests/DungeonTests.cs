@@ -12,6 +12,7 @@ using Client.Game.Scene;
 using Headless;
 using UnityEngine;
 using Xunit;
+using Tile = Client.Game.Controller.Route.Tile;
 
 namespace Game.Tests
 {
@@ -190,6 +191,46 @@ namespace Game.Tests
 			Assert.Same(dead, again);
 			again.Initialize(dungeon, GameSingleton<CharaActorManager>.Instance.CreateActorModel(1003), dungeon.routeController.GetTile(3, 5));
 			Assert.False(again.IsDestory());
+		}
+
+		[Fact]
+		public void ACorridorTileSeesEveryWalkableTileAroundIt()
+		{
+			LoadDungeon();
+			var route = dungeon.routeController;
+			var corridor = route.tiles.Where(t => t != null && t.isMove && !Utility.IsBit(t.flag, (int)Tile.FLAG.ROOM)).ToList();
+			Assert.NotEmpty(corridor);
+			foreach (var tile in corridor)
+			{
+				var around = new List<Tile>();
+				for (int x = -1; x <= 1; x++)
+					for (int y = -1; y <= 1; y++)
+						if (x != 0 || y != 0) around.Add(route.GetTile((int)tile.position.x + x, (int)tile.position.y + y));
+				Assert.Equal(around.Where(t => t != null && t.isMove).Select(t => t.position).OrderBy(p => p.y).ThenBy(p => p.x),
+					tile.viewTileDict[1].Select(t => t.position).Distinct().OrderBy(p => p.y).ThenBy(p => p.x));
+			}
+		}
+
+		[Fact]
+		public void ARouteSearchPassesAWarpTileThatHasNoPartner()
+		{
+			// Three rows of floor with one warp tile (id 57), its id used once.
+			var maze = Enumerable.Repeat(1, 15).ToList();
+			maze[6] = 57;
+			var route = new RouteController();
+			route.CreateWorld(5, 3, 1, 0, 1, 4, 3, 5, 2, 6);
+			route.CreateFloor(maze, 0, RouteController.RouteType.Right);
+			var found = new List<Tile>();
+			Assert.True(route.SerchRoute(route.GetTile(0, 1), route.GetTile(4, 1), ref found));
+		}
+
+		[Fact]
+		public void BigValuesPastZDoubleTheLetter()
+		{
+			Assert.Equal("1.2a", Calc.Int2String(1234));
+			Assert.Equal("1z", Calc.Int2String(System.Numerics.BigInteger.Pow(10, 78)));
+			Assert.Equal("1aa", Calc.Int2String(System.Numerics.BigInteger.Pow(10, 81)));
+			Assert.Equal("1bb", Calc.Int2String(System.Numerics.BigInteger.Pow(10, 84)));
 		}
 
 		[Fact]

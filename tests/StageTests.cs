@@ -188,6 +188,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AnActorOnAFallenTileMovesOverToTheNextTile()
+		{
+			Random.InitState(1);
+			Play(18);
+			var leader = SceneSingleton<HumanActorManager>.Instance.inputActor;
+			var fallen = leader.currentTile;
+			fallen.StartFall();
+			leader.ResetPosition();
+			Assert.NotSame(fallen, leader.currentTile);
+			for (int i = 0; i < 2; i++)
+			{
+				Assert.DoesNotContain(leader, fallen.charaBlackList);
+				Assert.Contains(leader, leader.currentTile.charaBlackList);
+				leader.UpdatePosition();
+			}
+		}
+
+		[Fact]
 		public void TheStageFailsWhenTimeRunsOutWithTooFewInfected()
 		{
 			// Stage 23 starts with one zombie and asks for three.

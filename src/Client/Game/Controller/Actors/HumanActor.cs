@@ -778,11 +778,13 @@ namespace Client.Game.Controller.Actors
 
             if( conditionTile != null )
             {
-                // The midpoint keeps the actor on the edge between the two tiles. The tile's
-                // character lists and the view are not updated here; they follow on the next
+                // The midpoint keeps the actor on the edge between the two tiles. The actor moves
+                // to the new tile's character list here; the view follows on the next
                 // UpdatePosition.
                 currentDataPosition = ( currentTile.position + conditionTile.position ) * 0.5f;
                 beforeDataPosition = currentDataPosition;
+                currentTile.RemoveChara( this );
+                conditionTile.AddChara( this );
                 currentTile = conditionTile;
             }
         }

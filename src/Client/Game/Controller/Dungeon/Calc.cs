@@ -43,10 +43,10 @@ namespace Client.Game.Controller.Dungeon
 			int comCnt = CountChar(s, ',') - 1;
 			if (comCnt >= 0) {
 				// When comCnt is below 26 the result is 0, and a single letter 'a' + comCnt is
-				// appended.
+				// appended; past z the letter repeats: aa, bb, ... zz, aaa.
 				int chCntMax = Mathf.CeilToInt((comCnt / 26));
 				for (int i = 0; i <= chCntMax; ++i) {
-					char ch = (char)('a' + (comCnt - 26 * (chCntMax - i)));
+					char ch = (char)('a' + (comCnt - 26 * (chCntMax - i)) % 26);
 					resultStr += ch;
 				}
 			}

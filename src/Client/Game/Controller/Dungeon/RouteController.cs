@@ -611,7 +611,7 @@ namespace Client.Game.Controller.Dungeon
 				return;
 			}
 			// Creates the list for this distance before adding to it.
-			if(tile.viewTileDict.Count < length + 1)
+			if(tile.viewTileDict.ContainsKey(length) == false)
 			{
 				int addCount = length - tile.viewTileDict.Count + 1;
 				for(int i = 0; i < addCount; i++)
@@ -791,10 +791,9 @@ namespace Client.Game.Controller.Dungeon
 					targetTiles.RemoveAt(0);
 
 					target.depthCount = s_depthCount;
-					// A warp tile leads only to its partner and never to its grid neighbours. The
-					// partner is dereferenced before the null check, so a warp tile without a
-					// partner must not reach this line.
-					if(Utility.IsBit(target.flag, (int)Tile.FLAG.ROUTE_WARP) && target.warpTargetTile.depthCount != s_depthCount)
+					// A warp tile leads only to its partner and never to its grid neighbours; one
+					// without a partner leads nowhere.
+					if(Utility.IsBit(target.flag, (int)Tile.FLAG.ROUTE_WARP) && (target.warpTargetTile == null || target.warpTargetTile.depthCount != s_depthCount))
 					{
 						Tile next = target.warpTargetTile;
 						if(next == null)
