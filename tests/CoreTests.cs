@@ -59,6 +59,27 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TapEffectOnAScreenSpaceCanvasShowsWhereTheScreenIsTapped()
+		{
+			// The manager as a scene would hold it: its serialized fields set before it wakes.
+			var root = new GameObject("tapEffect");
+			root.SetActive(false);
+			var effects = root.AddComponent<Client.Game.Controller.Effect.TapEffectManager>();
+			var camera = new GameObject("uguiCamera").AddComponent<Camera>();
+			camera.transform.position = new Vector3(0, 0, -10);
+			Set(effects, "effectPrefabName", "Prefabs/TapEffect");
+			Set(effects, "uguiCamera", camera);
+			Set(effects, "canvasType", Client.Game.Controller.Effect.TapEffectManager.CanvasType.ScreenSpaceOverlay);
+			root.SetActive(true);
+			Engine.Frames(2);
+			HostInput.Touch(100, 200);
+			Engine.Frame();
+			var shown = root.GetComponentInChildren<Client.Framework.Behaviours.AnimationObserver>().GetComponent<RectTransform>().position;
+			Assert.Equal(100f, shown.x, 2);
+			Assert.Equal(200f, shown.y, 2);
+		}
+
+		[Fact]
 		public void StageInfoKeepsProgressAcrossARestart()
 		{
 			var info = new StageInfo();

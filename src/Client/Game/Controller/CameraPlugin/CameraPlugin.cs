@@ -18,7 +18,7 @@ namespace Client.Game.Controller.CameraPlugin
 		// カメラトランスフォーム
 		protected Transform cameraTransform = null;
 		// スクロール倍率
-		protected float scrollScale = 0f;
+		protected float scrollScale = 1f;
 
 		// Fieldサイズ変更時のカメラ位置変更の割合
 		public float fieldPer = 1;
@@ -39,9 +39,6 @@ namespace Client.Game.Controller.CameraPlugin
 			this.camera = camera;
 			// Cached for subclasses, so the camera passed in must not be null.
 			cameraTransform = this.camera.transform;
-			// Each activation resets the scale to 1, so a scale set earlier through SetScrollScale
-			// is lost when the plugin is chosen again.
-			scrollScale = 1f;
 		}
 
 		

@@ -74,7 +74,7 @@ namespace Client.Game.Controller.Effect
 
             useEffectAO.SetActive(true);
 
-            if (canvasType == CanvasType.WorldSpace)
+            if (canvasType != CanvasType.WorldSpace)
             {
                 // Ugui上にエフェクトを表示
                 useEffectAO.GetComponent<RectTransform>().position = RectTransformUtility.WorldToScreenPoint(uguiCamera, GameSingleton<InputManager>.Instance.GetTouchScreenPosition(0, uguiCamera));

@@ -288,17 +288,18 @@ namespace Client.Game.Controller.Items
                 return true;
             }
 
-            // Possession grows by count, but the level only goes up by 1.
+            // Possession and the level both grow by count, as Initialize reads the level back
+            // from possession.
             ItemPossession.Instance.Add(itemId, count);
             if (gettedItemLevelDict.ContainsKey(itemId))
             {
-                gettedItemLevelDict[itemId] += 1;
+                gettedItemLevelDict[itemId] += count;
                 // Lvが上がった
                 return true;
             }
             else
             {
-                gettedItemLevelDict[itemId] = 1;
+                gettedItemLevelDict[itemId] = count;
                 return false;
             }
         }

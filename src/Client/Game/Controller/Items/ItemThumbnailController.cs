@@ -91,12 +91,8 @@ namespace Client.Game.Controller.Items
             foreach (var model in list)
             {
                 if(string.IsNullOrEmpty(model.thumbnail)){continue;}
-                // The sheet is chosen by the row's item type, but the sprite name comes from the
-                // product row's thumbnail.
-                var itemModel = itemMaster.Get(model.itemId);
-                var sheetName = _GetThumbnailSheetName(itemModel);
-
-                return ResourceManager.Instance.GetSprite(sheetName,model.thumbnail);
+                // A product row's own thumbnail is in the product sheet, whatever its item is.
+                return ResourceManager.Instance.GetSprite(productSheetPath,model.thumbnail);
             }
 
             // サムネイルがなければ紐づいてるアイテムのサムネイルを取得
