@@ -31,8 +31,8 @@ class CLiner4TreeManager {
 	public	int				m_nCellNum;			/* 利用できるセルの数	*/
 	public	uint			m_uiLevel;			/* 最大レベル数	*/
 	/// <summary>
-	/// Pairs are written two entries per pair with no bounds check, so more than 30720 candidate
-	/// pairs overflow this array.
+	/// Pairs are written two entries per pair; the array doubles when full, so read it after
+	/// calcAllCollisionList.
 	/// </summary>
 	public	CTreeList[]		m_CheckList = new CTreeList[61440];	/*	とりあえず4096*15の大きさで確保			*/
 	private	const int		BufferSize	= 61440;
@@ -146,12 +146,14 @@ class CLiner4TreeManager {
 			while(Obj2 !=null) {
 				// Each pair takes two consecutive entries; callers read them as checkList[2i] and
 				// checkList[2i+1].
+				if(checkListCount + 2 > m_CheckList.Length) System.Array.Resize(ref m_CheckList, m_CheckList.Length * 2);
 				m_CheckList[checkListCount++] = Obj1;
 				m_CheckList[checkListCount++] = Obj2;
 				Obj2 =(CTreeList)Obj2.m_pNext;
 			}
 /*		m_TreeStack(スタック状のリスト)にあるオブジェクトとオブジェクト１の組を登録する	*/
 			for(int no=0; no<treeStackCount; no++) {
+				if(checkListCount + 2 > m_CheckList.Length) System.Array.Resize(ref m_CheckList, m_CheckList.Length * 2);
 				m_CheckList[checkListCount++] = Obj1;
 				m_CheckList[checkListCount++] = m_TreeStack[no];
 			}
@@ -200,8 +202,8 @@ class CLiner4TreeManager {
 		int		RB		= getPointElem( right, bottom ) ;
 		// Bits that differ between the two corner codes show the deepest level that still holds
 		// the whole box.
-		int		morton	= RB - LT ;
-		int		Elem	= 1 ;
+		int		morton	= RB ^ LT ;
+		int		Elem	= 0 ;
 
         for ( int i = 0 ; i < m_uiLevel; i ++ ) {
             // Each level takes two morton bits; a non-zero pair means the corners differ at that

@@ -40,6 +40,34 @@ namespace Game.Tests
 			Assert.Equal(0f, hit.push.y, 3);
 		}
 
+		/// <summary>Circles of attribute 1 in a 128-unit world (cells 4 units wide at the finest level); counts the hits.</summary>
+		static int HitsAmong(params (float x, float y, float r)[] circles)
+		{
+			var manager = SceneSingleton<CollisionManager>.Instance;
+			manager.Initialize(2, new Rect(0, 0, 128, 128));
+			manager.SetAttribute(1, 1, true);
+			int hits = 0;
+			foreach (var (x, y, r) in circles)
+				manager.AddCollider(new ColliderCircle(new Vector2(x, y), r) { attributeType = 1, onCollision = _ => hits++ });
+			manager.OnUpdate();
+			return hits;
+		}
+
+		[Fact]
+		public void CollisionManagerFindsAnOverlapAcrossACellBorder()
+		{
+			// The first box spans the finest cells x=1 and x=2, whose codes (3 and 6) differ by 3 but in both low bit pairs.
+			Assert.Equal(1, HitsAmong((8f, 6f, 1.5f), (5.6f, 6f, 1.2f)));
+		}
+
+		[Fact]
+		public void CollisionManagerChecksACrowdOfMoreThan30720Pairs()
+		{
+			var crowd = new (float, float, float)[250];
+			for (int i = 0; i < crowd.Length; i++) crowd[i] = (10f + i * 0.001f, 10f, 1f);
+			Assert.Equal(250 * 249 / 2, HitsAmong(crowd));
+		}
+
 		[Fact]
 		public void SceneManagerFadesOutLoadsTheSceneAndFadesIn()
 		{

@@ -68,5 +68,25 @@ namespace Game.Tests
 			Assert.False(Paired(a, far));
 			Assert.False(Paired(b, far));
 		}
+
+		[Fact]
+		public void QuadtreeKeepsBoxesInTheirFinestCellsAndWorksWithOneLevel()
+		{
+			var tree = new CLiner4TreeManager();
+			int PairsOf(params (float l, float t, float r, float b)[] boxes)
+			{
+				foreach (var (l, t, r, b) in boxes)
+				{
+					var node = new CTreeList();
+					node.registObjHit(new Client.Framework.Colliders.ColliderBase());
+					Assert.True(tree.regist(l, t, r, b, node));
+				}
+				return tree.calcAllCollisionList() / 2;
+			}
+			Assert.True(tree.init(1, 0, 0, 20, 20));
+			Assert.Equal(0, PairsOf((1, 1, 2, 2), (15, 15, 16, 16)));
+			Assert.True(tree.init(0, 0, 0, 20, 20));
+			Assert.Equal(1, PairsOf((1, 1, 2, 2), (15, 15, 16, 16)));
+		}
 	}
 }
