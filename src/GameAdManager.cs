@@ -126,6 +126,7 @@ public class GameAdManager : com.norriria.gameworks.SingletonMono<GameAdManager>
         // about 4 seconds.
         yield return new WaitForSeconds(seconds);
         yield return new WaitForSeconds(1);
+        if(isAdRemoved) yield break;
         com.norriria.gameworks.SingletonMono<com.norriria.gameworks.GameworksAdMgr>.Instance.GetBannerPlugin().ShowBanner();
     }
 

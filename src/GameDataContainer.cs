@@ -22,7 +22,7 @@ public class GameData : SceneSingleton<GameData>
         }
 
         var prefab = Resources.Load("Script/GameData") as GameObject;
-        Instantiate(prefab, Vector3.zero, Quaternion.identity);
+        Instantiate(prefab, Vector3.zero, Quaternion.identity).name = "GameData";
     }
 
     public void Awake()

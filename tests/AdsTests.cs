@@ -1,11 +1,13 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Client.Framework.Core;
 using Client.Framework.Purchases;
 using Client.Game;
 using Client.Game.Controller.Timer;
 using Client.Game.View.Dialog;
 using com.norriria.gameworks;
+using GoogleMobileAds.Api;
 using Headless;
 using UnityEngine;
 using UnityEngine.UI;
@@ -70,6 +72,86 @@ namespace Game.Tests
 			Engine.Frames(2);
 			Assert.False(admob.IsVideoAdAvaliable());
 			Assert.Equal((0, 2), (success, fail));
+		}
+
+		/// <summary>Runs the body with an AdMob plugin whose config holds unit ids, as a device build's would.</summary>
+		static void WithAdmob(System.Action<GameworksAdmobAd> body)
+		{
+			var config = ScriptableObject.CreateInstance<ScriptableGWADConfig>();
+			Set(config, "AdConfigureIDs", new Dictionary<string, string> { { "admob.appid", "app" }, { "admob.banner", "banner" }, { "admob.inst", "inst" }, { "admob.video", "video" } });
+			var configField = typeof(GameworksAdMgr).GetField("mScriptableGWADConfig", BindingFlags.NonPublic | BindingFlags.Static);
+			configField.SetValue(null, config);
+			try
+			{
+				var admob = new GameObject("ads").AddComponent<GameworksAdmobAd>();
+				admob.Init();
+				body(admob);
+			}
+			finally { configField.SetValue(null, null); }
+		}
+
+		/// <summary>The SDK raising one of an ad's events.</summary>
+		static void Raise(object ad, string name, System.EventArgs args) =>
+			((System.Delegate)ad.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ad))?.DynamicInvoke(ad, args);
+
+		[Fact]
+		public void AdmobRewardsOnlyAVideoWatchedToTheEnd()
+		{
+			WithAdmob(admob =>
+			{
+				admob.RequestReward();
+				int success = 0, fail = 0;
+				admob.ShowRewardAd(() => success++, () => fail++);
+				Assert.Equal((1, 0), (success, fail));
+				// Closed before its end: the SDK sends no reward.
+				typeof(RewardBasedVideoAd).GetField("OnAdRewarded", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(RewardBasedVideoAd.Instance, null);
+				admob.ShowRewardAd(() => success++, () => fail++);
+				Assert.Equal((1, 1), (success, fail));
+			});
+		}
+
+		[Fact]
+		public void AdmobShowsOneBanner()
+		{
+			WithAdmob(admob =>
+			{
+				Engine.TakeLog();
+				admob.ShowBanner();
+				Assert.Single(Engine.TakeLog(), l => l.Contains("HandleOnBannerAdLoaded"));
+			});
+		}
+
+		[Fact]
+		public void AdmobRetriesEachAdTypeOnItsOwnAfterEveryFailedLoad()
+		{
+			WithAdmob(admob =>
+			{
+				admob.RequestReward();
+				admob.RequestInterstitial();
+				Engine.TakeLog();
+				for (int i = 0; i < 6; i++)
+				{
+					Raise(RewardBasedVideoAd.Instance, "OnAdFailedToLoad", new AdFailedToLoadEventArgs { Message = "no fill" });
+					Engine.Seconds(11);
+				}
+				Raise(typeof(GameworksAdmobAd).GetField("interstitialAd", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(admob), "OnAdFailedToLoad", new AdFailedToLoadEventArgs { Message = "no fill" });
+				Engine.Seconds(11);
+				var log = Engine.TakeLog();
+				Assert.Equal(6, log.Count(l => l.Contains("HandleRewardBasedVideoLoaded")));
+				Assert.Single(log, l => l.Contains("HandleOnInstAdLoaded"));
+			});
+		}
+
+		[Fact]
+		public void AppRateReportsTheBackgroundWhenTheAppPauses()
+		{
+			_ = SingletonMono<GameworksAppRate>.Instance;
+			GameworksAppRate.Init();
+			Engine.TakeLog();
+			Engine.SendToAll("OnApplicationPause", true);
+			Assert.Contains("AppGoesToBackground", Engine.TakeLog());
+			Engine.SendToAll("OnApplicationPause", false);
+			Assert.DoesNotContain("AppGoesToBackground", Engine.TakeLog());
 		}
 
 		[Fact]

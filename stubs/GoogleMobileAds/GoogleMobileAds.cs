@@ -34,6 +34,10 @@ namespace GoogleMobileAds.Api
 		public string Message { get; set; }
 	}
 
+	public class Reward : EventArgs
+	{
+	}
+
 	public class BannerView
 	{
 		public event EventHandler<EventArgs> OnAdLoaded;
@@ -88,6 +92,7 @@ namespace GoogleMobileAds.Api
 
 		public event EventHandler<EventArgs> OnAdLoaded;
 		public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
+		public event EventHandler<Reward> OnAdRewarded;
 		public event EventHandler<EventArgs> OnAdClosed;
 
 		public void LoadAd(AdRequest request, string adUnitId)
@@ -102,6 +107,7 @@ namespace GoogleMobileAds.Api
 		{
 			if (!m_Loaded) return;
 			m_Loaded = false;
+			OnAdRewarded?.Invoke(this, new Reward());
 			OnAdClosed?.Invoke(this, EventArgs.Empty);
 		}
 	}

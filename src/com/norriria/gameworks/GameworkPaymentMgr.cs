@@ -183,8 +183,8 @@ namespace com.norriria.gameworks {
                 return "€";
             }
 
-            if (CurrencyType.ToUpper().Equals("EUR")) {
-                return "€";
+            if (CurrencyType.ToUpper().Equals("GBP")) {
+                return "£";
             }
 
             return "$";

@@ -160,6 +160,9 @@ namespace com.norriria.gameworks {
             // Called when an ad request failed to load.
             this.rewardBasedVideoAd.OnAdFailedToLoad -= this.HandleRewardBasedVideoFailedToLoad;
             this.rewardBasedVideoAd.OnAdFailedToLoad += this.HandleRewardBasedVideoFailedToLoad;
+            // Called when the user has watched the video to the end.
+            this.rewardBasedVideoAd.OnAdRewarded -= this.HandleRewardBasedVideoRewarded;
+            this.rewardBasedVideoAd.OnAdRewarded += this.HandleRewardBasedVideoRewarded;
             // Called when the user returned from the app after an ad click.
             this.rewardBasedVideoAd.OnAdClosed -= this.HandleRewardBasedVideoClosed;
             this.rewardBasedVideoAd.OnAdClosed += this.HandleRewardBasedVideoClosed;
@@ -182,6 +185,7 @@ namespace com.norriria.gameworks {
 
         Action onVideoComplete;
         Action onVideoFail;
+        bool isVideoRewarded = false;
 
 		public override void ShowRewardAd( Action successCallback, Action failCallback){
 
@@ -193,6 +197,7 @@ namespace com.norriria.gameworks {
             Debug.Log("GameworksAdmobAds: show video ad " + this.rewardBasedVideoAd.IsLoaded());
             onVideoComplete = successCallback;
             onVideoFail = failCallback;
+            isVideoRewarded = false;
             if (this.rewardBasedVideoAd.IsLoaded()) {
                 this.rewardBasedVideoAd.Show();
             } else {
@@ -208,17 +213,8 @@ namespace com.norriria.gameworks {
             if (this.bannerView == null) {
                 this.RequestBanner();
             }
-            if (bannerView2 == null) {
-                bannerView2 = new BannerView("YOUR_ADMOB_BANNER2_UNIT_ID", AdSize.MediumRectangle, AdPosition.Center);
-                this.bannerView2.OnAdLoaded += this.HandleOnBannerAdLoaded;
-                this.bannerView2.OnAdFailedToLoad += this.HandleOnBannerAdFailedToLoad;
-                this.bannerView2.OnAdOpening += this.HandleOnBannerAdOpened;
-                this.bannerView2.OnAdClosed += this.HandleOnBannerClosed;
-            }
-            //并发加载banner(加载不分先后)
             AdRequest request = new AdRequest.Builder().Build();
             this.bannerView.LoadAd(request);
-            this.bannerView2.LoadAd(request);
 		}
 
 		public override void HideBanner(){
@@ -315,6 +311,7 @@ namespace com.norriria.gameworks {
         IEnumerator reloadInstAd() {
             yield return new WaitForSeconds (10);
             inst_retry_times--;
+            interstitialAd.Destroy ();
             RequestInterstitial ();
             yield return 0;
         }
@@ -337,7 +334,9 @@ namespace com.norriria.gameworks {
                     onInstFail = null;
                     onInstComplete = null;
                 } else {
-                    onInstFail ();
+                    if (onInstFail != null) {
+                        onInstFail ();
+                    }
                     onInstFail = null;
                     onInstComplete = null;
                 }
@@ -366,20 +365,22 @@ namespace com.norriria.gameworks {
 
         private void HandleOnInstAdLoaded(object sender, EventArgs e) {
             Debug.Log("[Admob]HandleOnInstAdLoaded event received");
+            inst_retry_times = 5;
         }
         #endregion
 
         #region Video response delegate method
+        int video_retry_times = 5;
         IEnumerator reloadVideoAd() {
             yield return new WaitForSeconds (10);
-            inst_retry_times--;
+            video_retry_times--;
             RequestReward ();
             yield return 0;
         }
         private void HandleRewardBasedVideoFailedToLoad(object sender, AdFailedToLoadEventArgs e)
         {
             Debug.Log("[Admob]HandleRewardBasedVideoFailedToLoad" + e.Message);
-            if (inst_retry_times > 0) {
+            if (video_retry_times > 0) {
                 StartCoroutine (reloadVideoAd ());
             }
         }
@@ -387,13 +388,24 @@ namespace com.norriria.gameworks {
         private void HandleRewardBasedVideoLoaded(object sender, EventArgs e)
         {
             Debug.Log("[Admob]HandleRewardBasedVideoLoaded event received");
+            video_retry_times = 5;
+        }
+
+        private void HandleRewardBasedVideoRewarded(object sender, Reward e)
+        {
+            Debug.Log("[Admob]HandleRewardBasedVideoRewarded event received");
+            isVideoRewarded = true;
         }
 
         private void HandleRewardBasedVideoClosed(object sender, EventArgs e)
         {
             Debug.Log("[Admob]HandleRewardBasedVideoClosed event received");
-            if (onVideoComplete != null) {
-                onVideoComplete ();
+            if (isVideoRewarded) {
+                if (onVideoComplete != null) {
+                    onVideoComplete ();
+                }
+            } else if (onVideoFail != null) {
+                onVideoFail ();
             }
             onVideoComplete = null;
             onVideoFail = null;

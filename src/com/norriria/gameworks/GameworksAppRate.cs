@@ -97,11 +97,11 @@ namespace com.norriria.gameworks
 
         private void OnApplicationPause(bool state)
         {
-            // Worked sequence: pause(false) calls AppGoesToBackground(true); pause(true) sets
+            // Worked sequence: pause(true) calls AppGoesToBackground(true); pause(false) sets
             // isFocus. Either way isPause ends true.
             isPause = state;
             Debug.LogWarning("OnApplicationPause  " + isPause + "  " + isFocus);
-            if (!isPause)
+            if (isPause)
             {
                 AppGoesToBackground(true);
             }
