@@ -111,17 +111,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AdmobShowsOneBanner()
-		{
-			WithAdmob(admob =>
-			{
-				Engine.TakeLog();
-				admob.ShowBanner();
-				Assert.Single(Engine.TakeLog(), l => l.Contains("HandleOnBannerAdLoaded"));
-			});
-		}
-
-		[Fact]
 		public void AdmobRetriesEachAdTypeOnItsOwnAfterEveryFailedLoad()
 		{
 			WithAdmob(admob =>

@@ -42,9 +42,6 @@ namespace DG.Tweening
 
 		public static void PlayAll() { foreach (var t in s_Tweens) t.playing = true; }
 
-		/// <summary>Rewinds every tween to its start and plays it again.</summary>
-		public static void RestartAll() { foreach (var t in s_Tweens.ToArray()) if (t.parent == null) t.Restart(); }
-
 		/// <summary>Kills every tween (there are no pools to destroy).</summary>
 		public static void Clear(bool destroy)
 		{
@@ -97,13 +94,6 @@ namespace DG.Tweening
 		internal virtual void Startup() { }
 
 		internal abstract void Goto(float to, bool forward);
-
-		internal void Restart()
-		{
-			if (started) Seek(0, false);
-			elapsed = 0;
-			playing = true;
-		}
 
 		/// <summary>The loop that a timeline position falls in.</summary>
 		internal int Index(float to)

@@ -978,7 +978,8 @@ namespace Client.Game.Puzzle
                 return tiledId;
             }
 
-            List<int> candidateList = board.GetTiledIdList().Where( id => id < 7 ).ToList();
+            // Only colors the rotation can give are candidates, so every one of them is tried.
+            List<int> candidateList = board.GetTiledIdList().Where( id => id < 7 && board.dropRotDict[ id ] > 0 ).ToList();
             Client.Game.Controller.Puzzle.Drops.Color color = Drops.Color.None;
             int reCount = 0;
             while( candidateList.Count > 0 )

@@ -213,8 +213,17 @@ namespace com.norriria.gameworks {
             if (this.bannerView == null) {
                 this.RequestBanner();
             }
+            if (bannerView2 == null) {
+                bannerView2 = new BannerView("YOUR_ADMOB_BANNER2_UNIT_ID", AdSize.MediumRectangle, AdPosition.Center);
+                this.bannerView2.OnAdLoaded += this.HandleOnBannerAdLoaded;
+                this.bannerView2.OnAdFailedToLoad += this.HandleOnBannerAdFailedToLoad;
+                this.bannerView2.OnAdOpening += this.HandleOnBannerAdOpened;
+                this.bannerView2.OnAdClosed += this.HandleOnBannerClosed;
+            }
+            //并发加载banner(加载不分先后)
             AdRequest request = new AdRequest.Builder().Build();
             this.bannerView.LoadAd(request);
+            this.bannerView2.LoadAd(request);
 		}
 
 		public override void HideBanner(){
