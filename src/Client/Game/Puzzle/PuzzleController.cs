@@ -981,11 +981,9 @@ namespace Client.Game.Puzzle
             // Only colors the rotation can give are candidates, so every one of them is tried.
             List<int> candidateList = board.GetTiledIdList().Where( id => id < 7 && board.dropRotDict[ id ] > 0 ).ToList();
             Client.Game.Controller.Puzzle.Drops.Color color = Drops.Color.None;
-            int reCount = 0;
             while( candidateList.Count > 0 )
             {
-                // A color not in the candidates does not count as a try, so a rotation that never
-                // gives a candidate would keep this loop running forever.
+                // A color already tried, or not a candidate, is drawn again.
                 color = (Drops.Color)board.GetTiledIdRot();
                 if( !candidateList.Contains( (int)color ) )
                 {
@@ -1019,7 +1017,6 @@ namespace Client.Game.Puzzle
                 {
                     return (int)color;
                 }
-                reCount++;
             }
 
             return board.GetTiledIdRot();
