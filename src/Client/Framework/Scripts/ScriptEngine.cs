@@ -158,7 +158,7 @@ namespace Client.Framework.Scripts
 			} else {
 				try {
 					// Parsing only checks the name; the row is sent even when the name is unknown.
-					Command cmd = (Command)Enum.Parse (typeof(Command), command);
+					Enum.Parse (typeof(Command), command);
 				} catch (ArgumentException) {
 					_Dump(script);
 					Debug.Log("command[" + command + "]がありません");
