@@ -378,10 +378,10 @@ namespace Client.Framework.Scripts
 		private void Touchable(ScriptCommandModel script)
 		{
 			_Dump(script);
-			int isTouch = ScriptVar.Instance.IntParse (script.arg1);
+			int stopTouch = ScriptVar.Instance.IntParse (script.arg1);
 			
 			// 0 enables touch; any other value disables it.
-			scriptContainer.SetTouchable (isTouch == 0 ? true : false);
+			scriptContainer.SetTouchable (stopTouch == 0 ? true : false);
 			Finish ();
 		}
 		//アイテムを所有情報に登録する
@@ -394,17 +394,17 @@ namespace Client.Framework.Scripts
 			
 			int itemId = ScriptVar.Instance.IntParse (script.arg1);
 			string type = ScriptVar.Instance.ReplaceString (script.arg2);
-			int num = ScriptVar.Instance.IntParse (script.arg3);
+			int count = ScriptVar.Instance.IntParse (script.arg3);
 			
 			// Only the exact type "Inventory" adds to the inventory; anything else goes to
 			// ItemPossession.
 			if(type == "Inventory")
 			{
-				Singleton<ItemInventory>.Instance.Add (itemId, num, "シナリオ中にもらったアイテムです", 0, true);
+				Singleton<ItemInventory>.Instance.Add (itemId, count, "シナリオ中にもらったアイテムです", 0, true);
 			}
 			else
 			{
-			    Singleton<ItemPossession>.Instance.Add (itemId, num, true);
+			    Singleton<ItemPossession>.Instance.Add (itemId, count, true);
 			}
 			
 			Finish ();
