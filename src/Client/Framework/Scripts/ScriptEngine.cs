@@ -493,7 +493,7 @@ namespace Client.Framework.Scripts
 		private void SE(ScriptCommandModel script)
 		{
 			_Dump(script);
-			GameSingleton<SoundManager>.Instance.PlaySE (script.arg1, 0);
+			GameSingleton<SoundManager>.Instance.PlaySE (script.arg1, SoundManager.BusIndex.SE);
 			Finish ();
 		}
 

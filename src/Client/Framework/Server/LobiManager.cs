@@ -86,7 +86,7 @@ namespace Client.Framework.Server
                 {
                     // A result of 0 means the dialog was cancelled, and the name is left
                     // unchanged.
-                    if (result == 0)
+                    if (result == (int)DialogManager.Result.No)
                     {
                         onUpdatedName = null;
                         return;
