@@ -50,8 +50,8 @@ namespace Client.Framework.Server
                 {
                     // The reply is expected as "value=<password>"; a password containing '=' would
                     // be cut at the first one.
-                    string[] strArray = www.text.Split('=');
-                    string password = strArray[1];
+                    string[] parts = www.text.Split('=');
+                    string password = parts[1];
 
                     // ジェム数を同期
                     {
@@ -115,8 +115,8 @@ namespace Client.Framework.Server
                 else if (www.text.IndexOf("value=") >= 0)
                 {
                     // ユーザーIDを取得
-                    string[] strArray = www.text.Split('=');
-                    string userid = strArray[1];
+                    string[] parts = www.text.Split('=');
+                    string userid = parts[1];
 
                     // ジェム数を取得
                     post["pw"] = string.Empty;
@@ -129,8 +129,8 @@ namespace Client.Framework.Server
                             onComplete(false, "エラーが発生しました。機種変更を中断します。");
                             return;
                         }
-                        string[] strArray2 = coinwww.text.Split('=');
-                        int gems = int.Parse(strArray2[1]);
+                        string[] gemParts = coinwww.text.Split('=');
+                        int gems = int.Parse(gemParts[1]);
 
                         // 成功したらデータを削除する
                         post["pw"] = string.Empty;

@@ -62,8 +62,8 @@ namespace Client.Framework.Server
                     {
                         // The reply is "url=<store url>"; only the first '=' ends the key, as
                         // store URLs carry '=' in their query.
-                        string[] strArray = www.text.Split(new[] { '=' }, 2);
-                        ShowDialog(strArray[1]);
+                        string[] parts = www.text.Split(new[] { '=' }, 2);
+                        ShowDialog(parts[1]);
                         return;
                     }
                     else

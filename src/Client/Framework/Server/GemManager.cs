@@ -149,9 +149,9 @@ namespace Client.Framework.Server
                     && (!string.IsNullOrEmpty(www.text))
                     && (www.text.IndexOf("value=") >= 0))
                 {
-                    string[] strArray = www.text.Split('=');
+                    string[] parts = www.text.Split('=');
                     // A nonzero value is also applied when negative, which removes gems.
-                    int value = int.Parse(strArray[1]);
+                    int value = int.Parse(parts[1]);
                     if (value != 0)
                     {
                         Debug.Log("GemController Compensation [Exist] " + value);

@@ -62,8 +62,8 @@ namespace Client.Framework.Server
                      && (www.text.IndexOf("value=") >= 0))
                     {
                         // 1件返ってきたらそれが見つかったユーザID
-                        string[] strArray = www.text.Split('=');
-                        userId = strArray[1];
+                        string[] parts = www.text.Split('=');
+                        userId = parts[1];
 
                         Debug.Log("UserIdController : [New Create User] = " + userId);
                         UpdateUserId(userId);
