@@ -122,14 +122,14 @@ namespace Client.Framework.Server
                     post["pw"] = string.Empty;
                     post["userid"] = userid;
                     string gemurl = string.Format("{0}{1}", "https://studio.example/api/", "common/getgembalance.php");
-                    Restful.Instance.POST(gemurl, post, (coinwww) =>
+                    Restful.Instance.POST(gemurl, post, (gemwww) =>
                     {
-                        if (!string.IsNullOrEmpty(coinwww.error) || coinwww.text.IndexOf("value=") < 0)
+                        if (!string.IsNullOrEmpty(gemwww.error) || gemwww.text.IndexOf("value=") < 0)
                         {
                             onComplete(false, "エラーが発生しました。機種変更を中断します。");
                             return;
                         }
-                        string[] gemParts = coinwww.text.Split('=');
+                        string[] gemParts = gemwww.text.Split('=');
                         int gems = int.Parse(gemParts[1]);
 
                         // 成功したらデータを削除する

@@ -159,11 +159,11 @@ namespace Client.Framework.Server
                         Add(value, true, true);
 
                         // 成功したらデータを削除する
-                        string url2 = string.Format("{0}{1}", "https://studio.example/api/", "common/operationgemdelete.php");
+                        string deleteURL = string.Format("{0}{1}", "https://studio.example/api/", "common/operationgemdelete.php");
                         // The grant is already applied before the delete is sent. If the delete
                         // fails, the grant is still reported, and the next check may grant it
                         // again.
-                        Restful.Instance.POST(url2, post, (wwwdelete) =>
+                        Restful.Instance.POST(deleteURL, post, (wwwdelete) =>
                         {
                             Debug.Log("GemController Compesation [Delete]");
                             onComplete(value);
