@@ -266,8 +266,8 @@ namespace Client.Framework.Scripts
             int currentIndex = 0;
             while(true)
             {
-                int dotIndex = text.IndexOf("$", currentIndex);
-                if (dotIndex == -1)
+                int dollarIndex = text.IndexOf("$", currentIndex);
+                if (dollarIndex == -1)
                 {
                     if (currentIndex < text.Length)
                     {
@@ -277,22 +277,22 @@ namespace Client.Framework.Scripts
                 }
                 else
                 {
-                    if (0 <= dotIndex)
+                    if (0 <= dollarIndex)
                     {
-                        ret += text.Substring(currentIndex, dotIndex - currentIndex);
+                        ret += text.Substring(currentIndex, dollarIndex - currentIndex);
                     }
 
                     // The text must close every $ with a second $; Debug.Assert only logs, so an
                     // unclosed one is kept with the rest of the text as it is.
-                    int termIndex = text.IndexOf("$", dotIndex + 1);
+                    int termIndex = text.IndexOf("$", dollarIndex + 1);
                     Debug.Assert(termIndex != -1, "Assert Failed!!");
                     if (termIndex == -1)
                     {
-                        ret += text.Substring(dotIndex);
+                        ret += text.Substring(dollarIndex);
                         break;
                     }
 
-                    string key = text.Substring(dotIndex + 1, termIndex - dotIndex - 1);
+                    string key = text.Substring(dollarIndex + 1, termIndex - dollarIndex - 1);
                     if (IsInt(key))
                     {
                         ret += GetInt(key);
