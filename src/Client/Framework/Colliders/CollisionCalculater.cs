@@ -40,10 +40,10 @@ namespace Client.Framework.Colliders
             float dx  = collider1.position.x - collider2.position.x;
             float dy  = collider1.position.y - collider2.position.y;
             float rad = collider1.size.x + collider2.size.x;
-            float len = dx * dx + dy * dy;
+            float sqrDist = dx * dx + dy * dy;
 
             // Compares squared distances to avoid a square root; touching circles count as a hit.
-            if (len > rad * rad)
+            if (sqrDist > rad * rad)
             {
                 return;
             }
@@ -52,7 +52,7 @@ namespace Client.Framework.Colliders
 
             // Coincident centres have no direction, so a small push of 1% of the radius sum is
             // made, its x sign taken from the previous pushVector.
-            if (len == 0)
+            if (sqrDist == 0)
             {
                 result.contactPosision = collider2.position;
                 var dir = result.pushVector.x > 0 ? 1 : -1;
@@ -60,13 +60,13 @@ namespace Client.Framework.Colliders
             }
             else
             {
-                float sq  = Mathf.Sqrt(len);
-                var   dir = new Vector3(dx / sq, dy / sq, 0);
+                float dist = Mathf.Sqrt(sqrDist);
+                var   dir = new Vector3(dx / dist, dy / dist, 0);
                 // The contact is on collider2's edge toward collider1, and the push moves
                 // collider1 out by the overlap, for example radii 1 and 1 at distance 1.5 push by
                 // 0.5.
                 result.contactPosision = collider2.position + dir * collider2.size.x;
-                result.pushVector      = dir * (rad - sq);
+                result.pushVector      = dir * (rad - dist);
             }
         }
     }
