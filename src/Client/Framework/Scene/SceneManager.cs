@@ -128,8 +128,8 @@ namespace Client.Framework.Scene
 			// that name.
 			if (transitions.ContainsKey (transitionName))
 				return transitions [transitionName];
-			Transform parent = transform.Find (transitionName);
-			if (parent == null) {
+			Transform transitionTransform = transform.Find (transitionName);
+			if (transitionTransform == null) {
 				Debug.Log ("[" + transitionName + "]がありません");
 				Debug.Assert(false, "Assert Failed!!");
 			}
