@@ -96,7 +96,7 @@ namespace Client.Framework.Server
         }
 
         /// <summary>
-        /// Not called by the code shown. It builds IDs like "240101-1230-4557", from the local time
+        /// Nothing calls it. It builds IDs like "240101-1230-4557", from the local time
         /// plus a random number.
         /// </summary>
         private string CreateUserId()
