@@ -293,7 +293,7 @@ namespace Client.Game.Scene {
           Framework.Core.SceneSingleton<Framework.UI.Dialog.DialogManager>.Instance.ShowYesNoDialog(string.Empty,
             Framework.Core.GameSingleton<Framework.Localization.LocalizeManager>.Instance.GetText("MAIN_DIALOG_ITEM_FAST_START"),
             (int selected) => {
-              if (selected == 1) {
+              if (selected == (int)Framework.UI.Dialog.DialogManager.YesNoResult.Yes) {
                 // Clamped at 0 so the item count cannot go negative when it is already 0.
                 int prevCount =
                   UnityEngine.Mathf.Max(0, Framework.Core.PlayerPrefsEx.GetInt(GameConfig.SaveKey.FastItemCount.ToString(), 0) - 1);
@@ -308,7 +308,7 @@ namespace Client.Game.Scene {
           Framework.Core.SceneSingleton<Framework.UI.Dialog.DialogManager>.Instance.ShowYesNoDialog(string.Empty,
             Framework.Core.GameSingleton<Framework.Localization.LocalizeManager>.Instance.GetText("STAGE_SELECT_DIALOG_MOVIE_ITEM_START"),
             (int selected) => {
-              if (selected == 1) {
+              if (selected == (int)Framework.UI.Dialog.DialogManager.YesNoResult.Yes) {
                 SingletonMono<GameAdManager>.Instance
                   .ShowVideo(
                     () => {
@@ -462,7 +462,7 @@ namespace Client.Game.Scene {
             Framework.Core.GameSingleton<Framework.Localization.LocalizeManager>.Instance.GetText("STAGE_SELECT_DIALOG_MOVIE_ITEM"),
             (int result) => {
 
-        if (result == 1) {
+        if (result == (int)Framework.UI.Dialog.DialogManager.YesNoResult.Yes) {
           SingletonMono<GameAdManager>.Instance
             .ShowVideo(
               () => {

@@ -225,7 +225,7 @@ namespace Client.Game.Scene
 					// While this dialog is open, pause stops OnUpdate, so the start press is not
 					// handled behind it.
 					SceneSingleton<DialogManager>.Instance.ShowYesNoDialog(string.Empty, "アプリを終了しますか？", (res) => {
-						if(res == 1)
+						if(res == (int)DialogManager.YesNoResult.Yes)
 						{
 							Application.Quit();
 						}
@@ -522,7 +522,7 @@ namespace Client.Game.Scene
 				}
 
 				SceneSingleton<DialogManager>.Instance.ShowInputDialog(LocalizeManager.Instance.GetText("DIALOG_PRESENT_INPUT"), string.Empty, (res, text) => {
-					if(res == 1)
+					if(res == (int)DialogManager.Result.Yes)
 					{
 						if(text == "2018")
 						{

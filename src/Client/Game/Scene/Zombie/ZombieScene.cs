@@ -801,7 +801,7 @@ namespace Client.Game.Scene.Zombie
 				break;
 			case 2:
 				SceneSingleton<DialogManager>.Instance.ShowYesNoDialog(string.Empty, GameSingleton<LocalizeManager>.Instance.GetText("STAGE_SELECT_DIALOG_MOVIE_ITEM_START"), (int selected) => {
-					if (selected == 1)
+					if (selected == (int)DialogManager.YesNoResult.Yes)
 					{
 						GameAdManager.Instance.ShowVideo (() => {
 							// 報酬
@@ -824,7 +824,7 @@ namespace Client.Game.Scene.Zombie
 				break;
 			case 3:
 				SceneSingleton<DialogManager>.Instance.ShowYesNoDialog(string.Empty, GameSingleton<LocalizeManager>.Instance.GetText("MAIN_DIALOG_ITEM_FAST_START"), (int selected) => {
-					if (selected == 1)
+					if (selected == (int)DialogManager.YesNoResult.Yes)
 					{
 						_OnClickCloseDialog();
 						// The item count never goes below 0, even if the stored value is already

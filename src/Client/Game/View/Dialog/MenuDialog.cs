@@ -207,7 +207,7 @@ namespace Client.Game.View.Dialog
                             string.Empty,
                             (result, value) =>
                             {
-                                if (result == 1)
+                                if (result == (int)DialogManager.Result.Yes)
                                 {
                                     if (value == "3956")
                                     {

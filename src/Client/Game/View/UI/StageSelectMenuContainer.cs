@@ -95,7 +95,7 @@ namespace Client.Game.View.UI
                 DialogManager.Instance.ShowYesNoDialog(string.Empty, LocalizeManager.Instance.GetText("STAGE_SELECT_DIALOG_GOTO_TITLE"), (result) => {
                     // Only a result of 1 loads the title scene; any other result leaves the menu
                     // as it is.
-                    if ( result == 1 )
+                    if ( result == (int)DialogManager.YesNoResult.Yes )
                     {
                         SceneManager.Instance.Load("TitleScene", 0.25f, "ColorFadeTransition");
                     }
