@@ -280,7 +280,7 @@ namespace Client.Game.Scene.Zombie
 				else
 				{
 					// 前回を閉じたり、閉じたのを開いたりしない
-					menuContainer.OnClick(7);
+					menuContainer.OnClick((int)MenuContainer.ButtonType.Cancel);
 				}
 			});
 			slowSpeed = PlayerPrefsEx.GetInt("DebugSlowSpeed", 0);
@@ -863,14 +863,14 @@ namespace Client.Game.Scene.Zombie
 			}
 			// Menu choice 2 ends the stage by zeroing the timer instead of changing state
 			// directly. Choice 0 pauses, and any other choice resumes.
-			if (select == 2)
+			if (select == (int)MenuContainer.State.ZeroReset)
 			{
 				restTime = 0.0f;
 				return;
 			}
 			else
 			{
-				pause = select == 0 ? true : false;
+				pause = select == (int)MenuContainer.State.Open ? true : false;
 				if (pause)
 				{
 					SceneSingleton<RecordManager>.Instance.Pause();

@@ -126,7 +126,7 @@ namespace Client.Game.Scene.Zombie.State
 								{
 									// Interstitials start from stage 6; earlier stages load
 									// straight away.
-									if(entity.currentStage >= 6)
+									if(entity.currentStage >= ZombieScene.InterstitialMinStage)
 									{
 										com.norriria.gameworks.SingletonMono<GameAdManager>.Instance.ShowInterstitial();
 										GameSingleton<SceneManager>.Instance.Load(nextScene, 0.25f, "ColorFadeTransition");
@@ -176,7 +176,7 @@ namespace Client.Game.Scene.Zombie.State
 				case ResultContainer.Result.Play:
 				{
 					nextStage = true;
-					if(entity.currentStage >= 6)
+					if(entity.currentStage >= ZombieScene.InterstitialMinStage)
 					{
 						com.norriria.gameworks.SingletonMono<GameAdManager>.Instance.ShowInterstitial();
 						_NextScene(nextScene);
@@ -190,7 +190,7 @@ namespace Client.Game.Scene.Zombie.State
 
 				case ResultContainer.Result.Retry:
 				{
-					if(entity.currentStage >= 6)
+					if(entity.currentStage >= ZombieScene.InterstitialMinStage)
 					{
 						com.norriria.gameworks.SingletonMono<GameAdManager>.Instance.ShowInterstitial();
 						_NextScene(nextScene);

@@ -200,7 +200,7 @@ namespace Client.Game.Scene.Zombie.State
 
 		public override void OnTouched(int type, int value)
 		{
-			if(type == 0)
+			if(type == (int)ZombieScene.TouchType.WindUp)
 			{
 				entity.onWindUpPress = (value == 1);
 
@@ -208,11 +208,11 @@ namespace Client.Game.Scene.Zombie.State
 
 				SceneSingleton<SlideArrowContainer>.Instance.SetActive(!entity.onWindUpPress);
 			}
-			else if(type == 1)
+			else if(type == (int)ZombieScene.TouchType.ViewAll)
 			{
 				entity.onViewAll = entity.viewToggle.pressed;
 			}
-			else if(type == 2)
+			else if(type == (int)ZombieScene.TouchType.Menu)
 			{
 			}
 		}
