@@ -44,22 +44,22 @@ namespace Client
         public void Show(System.Action<ButtonType> onSelected, params ButtonType[] buttons)
         {
             this.nakiRoot.SetActive(false);
-            this.buttonList[4].gameObject.SetActive(false);
-            this.buttonList[5].gameObject.SetActive(false);
-            this.buttonList[6].gameObject.SetActive(false);
+            this.buttonList[(int)ButtonType.Ron].gameObject.SetActive(false);
+            this.buttonList[(int)ButtonType.Tumo].gameObject.SetActive(false);
+            this.buttonList[(int)ButtonType.Riichi].gameObject.SetActive(false);
 
             var buttonList = buttons.ToList();
             if (buttonList.Contains(ButtonType.Ron))
             {
-                this.buttonList[4].gameObject.SetActive(true);
+                this.buttonList[(int)ButtonType.Ron].gameObject.SetActive(true);
             }
             else if (buttonList.Contains(ButtonType.Tumo))
             {
-                this.buttonList[5].gameObject.SetActive(true);
+                this.buttonList[(int)ButtonType.Tumo].gameObject.SetActive(true);
             }
             else if (buttonList.Contains(ButtonType.Riichi))
             {
-                this.buttonList[6].gameObject.SetActive(true);
+                this.buttonList[(int)ButtonType.Riichi].gameObject.SetActive(true);
             }
             else
             {
