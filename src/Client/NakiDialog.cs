@@ -48,16 +48,16 @@ namespace Client
             this.buttonList[(int)ButtonType.Tumo].gameObject.SetActive(false);
             this.buttonList[(int)ButtonType.Riichi].gameObject.SetActive(false);
 
-            var buttonList = buttons.ToList();
-            if (buttonList.Contains(ButtonType.Ron))
+            var buttonTypes = buttons.ToList();
+            if (buttonTypes.Contains(ButtonType.Ron))
             {
                 this.buttonList[(int)ButtonType.Ron].gameObject.SetActive(true);
             }
-            else if (buttonList.Contains(ButtonType.Tumo))
+            else if (buttonTypes.Contains(ButtonType.Tumo))
             {
                 this.buttonList[(int)ButtonType.Tumo].gameObject.SetActive(true);
             }
-            else if (buttonList.Contains(ButtonType.Riichi))
+            else if (buttonTypes.Contains(ButtonType.Riichi))
             {
                 this.buttonList[(int)ButtonType.Riichi].gameObject.SetActive(true);
             }
@@ -66,7 +66,7 @@ namespace Client
                 this.nakiRoot.SetActive(true);
                 for (int i = 1; i <= 3; i++)
                 {
-                    this.buttonList[i].SetActive(buttonList.Contains(IntToButtonType(i)));
+                    this.buttonList[i].SetActive(buttonTypes.Contains(IntToButtonType(i)));
                 }
             }
 
