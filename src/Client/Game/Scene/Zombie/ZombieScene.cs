@@ -539,7 +539,7 @@ namespace Client.Game.Scene.Zombie
 			{
 				// 一望
 				dst = routeController.areaDrawCenterPosition;
-				targetScale = (float)routeController.areaDrawMaxSize;
+				targetScale = routeController.areaDrawMaxSize;
 			}
 			else if (SceneSingleton<HumanActorManager>.Instance.firstExitActor != null)
 			{
@@ -575,7 +575,7 @@ namespace Client.Game.Scene.Zombie
 			{
 				// 全体表示中なら
 				dst = routeController.areaDrawCenterPosition;
-				targetScale = (float)routeController.areaDrawMaxSize;
+				targetScale = routeController.areaDrawMaxSize;
 				order = true;
 			}
 			else
