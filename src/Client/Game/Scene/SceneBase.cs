@@ -159,8 +159,7 @@ namespace Client.Game.Scene
             // 初回特別処置
             PlayerPrefsEx.AddInt(GameConfig.SaveKey.FastItemCount.ToString(), 3);
 
-            var val = 1;
-            PlayerPrefsEx.SetInt(GameConfig.SaveKey.BloodEffectOff.ToString(), val);
+            PlayerPrefsEx.SetInt(GameConfig.SaveKey.BloodEffectOff.ToString(), 1);
             PlayerPrefsEx.SetInt(GameConfig.SaveKey.Vibration.ToString(), 1);
             PlayerPrefsEx.SetInt(GameConfig.SaveKey.InputArrowType.ToString(), (int)INPUT_ARROW_TYPE.SLIDE);
             PlayerPrefsEx.SetInt(GameConfig.SaveKey.NewStageProgress.ToString(), 3);

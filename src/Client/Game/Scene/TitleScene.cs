@@ -205,8 +205,7 @@ namespace Client.Game.Scene
 		private void _UpdateBlood(int bloodoff)
 		{
 			// bloodoff 0 shows ON and any other value shows OFF.
-			string bkeff = string.Format(LocalizeManager.Instance.GetText("STAGE_SELECT_MENU_BLOOD", bloodoff == 0 ? "ON" : "OFF"));
-			this.menuBloodText.text = bkeff;
+			this.menuBloodText.text = string.Format(LocalizeManager.Instance.GetText("STAGE_SELECT_MENU_BLOOD", bloodoff == 0 ? "ON" : "OFF"));
 		}
 
 		private void _SetAndroidBackKey(int type)
@@ -399,8 +398,7 @@ namespace Client.Game.Scene
 					}
 					else
 					{
-						string scene = "StageSelectScene";
-						global::Client.Framework.Core.GameSingleton<SceneManager>.Instance.Load(scene, 0.25f, "ColorFadeTransition");
+						global::Client.Framework.Core.GameSingleton<SceneManager>.Instance.Load("StageSelectScene", 0.25f, "ColorFadeTransition");
 					}
 				}
 

@@ -68,10 +68,9 @@ namespace Client.Game.View.Scripts
             var g = GameObject.Find(objectName);
             if (g != null)
             {
-                var f = script.arg3;
                 // SendMessage with the default options logs an error if no component on the object
                 // has a method with this name.
-                g.SendMessage(f);
+                g.SendMessage(script.arg3);
             }
             if (script.arg1 == "Imidiate" || g == null)
             {

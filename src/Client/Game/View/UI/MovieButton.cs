@@ -59,8 +59,7 @@ namespace Client.Game.View.UI
                 }
                 button.interactable = false;
                 // Cooldown text is built from the remaining time with Utility.UnixToMMSS.
-                var restTimeString = Utility.UnixToMMSS(restTime);
-                restTimeText.text = restTimeString;
+                restTimeText.text = Utility.UnixToMMSS(restTime);
                 restTimeText.color = Color.gray;
                 messageText.color = Color.gray;
             }
