@@ -122,46 +122,46 @@ namespace Client
             }
             else if (index == (int)ButtonType.Vibration)
             {
-                int flag = PlayerPrefsEx.GetInt(Client.Game.GameConfig.SaveKey.Vibration.ToString(), 0);
-                if (flag == 0)
+                int vibration = PlayerPrefsEx.GetInt(Client.Game.GameConfig.SaveKey.Vibration.ToString(), 0);
+                if (vibration == 0)
                 {
-                    flag = 1;
+                    vibration = 1;
                 }
                 else
                 {
-                    flag = 0;
+                    vibration = 0;
                 }
-                SceneSingleton<Client.Game.Controller.Actors.HumanActorManager>.Instance.VibrationActive = (flag == 1 ? true : false);
-                PlayerPrefsEx.SetInt(Client.Game.GameConfig.SaveKey.Vibration.ToString(), flag, true);
-                this._UpdateVibration(flag);
+                SceneSingleton<Client.Game.Controller.Actors.HumanActorManager>.Instance.VibrationActive = (vibration == 1 ? true : false);
+                PlayerPrefsEx.SetInt(Client.Game.GameConfig.SaveKey.Vibration.ToString(), vibration, true);
+                this._UpdateVibration(vibration);
             }
             else if (index == (int)ButtonType.InputType)
             {
-                int val = PlayerPrefsEx.GetInt(Client.Game.GameConfig.SaveKey.InputArrowType.ToString(), 0);
-                if (val == 0)
+                int inputType = PlayerPrefsEx.GetInt(Client.Game.GameConfig.SaveKey.InputArrowType.ToString(), 0);
+                if (inputType == 0)
                 {
-                    val = 1;
+                    inputType = 1;
                 }
                 else
                 {
-                    val = 0;
+                    inputType = 0;
                 }
-                PlayerPrefsEx.SetInt(Client.Game.GameConfig.SaveKey.InputArrowType.ToString(), val, true);
-                this._UpdateInputType(val);
+                PlayerPrefsEx.SetInt(Client.Game.GameConfig.SaveKey.InputArrowType.ToString(), inputType, true);
+                this._UpdateInputType(inputType);
             }
             else if (index == (int)ButtonType.ArrowDisp)
             {
-                int flag = PlayerPrefsEx.GetInt(Client.Game.GameConfig.SaveKey.ActorArrowDisp.ToString(), 0);
-                if (flag == 0)
+                int arrowDisp = PlayerPrefsEx.GetInt(Client.Game.GameConfig.SaveKey.ActorArrowDisp.ToString(), 0);
+                if (arrowDisp == 0)
                 {
-                    flag = 1;
+                    arrowDisp = 1;
                 }
                 else
                 {
-                    flag = 0;
+                    arrowDisp = 0;
                 }
-                PlayerPrefsEx.SetInt(Client.Game.GameConfig.SaveKey.ActorArrowDisp.ToString(), flag, true);
-                this._UpdateArrow(flag);
+                PlayerPrefsEx.SetInt(Client.Game.GameConfig.SaveKey.ActorArrowDisp.ToString(), arrowDisp, true);
+                this._UpdateArrow(arrowDisp);
             }
             else if (index == (int)ButtonType.BGM)
             {
