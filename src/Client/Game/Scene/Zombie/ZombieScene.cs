@@ -521,7 +521,7 @@ namespace Client.Game.Scene.Zombie
 		private void _CameraAction()
 		{
 			Vector3 dst = Vector3.zero;
-			bool order = false;
+			bool allView = false;
 			float interval = 1;
 
 			// Camera targets are checked in priority order: the clear shot, the opening overview,
@@ -576,7 +576,7 @@ namespace Client.Game.Scene.Zombie
 				// 全体表示中なら
 				dst = routeController.areaDrawCenterPosition;
 				targetScale = routeController.areaDrawMaxSize;
-				order = true;
+				allView = true;
 			}
 			else
 			{
@@ -594,10 +594,10 @@ namespace Client.Game.Scene.Zombie
 						pinchObject.SetActive(true);
 						// pinchAddScale is clamped to ±3. The slider moves 250 / 3 ≈ 83.3 units
 						// per unit of zoom, so the extremes sit at ±250.
-						float value = 3.0f;
+						float maxPinchScale = 3.0f;
 						pinchAddScale += GameSingleton<InputManager>.Instance.pinchDeltaDistance * 0.0075f;
-						pinchAddScale = AMath.Range(-value, pinchAddScale, value);
-						float diff = 250 / value;
+						pinchAddScale = AMath.Range(-maxPinchScale, pinchAddScale, maxPinchScale);
+						float diff = 250 / maxPinchScale;
 						pinchButton.localPosition = new Vector3(0, diff * -pinchAddScale, 0);
 					}
 					else
@@ -628,24 +628,24 @@ namespace Client.Game.Scene.Zombie
 					targetScale = AMath.Range(1.0f, targetScale, routeController.areaDrawMaxSize);
 
 					// 表示サイズとフィールドサイズから移動範囲を指定する
-					float value2 = (routeController.areaDrawMaxSize - targetScale) * 0.5f;
+					float moveRange = (routeController.areaDrawMaxSize - targetScale) * 0.5f;
 					float x = routeController.areaDrawCenterPosition.x;
 					float y = routeController.areaDrawCenterPosition.y;
 					dst = new Vector3(
-						AMath.Range(x - value2, SceneSingleton<HumanActorManager>.Instance.inputActor.cachedTransform.position.x, x + value2),
-						AMath.Range(y - value2, SceneSingleton<HumanActorManager>.Instance.inputActor.cachedTransform.position.y, y + value2),
+						AMath.Range(x - moveRange, SceneSingleton<HumanActorManager>.Instance.inputActor.cachedTransform.position.x, x + moveRange),
+						AMath.Range(y - moveRange, SceneSingleton<HumanActorManager>.Instance.inputActor.cachedTransform.position.y, y + moveRange),
 						0);
 				}
 			}
 
 			// 背景の移動
-			float value3 = routeController.areaDrawMaxSize * 0.5f;			// 先導者に対して最大でその半分だけ移動する
-			if (value3 > 0.0f)
+			float halfSize = routeController.areaDrawMaxSize * 0.5f;			// 先導者に対して最大でその半分だけ移動する
+			if (halfSize > 0.0f)
 			{
-				float xmin = routeController.areaDrawCenterPosition.x - value3;
-				float xmax = routeController.areaDrawCenterPosition.x + value3;
-				float ymin = routeController.areaDrawCenterPosition.y - value3;
-				float ymax = routeController.areaDrawCenterPosition.y + value3;
+				float xmin = routeController.areaDrawCenterPosition.x - halfSize;
+				float xmax = routeController.areaDrawCenterPosition.x + halfSize;
+				float ymin = routeController.areaDrawCenterPosition.y - halfSize;
+				float ymax = routeController.areaDrawCenterPosition.y + halfSize;
 				// A camera at the area centre leaves the background at 0, and a camera at the area
 				// edge moves it by ±0.5, which gives a parallax effect.
 				float x = AMath.Liner(dst.x, xmin, xmax, -0.5f, 0.5f);
@@ -679,7 +679,7 @@ namespace Client.Game.Scene.Zombie
 
 			if (SceneSingleton<HumanActorManager>.Instance.inputActor != null)
 			{
-				SceneSingleton<HumanActorManager>.Instance.inputActor.isAllView = order;
+				SceneSingleton<HumanActorManager>.Instance.inputActor.isAllView = allView;
 			}
 		}
 
