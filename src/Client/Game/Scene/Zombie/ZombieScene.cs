@@ -1166,12 +1166,12 @@ namespace Client.Game.Scene.Zombie
 						// = 7.
 						for (int i = 0; i < 4; i++)
 						{
-							Tile get = tile.GetNextTile(i);
-							if (get == null)
+							Tile nextTile = tile.GetNextTile(i);
+							if (nextTile == null)
 							{
 								continue;
 							}
-							if (!get.isMove)
+							if (!nextTile.isMove)
 							{
 								continue;
 							}
