@@ -295,9 +295,9 @@ namespace Client.Game.Scene {
             (int selected) => {
               if (selected == (int)Framework.UI.Dialog.DialogManager.YesNoResult.Yes) {
                 // Clamped at 0 so the item count cannot go negative when it is already 0.
-                int prevCount =
+                int restCount =
                   UnityEngine.Mathf.Max(0, Framework.Core.PlayerPrefsEx.GetInt(GameConfig.SaveKey.FastItemCount.ToString(), 0) - 1);
-                Framework.Core.PlayerPrefsEx.SetInt(GameConfig.SaveKey.FastItemCount.ToString(), prevCount, true);
+                Framework.Core.PlayerPrefsEx.SetInt(GameConfig.SaveKey.FastItemCount.ToString(), restCount, true);
                 // FastEnable is a string flag whose stored value is its own key name. It is
                 // written before the scene loads so the next scene can read it.
                 Framework.Core.PlayerPrefsEx.SetString(GameConfig.SaveKey.FastEnable.ToString(), GameConfig.SaveKey.FastEnable.ToString(), true);
