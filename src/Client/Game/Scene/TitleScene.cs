@@ -442,11 +442,11 @@ namespace Client.Game.Scene
 
 			// Figures speed up more slowly, 0.075 per second each frame, and tip over in
 			// proportion, 1000 degrees per unit of offset.
-			float volume = (-0.075f * Time.deltaTime);
+			float dollSub = (-0.075f * Time.deltaTime);
 
 			for(int i = 0 ; i < this.fallDoolList.Count ; i++)
 			{
-				this.fallDollHeightList[i] += volume;
+				this.fallDollHeightList[i] += dollSub;
 
 				GameObject doll = this.fallDoolList[i];
 				doll.transform.localPosition = doll.transform.localPosition + new Vector3(0f, this.fallDollHeightList[i], 0);
