@@ -65,11 +65,11 @@ namespace Client.Game.View.StageSelect
             // ライフのカウント + カウントが0以下ならボタンを押せる
 			var life = SceneSingleton<LifeCountController>.Instance.currentLife;
             // currentLife must not exceed heartList.Count, or the index throws.
-            for (var count = 0; count < life; count++)
+            for (var i = 0; i < life; i++)
 			{
-				if (heartList[count] != null)
+				if (heartList[i] != null)
 				{
-					heartList[count].SetActive(true);
+					heartList[i].SetActive(true);
 				}
 			}
 
