@@ -76,8 +76,8 @@ namespace Client.Game.View.Dialog
                         // Bonuses are only granted once the area's last stage, (areaIndex + 1) *
                         // 20, is reached and cleared; otherwise the button shows as reached but
                         // nothing is given.
-                        int temp = (areaIndex + 1) * 20;
-                        if (temp <= stageIndex && StageClearLevel.Instance.NormalStageClearLevel(temp) > 0)
+                        int lastStage = (areaIndex + 1) * 20;
+                        if (lastStage <= stageIndex && StageClearLevel.Instance.NormalStageClearLevel(lastStage) > 0)
                         {
                             // Granted at once, before the animation, so it counts as received even
                             // if the dialog closes early.
