@@ -266,11 +266,11 @@ namespace Client.Game.Dialog
 					// targetPoint. This relies on the text being a plain integer and on
 					// targetPoint not being above it; if it were above, the count would keep going
 					// down and never stop.
-					int text = int.Parse (totalPointText.text);
-					if (text != targetPoint)
+					int shownPoint = int.Parse (totalPointText.text);
+					if (shownPoint != targetPoint)
 					{
-						text -= 1;
-						totalPointText.text = text.ToString();
+						shownPoint -= 1;
+						totalPointText.text = shownPoint.ToString();
 					}
 					else
 					{
@@ -299,10 +299,10 @@ namespace Client.Game.Dialog
 			var currentStage = Singleton<StageInfo>.Instance.GetForwordStage();
 			Singleton<StageInfo>.Instance.SetCurrentStage(currentStage);
 			// Decrements the saved counter by one, but never below zero.
-			int num = PlayerPrefsEx.GetInt(GameConfig.SaveKey.MovieInterval.ToString());
-			if (num > 0)
+			int movieInterval = PlayerPrefsEx.GetInt(GameConfig.SaveKey.MovieInterval.ToString());
+			if (movieInterval > 0)
 			{
-				PlayerPrefsEx.SetInt(GameConfig.SaveKey.MovieInterval.ToString(), num - 1, true);
+				PlayerPrefsEx.SetInt(GameConfig.SaveKey.MovieInterval.ToString(), movieInterval - 1, true);
 			}
 
 			GameSingleton<SceneManager>.Instance.Load("ZombieScene", 0.25f, "ColorFadeTransition");
