@@ -159,18 +159,18 @@ namespace Client.Game.Dialog
                     sprite = GameSingleton<ItemThumbnailController>.Instance.GetItemThumbnail(itemModel.id);
                 }
 
-                string text = itemProduct.name;
-                if (string.IsNullOrEmpty(text))
+                string itemName = itemProduct.name;
+                if (string.IsNullOrEmpty(itemName))
                 {
-                    text = itemModel.name;
+                    itemName = itemModel.name;
                 }
 
                 // Name and comment fall back in the same order: the product's own wins over the
                 // item's.
-                string text2 = itemProduct.comment;
-                if (string.IsNullOrEmpty(text2))
+                string comment = itemProduct.comment;
+                if (string.IsNullOrEmpty(comment))
                 {
-                    text2 = itemModel.comment;
+                    comment = itemModel.comment;
                 }
 
                 bool isLimit = false;
@@ -183,7 +183,7 @@ namespace Client.Game.Dialog
 
                 shopItemButton.onClicked = new Action<int>(this.OnClickButtons);
                 shopItemButton.SetSprite(sprite);
-                shopItemButton.SetText(text, itemProduct.itemDataList[0].count, num, text2, isLimit);
+                shopItemButton.SetText(itemName, itemProduct.itemDataList[0].count, num, comment, isLimit);
                 if (shopModel.GetShopType() == ShopModel.ShopType.CoinShop)
                 {
                     shopItemButton.SetCoinPrice(shopModel.coin);
