@@ -217,10 +217,10 @@ namespace Client.Game.UI
                         var min = time / 60;
                         var sec = time % 60; 
 
-                        var stop = (time + 10) / 60;
-                        var seco = (time + 10) % 60;
+                        var endMin = (time + 10) / 60;
+                        var endSec = (time + 10) % 60;
 
-                        timeTextList[loadThumbnailIndex].text = string.Format("{0:D1}:{1:D2} - {2:D1}:{3:D2}", min, sec, stop, seco);
+                        timeTextList[loadThumbnailIndex].text = string.Format("{0:D1}:{1:D2} - {2:D1}:{3:D2}", min, sec, endMin, endSec);
 
                         ++loadThumbnailIndex;
                     });
