@@ -124,12 +124,12 @@ namespace Client.Game.View.Scripts
             g.transform.localScale = Vector3.one;
             g.transform.rotation = Quaternion.identity;
 
-            var t = g.GetComponent<CatContainer>();
+            var catContainer = g.GetComponent<CatContainer>();
 
-            if (t)
+            if (catContainer)
             {
                 // Spine characters go on the "UI" sorting layer so they draw alongside the canvas.
-                t.spine.GetComponent<MeshRenderer>().sortingLayerName = "UI";
+                catContainer.spine.GetComponent<MeshRenderer>().sortingLayerName = "UI";
             }
 
             // SetObject reads the same arguments again, so position, depth and scale come from
@@ -199,7 +199,7 @@ namespace Client.Game.View.Scripts
             var y = SceneSingleton<ScriptVar>.Instance.FloatParse(script.arg4);
             // arg5 acts as a depth order: the value 3 gives local z -0.3, so a higher value sits
             // nearer the camera.
-            var pos = -SceneSingleton<ScriptVar>.Instance.FloatParse(script.arg5) * 0.1f;
+            var z = -SceneSingleton<ScriptVar>.Instance.FloatParse(script.arg5) * 0.1f;
             // arg6 scales by 100, so 1 gives 100. A negative value mirrors only x, because y takes
             // the absolute value, for example -1 gives (-100, 100, 1).
             var scale = 100f * SceneSingleton<ScriptVar>.Instance.FloatParse(script.arg6);
@@ -217,7 +217,7 @@ namespace Client.Game.View.Scripts
             // This runs after anchoredPosition so the x and y just set are kept and only z is
             // replaced.
             var oldPos = objectDict[objectName].transform.localPosition;
-            objectDict[objectName].transform.localPosition = new Vector3(oldPos.x, oldPos.y, pos);
+            objectDict[objectName].transform.localPosition = new Vector3(oldPos.x, oldPos.y, z);
         }
 
         public virtual void SetSkin(ScriptCommandModel script)
