@@ -100,9 +100,9 @@ namespace Client.Game.View.UI
 
             // Bar length is proportional to the count over totalCount, with a full count giving
             // 550.
-            var calc = AMath.Liner(blackCount, 0, totalCount, 0, BarWidth);
+            var width = AMath.Liner(blackCount, 0, totalCount, 0, BarWidth);
 
-            black.sizeDelta = new Vector2(calc, BarHeight);
+            black.sizeDelta = new Vector2(width, BarHeight);
 
             if (blackTextTransform == null)
             {
@@ -122,9 +122,9 @@ namespace Client.Game.View.UI
         {
             whiteCount = count;
 
-            var calc = AMath.Liner(whiteCount, 0, totalCount, 0, BarWidth);
+            var width = AMath.Liner(whiteCount, 0, totalCount, 0, BarWidth);
 
-            white.sizeDelta = new Vector2(calc, BarHeight);
+            white.sizeDelta = new Vector2(width, BarHeight);
 
             // An empty white side shows no number at all, unlike the black side, which always
             // shows one.
