@@ -138,12 +138,12 @@ namespace Client
             itemDict.Clear();
 
             var str = PlayerPrefsEx.GetString(SaveKey.ItemPossession.ToString());
-            var array = str.Split(',');
+            var entries = str.Split(',');
             // string.Split never returns null or an empty array. An empty save string yields one
             // empty element, which the loop below skips.
-            if(array == null || array.Length == 0){return;}
+            if(entries == null || entries.Length == 0){return;}
 
-            foreach (var itemStr in array)
+            foreach (var itemStr in entries)
             {
                 if(string.IsNullOrEmpty(itemStr)){continue;}
                 var data = itemStr.Split(':');
