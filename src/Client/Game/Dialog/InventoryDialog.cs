@@ -57,11 +57,11 @@ namespace Client.Game.Dialog
 		}
 		private void CreateButtonList()
 		{
-			foreach(var v in inventoryButtonList)
+			foreach(var button in inventoryButtonList)
 			{
 				// Pooled buttons from the previous list are returned to the pool before
 				// rebuilding, so tab switches don't accumulate buttons.
-				SceneSingleton<Client.Framework.Pools.ObjectPool>.Instance.DestroyPool(v.gameObject);
+				SceneSingleton<Client.Framework.Pools.ObjectPool>.Instance.DestroyPool(button.gameObject);
 			}
 			inventoryButtonList.Clear();
 			// The list index passed to SetIndex is the index used by Recieve in OnClickButtons, so
@@ -71,10 +71,10 @@ namespace Client.Game.Dialog
 			for (int i =0; i < list.Count; i++)
 			{
 				var modelData = list [i];
-				var inventoryButtonList = SceneSingleton<Client.Framework.Pools.ObjectPool>.Instance.CreateGameObject<InventoryButtonList> ((dispType == DispType.NonRecieve) ? InventoryNonRecievedButtonPrefab : InventoryRecievedButtonPrefab);
-				inventoryButtonList.cachedTransform.SetParent (scrollRoot.transform);
-				inventoryButtonList.InitializeTransform();
-				inventoryButtonList.name = "InventoryButton" + i.ToString();
+				var button = SceneSingleton<Client.Framework.Pools.ObjectPool>.Instance.CreateGameObject<InventoryButtonList> ((dispType == DispType.NonRecieve) ? InventoryNonRecievedButtonPrefab : InventoryRecievedButtonPrefab);
+				button.cachedTransform.SetParent (scrollRoot.transform);
+				button.InitializeTransform();
+				button.name = "InventoryButton" + i.ToString();
 				
 				var date = modelData.createdAt;
 				if(dispType == DispType.NonRecieve)
@@ -89,11 +89,11 @@ namespace Client.Game.Dialog
 				}
 
 				var item = itemMaster.Get(modelData.itemId);
-				inventoryButtonList.SetIndex(i);
-				inventoryButtonList.SetText(item.name, modelData.count, modelData.comment, date);
-				inventoryButtonList.SetSprite(GameSingleton<ItemThumbnailController>.Instance.GetItemThumbnail(modelData.itemId));
-				inventoryButtonList.onClicked = this.OnClickButtons;
-				this.inventoryButtonList.Add(inventoryButtonList);
+				button.SetIndex(i);
+				button.SetText(item.name, modelData.count, modelData.comment, date);
+				button.SetSprite(GameSingleton<ItemThumbnailController>.Instance.GetItemThumbnail(modelData.itemId));
+				button.onClicked = this.OnClickButtons;
+				this.inventoryButtonList.Add(button);
 			}
 			// The receive-all button shows only when the list has items; the received tab hides it
 			// again afterward.
