@@ -205,8 +205,7 @@ namespace Client.Game.Scene
 		private void _UpdateBlood(int bloodoff)
 		{
 			// bloodoff 0 shows ON and any other value shows OFF.
-			string bkeff = string.Format(LocalizeManager.Instance.GetText("STAGE_SELECT_MENU_BLOOD", bloodoff == 0 ? "ON" : "OFF"));
-			this.menuBloodText.text = bkeff;
+			this.menuBloodText.text = string.Format(LocalizeManager.Instance.GetText("STAGE_SELECT_MENU_BLOOD", bloodoff == 0 ? "ON" : "OFF"));
 		}
 
 		private void _SetAndroidBackKey(int type)
@@ -225,7 +224,7 @@ namespace Client.Game.Scene
 					// While this dialog is open, pause stops OnUpdate, so the start press is not
 					// handled behind it.
 					SceneSingleton<DialogManager>.Instance.ShowYesNoDialog(string.Empty, "アプリを終了しますか？", (res) => {
-						if(res == 1)
+						if(res == (int)DialogManager.YesNoResult.Yes)
 						{
 							Application.Quit();
 						}
@@ -399,8 +398,7 @@ namespace Client.Game.Scene
 					}
 					else
 					{
-						string scene = "StageSelectScene";
-						global::Client.Framework.Core.GameSingleton<SceneManager>.Instance.Load(scene, 0.25f, "ColorFadeTransition");
+						global::Client.Framework.Core.GameSingleton<SceneManager>.Instance.Load("StageSelectScene", 0.25f, "ColorFadeTransition");
 					}
 				}
 
@@ -444,11 +442,11 @@ namespace Client.Game.Scene
 
 			// Figures speed up more slowly, 0.075 per second each frame, and tip over in
 			// proportion, 1000 degrees per unit of offset.
-			float volume = (-0.075f * Time.deltaTime);
+			float dollSub = (-0.075f * Time.deltaTime);
 
 			for(int i = 0 ; i < this.fallDoolList.Count ; i++)
 			{
-				this.fallDollHeightList[i] += volume;
+				this.fallDollHeightList[i] += dollSub;
 
 				GameObject doll = this.fallDoolList[i];
 				doll.transform.localPosition = doll.transform.localPosition + new Vector3(0f, this.fallDollHeightList[i], 0);
@@ -522,7 +520,7 @@ namespace Client.Game.Scene
 				}
 
 				SceneSingleton<DialogManager>.Instance.ShowInputDialog(LocalizeManager.Instance.GetText("DIALOG_PRESENT_INPUT"), string.Empty, (res, text) => {
-					if(res == 1)
+					if(res == (int)DialogManager.Result.Yes)
 					{
 						if(text == "2018")
 						{
