@@ -56,11 +56,11 @@ public class EffectManager : SceneSingleton<EffectManager>
 	{
 		// Starting scale of the blood mark; it shrinks as the offset approaches a blocked
 		// neighbour tile.
-		float num = 0.5f;
-		Vector3 vector = position - tile.position;
+		float scale = 0.5f;
+		Vector3 offset = position - tile.position;
 		// Horizontal and vertical offsets are checked separately, each against the neighbour tile
 		// in that direction.
-		Vector3 v = new Vector3(vector.x, 0f, 0f);
+		Vector3 v = new Vector3(offset.x, 0f, 0f);
 		int dir = Dir.Vector2Dir(v);
 		Tile nextTile = tile.GetNextTile(dir);
 		if (nextTile != null && !nextTile.isMove)
@@ -68,14 +68,14 @@ public class EffectManager : SceneSingleton<EffectManager>
 			float magnitude = v.magnitude;
 			// Maps an offset of 0 to 0.5 and an offset of 0.5 to 0, so an offset of 0.3 gives 0.2
 			// and the mark is dropped.
-			num = AMath.Liner(magnitude, 0f, 0.5f, 0.5f, 0f);
+			scale = AMath.Liner(magnitude, 0f, 0.5f, 0.5f, 0f);
 		}
 		// Marks smaller than 0.25 are not shown at all; the caller gets null.
-		if (num < 0.25f)
+		if (scale < 0.25f)
 		{
 			return null;
 		}
-		Vector3 v2 = new Vector3(0f, vector.y, 0f);
+		Vector3 v2 = new Vector3(0f, offset.y, 0f);
 		int dir2 = Dir.Vector2Dir(v2);
 		Tile nextTile2 = tile.GetNextTile(dir2);
 		if (nextTile2 != null && !nextTile2.isMove)
@@ -83,9 +83,9 @@ public class EffectManager : SceneSingleton<EffectManager>
 			float magnitude2 = v2.magnitude;
 			// The smaller of the two axis scales wins, so a blocked tile on either axis can
 			// suppress the mark.
-			num = Mathf.Min(num, AMath.Liner(magnitude2, 0f, 0.5f, 0.5f, 0f));
+			scale = Mathf.Min(scale, AMath.Liner(magnitude2, 0f, 0.5f, 0.5f, 0f));
 		}
-		if (num < 0.25f)
+		if (scale < 0.25f)
 		{
 			return null;
 		}
@@ -100,7 +100,7 @@ public class EffectManager : SceneSingleton<EffectManager>
 		// delay and the 3 s grow.
 		CoroutineCommon.CallWaitForSeconds(0.3f / speed, delegate
 		{
-			blood.transform.DOScale(new Vector3(num, num, 0f), 3f / speed).SetEase(Ease.OutExpo);
+			blood.transform.DOScale(new Vector3(scale, scale, 0f), 3f / speed).SetEase(Ease.OutExpo);
 		});
 		return blood;
 	}
@@ -109,14 +109,14 @@ public class EffectManager : SceneSingleton<EffectManager>
 	{
 		// Reparenting happens after Play, which has already put the object at the container
 		// position offset by -1 on z; the local position is then reset relative to the container.
-		GameObject gameObject = Play(effect, drops.cachedTransform.localPosition, onCompleted);
-		if (gameObject == null)
+		GameObject effectObject = Play(effect, drops.cachedTransform.localPosition, onCompleted);
+		if (effectObject == null)
 		{
 			return null;
 		}
-		gameObject.transform.SetParent(drops.cachedTransform);
-		gameObject.transform.localPosition = new Vector3(0f, 0f, -1f);
-		return gameObject;
+		effectObject.transform.SetParent(drops.cachedTransform);
+		effectObject.transform.localPosition = new Vector3(0f, 0f, -1f);
+		return effectObject;
 	}
 
 	public GameObject Play(Effect effect, Vector3 position, Action onCompleted = null)
@@ -143,12 +143,12 @@ public class EffectManager : SceneSingleton<EffectManager>
 		}
 		GameObject effectObject = SceneSingleton<ObjectPool>.Instance.CreateGameObject(effectPrefabList[(int)effect]);
 		effectObject.transform.localPosition = position + new Vector3(0f, 0f, -1f);
-		ParticleObserver component = effectObject.GetComponent<ParticleObserver>();
+		ParticleObserver observer = effectObject.GetComponent<ParticleObserver>();
 		// Only prefabs with a ParticleObserver go back to the pool and fire onCompleted; for other
 		// prefabs the caller owns the returned object and the callback never runs.
-		if (component != null)
+		if (observer != null)
 		{
-			component.Completed(delegate
+			observer.Completed(delegate
 			{
 				SceneSingleton<ObjectPool>.Instance.DestroyPool(effectObject);
 				if (onCompleted != null)
