@@ -132,11 +132,11 @@ public class EffectManager : SceneSingleton<EffectManager>
 			// Values 5 to 10 are the coloured Erace effects, and 13 to 16 are EraceBlock and the
 			// three jelly effects; these are what the off mode skips, so reordering the enum
 			// changes which ones are hidden.
-			if (5 <= (int)effect && (int)effect <= 10)
+			if (Effect.EraceRed <= effect && effect <= Effect.EracePurple)
 			{
 				return null;
 			}
-			if (13 <= (int)effect && (int)effect <= 16)
+			if (Effect.EraceBlock <= effect && effect <= Effect.EraceJelly3)
 			{
 				return null;
 			}
