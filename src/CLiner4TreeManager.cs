@@ -34,7 +34,7 @@ class CLiner4TreeManager {
 	/// Pairs are written two entries per pair; the array doubles when full, so read it after
 	/// calcAllCollisionList.
 	/// </summary>
-	public	CTreeList[]		m_CheckList = new CTreeList[61440];	/*	とりあえず4096*15の大きさで確保			*/
+	public	CTreeList[]		m_CheckList = new CTreeList[BufferSize];	/*	とりあえず4096*15の大きさで確保			*/
 	private	const int		BufferSize	= 61440;
 	private int             checkListCount = 0;
 	public	uint[]			m_iPow        = new uint[CLINER4TREEMANAGER_MAXLEVEL+1];	/*	4のn乗テーブル			*/
