@@ -166,10 +166,10 @@ class CLiner4TreeManager {
 		bool	loop = false;
 		
 		for(int no=0; no < 4; no++){
-			int		num = Elem*4 + 1 + no;
+			int		childElem = Elem*4 + 1 + no;
 
 			// Leaf cells have child indices past the array end and stop the recursion here.
-			if( num >= m_nCellNum)			continue;
+			if( childElem >= m_nCellNum)			continue;
 			if( m_ppCellAry[Elem*4 + 1 + no] == null)	continue;
 			
 			// This cell's objects are pushed once, before the first child, and shared by all four
