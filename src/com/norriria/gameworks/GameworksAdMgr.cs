@@ -21,8 +21,8 @@ namespace com.norriria.gameworks
             return mScriptableGWADConfig;
         }
 
-        private GameworksAdTemplate bannerAdTemplateTemplate;
-        private GameworksAdTemplate instAdTemplateTemplate;
+        private GameworksAdTemplate bannerAdTemplate;
+        private GameworksAdTemplate instAdTemplate;
         private GameworksAdTemplate rewardAdTemplate;
 
         private bool isInit = false;
@@ -42,23 +42,23 @@ namespace com.norriria.gameworks
             }
             isInit = true;
             this.gameObject.name = "GameworksAdMgr";
-            if (bannerAdTemplateTemplate == null)
+            if (bannerAdTemplate == null)
             {
-                bannerAdTemplateTemplate = GetBannerPlugin();
-                bannerAdTemplateTemplate.Init();
+                bannerAdTemplate = GetBannerPlugin();
+                bannerAdTemplate.Init();
             }
             else
             {
-                bannerAdTemplateTemplate.Init();
+                bannerAdTemplate.Init();
             }
-            if (instAdTemplateTemplate == null)
+            if (instAdTemplate == null)
             {
-                instAdTemplateTemplate = GetInstPlugin();
-                instAdTemplateTemplate.Init();
+                instAdTemplate = GetInstPlugin();
+                instAdTemplate.Init();
             }
             else
             {
-                instAdTemplateTemplate.Init();
+                instAdTemplate.Init();
             }
             if (rewardAdTemplate == null)
             {
@@ -98,8 +98,8 @@ namespace com.norriria.gameworks
         {
             if (Application.isEditor || Application.platform == RuntimePlatform.OSXEditor || Application.platform == RuntimePlatform.WindowsEditor || (Application.platform != RuntimePlatform.Android && Application.platform != RuntimePlatform.IPhonePlayer))
             {
-                bannerAdTemplateTemplate = GetAdComponent<GameworksAdPCStub>(this.gameObject);
-                return bannerAdTemplateTemplate;
+                bannerAdTemplate = GetAdComponent<GameworksAdPCStub>(this.gameObject);
+                return bannerAdTemplate;
             }
 
             mScriptableGWADConfig = GameworksAdMgr.GetConfig();
@@ -107,23 +107,23 @@ namespace com.norriria.gameworks
             {
                 if (mScriptableGWADConfig.AndroidBannerPlatform == ScriptableGWADConfig.E_AndroidAdPlatform.GWADSDK)
                 {
-                    bannerAdTemplateTemplate = GetAdComponent<GameworksGWADSDKAndroid>(this.gameObject);
+                    bannerAdTemplate = GetAdComponent<GameworksGWADSDKAndroid>(this.gameObject);
                 }
                 else if (mScriptableGWADConfig.AndroidBannerPlatform == ScriptableGWADConfig.E_AndroidAdPlatform.GOOGLE_ADMOB)
                 {
-                    bannerAdTemplateTemplate = GetAdComponent<GameworksAdmobAd>(this.gameObject);
+                    bannerAdTemplate = GetAdComponent<GameworksAdmobAd>(this.gameObject);
                 }
                 else
                 {
-                    bannerAdTemplateTemplate = GetAdComponent<GameworksAdPCStub>(this.gameObject);
+                    bannerAdTemplate = GetAdComponent<GameworksAdPCStub>(this.gameObject);
                 }
             }
             else
             {
                 Debug.LogWarning("Ad config ScriptableGWADConfig not found");
-                bannerAdTemplateTemplate = GetAdComponent<GameworksAdPCStub>(this.gameObject);
+                bannerAdTemplate = GetAdComponent<GameworksAdPCStub>(this.gameObject);
             }
-            return bannerAdTemplateTemplate;
+            return bannerAdTemplate;
         }
 
         /**
@@ -133,8 +133,8 @@ namespace com.norriria.gameworks
         {
             if (Application.isEditor || Application.platform == RuntimePlatform.OSXEditor || Application.platform == RuntimePlatform.WindowsEditor || (Application.platform != RuntimePlatform.Android && Application.platform != RuntimePlatform.IPhonePlayer))
             {
-                instAdTemplateTemplate = GetAdComponent<GameworksAdPCStub>(this.gameObject);
-                return instAdTemplateTemplate;
+                instAdTemplate = GetAdComponent<GameworksAdPCStub>(this.gameObject);
+                return instAdTemplate;
             }
 
             mScriptableGWADConfig = GameworksAdMgr.GetConfig();
@@ -142,23 +142,23 @@ namespace com.norriria.gameworks
             {
                 if (mScriptableGWADConfig.AndroidInstPlatform == ScriptableGWADConfig.E_AndroidAdPlatform.GWADSDK)
                 {
-                    instAdTemplateTemplate = GetAdComponent<GameworksGWADSDKAndroid>(this.gameObject);
+                    instAdTemplate = GetAdComponent<GameworksGWADSDKAndroid>(this.gameObject);
                 }
                 else if (mScriptableGWADConfig.AndroidInstPlatform == ScriptableGWADConfig.E_AndroidAdPlatform.GOOGLE_ADMOB)
                 {
-                    instAdTemplateTemplate = GetAdComponent<GameworksAdmobAd>(this.gameObject);
+                    instAdTemplate = GetAdComponent<GameworksAdmobAd>(this.gameObject);
                 }
                 else
                 {
-                    instAdTemplateTemplate = GetAdComponent<GameworksAdPCStub>(this.gameObject);
+                    instAdTemplate = GetAdComponent<GameworksAdPCStub>(this.gameObject);
                 }
             }
             else
             {
                 Debug.LogWarning("Ad config ScriptableGWADConfig not found");
-                instAdTemplateTemplate = GetAdComponent<GameworksAdPCStub>(this.gameObject);
+                instAdTemplate = GetAdComponent<GameworksAdPCStub>(this.gameObject);
             }
-            return instAdTemplateTemplate;
+            return instAdTemplate;
         }
 
         /**
