@@ -48,7 +48,7 @@ public class UIEffectManager : SceneSingleton<UIEffectManager>
 		effectObject.Show(value, delegate
 		{
 			// Returned to the pool only when Show reports completion.
-			SceneSingleton<ObjectPool>.Instance.DestroyPool(((Component)effectObject).gameObject);
+			SceneSingleton<ObjectPool>.Instance.DestroyPool(effectObject.gameObject);
 		});
 		return effectObject;
 	}
