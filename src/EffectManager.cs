@@ -49,7 +49,7 @@ public class EffectManager : SceneSingleton<EffectManager>
 	public override void Initialize()
 	{
 		// Only a stored 1 turns effects off; any other stored value, or none, keeps them on.
-		effectOffMode = ((PlayerPrefsEx.GetInt(GameConfig.SaveKey.EffectOffMode.ToString(), 0) == 1) ? true : false);
+		effectOffMode = PlayerPrefsEx.GetInt(GameConfig.SaveKey.EffectOffMode.ToString(), 0) == 1;
 	}
 
 	public GameObject CreateBlood(Tile tile, Vector3 position, float speed)

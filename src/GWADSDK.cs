@@ -41,8 +41,7 @@ public class GWADSDK : MonoBehaviour, IGWADSDKCallback
                 // Never named in this file as a scene object; every first access of Instance or
                 // Initialized makes it.
                 var go = new GameObject("GWADUnityMgr");
-                var mgr = go.AddComponent<GWADSDK>();
-                return mgr;
+                return go.AddComponent<GWADSDK>();
             }
             else
             {

@@ -198,8 +198,7 @@ namespace com.norriria.gameworks
 
         private static bool IsModernModels()
         {
-            bool isModernModels = false;
-            return isModernModels;
+            return false;
         }
     }
 }
