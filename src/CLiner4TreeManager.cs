@@ -34,7 +34,7 @@ class CLiner4TreeManager {
 	/// Pairs are written two entries per pair; the array doubles when full, so read it after
 	/// calcAllCollisionList.
 	/// </summary>
-	public	CTreeList[]		m_CheckList = new CTreeList[61440];	/*	とりあえず4096*15の大きさで確保			*/
+	public	CTreeList[]		m_CheckList = new CTreeList[BufferSize];	/*	とりあえず4096*15の大きさで確保			*/
 	private	const int		BufferSize	= 61440;
 	private int             checkListCount = 0;
 	public	uint[]			m_iPow        = new uint[CLINER4TREEMANAGER_MAXLEVEL+1];	/*	4のn乗テーブル			*/
@@ -166,10 +166,10 @@ class CLiner4TreeManager {
 		bool	loop = false;
 		
 		for(int no=0; no < 4; no++){
-			int		num = Elem*4 + 1 + no;
+			int		childElem = Elem*4 + 1 + no;
 
 			// Leaf cells have child indices past the array end and stop the recursion here.
-			if( num >= m_nCellNum)			continue;
+			if( childElem >= m_nCellNum)			continue;
 			if( m_ppCellAry[Elem*4 + 1 + no] == null)	continue;
 			
 			// This cell's objects are pushed once, before the first child, and shared by all four
