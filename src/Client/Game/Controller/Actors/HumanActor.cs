@@ -677,7 +677,7 @@ namespace Client.Game.Controller.Actors
         /// current tile centre while the free axis moves fully. Example: centre x = 2, push = 0.45,
         /// target x = 2.7 into a wall gives x = 2.45.
         /// </summary>
-        private Vector3 AABBHit( Vector3 before, Vector3 after, float push = 0.45f )
+        private Vector3 AABBHit( Vector3 before, Vector3 after, float push = PushDistance )
         {
             var xTile = routeController.GetTile( new Vector3( after.x, before.y ) );
             var yTile = routeController.GetTile( new Vector3( before.x, after.y ) );
