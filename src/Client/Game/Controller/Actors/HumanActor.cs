@@ -461,7 +461,7 @@ namespace Client.Game.Controller.Actors
 
             var currentTile = actor.currentTile;
 
-            if( Utility.IsBit( currentTile.flag, 4 ) && !Utility.IsBit( currentTile.flag, 512 ) )
+            if( Utility.IsBit( currentTile.flag, (int)Tile.FLAG.DOOR ) && !Utility.IsBit( currentTile.flag, (int)Tile.FLAG.DELETE ) )
             {
                 if( currentDoor != currentTile )
                 {
@@ -480,7 +480,7 @@ namespace Client.Game.Controller.Actors
                             continue;
                         }
 
-                        if( !Utility.IsBit( nextTile.flag, 1 ) )
+                        if( !Utility.IsBit( nextTile.flag, (int)Tile.FLAG.ROOM ) )
                         {
                             continue;
                         }
@@ -519,11 +519,11 @@ namespace Client.Game.Controller.Actors
                 actor.routeController.roomAttackTime = 0;
                 actor.routeController.attackRoom = null;
             }
-            else if( Utility.IsBit( currentTile.flag, 1 ) )
+            else if( Utility.IsBit( currentTile.flag, (int)Tile.FLAG.ROOM ) )
             {
                 // The first step onto a special-room tile condenses the route to the room centre.
                 // Every black actor except index 0 is then sent to EscapeMove.
-                if( Utility.IsBit( currentTile.flag, 512 ) && currentRoomIndex == -1 )
+                if( Utility.IsBit( currentTile.flag, (int)Tile.FLAG.DELETE ) && currentRoomIndex == -1 )
                 {
                     currentRoom = routeController.GetRoom( actor.currentTile.RoomIndex );
                     if( currentRoom == null )
@@ -898,7 +898,7 @@ namespace Client.Game.Controller.Actors
                     continue;
                 }
 
-                if( Utility.IsBit( currentTile.flag, 4 ) && Utility.IsBit( h.currentTile.flag, 1 ) )
+                if( Utility.IsBit( currentTile.flag, (int)Tile.FLAG.DOOR ) && Utility.IsBit( h.currentTile.flag, (int)Tile.FLAG.ROOM ) )
                 {
                     continue;
                 }
