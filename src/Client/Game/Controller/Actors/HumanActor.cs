@@ -8,6 +8,7 @@ using Client.Game.Controller.Datas;
 using Client.Game.Controller.Dungeon;
 using Client.Game.Controller.Route;
 using Client.Game.Controller.State;
+using Client.Game.Controller.Tiled;
 using Client.Game.MathUtil;
 using Client.Game.SheetFlag;
 using Client.Game.View;
@@ -650,7 +651,7 @@ namespace Client.Game.Controller.Actors
                     result = true;
                     if( temp.arrowSprite != null )
                     {
-                        temp.arrowSprite.color = new UnityEngine.Color( 1f, 200f / 255f, 200f / 255f );
+                        temp.arrowSprite.color = TileConfig.ArrowColor;
                     }
                 }
                 else
@@ -667,7 +668,7 @@ namespace Client.Game.Controller.Actors
             checkTile.stopObject.SetActive( true );
             if( checkTile.arrowSprite != null )
             {
-                checkTile.arrowSprite.color = new UnityEngine.Color( 1f, 200f / 255f, 200f / 255f );
+                checkTile.arrowSprite.color = TileConfig.ArrowColor;
             }
         }
 
