@@ -509,9 +509,9 @@ namespace Client.Game.Controller.Actors
                     var room = actor.routeController.parfectRoom;
                     for( int i = 0; i < room.tiles.Count; i++ )
                     {
-                        var temp = room.tiles[i];
-                        temp.stopPoint = false;
-                        temp.stopObject.SetActive( false );
+                        var tile = room.tiles[i];
+                        tile.stopPoint = false;
+                        tile.stopObject.SetActive( false );
                     }
 
                     actor.routeController.parfectRoom = null;
@@ -593,18 +593,18 @@ namespace Client.Game.Controller.Actors
 
             for( var i = 0; i < currentRoom.exits.Count; i++ )
             {
-                var temp = currentRoom.exits[i];
+                var exit = currentRoom.exits[i];
 
-                if( temp.stopObject.activeSelf == false )
+                if( exit.stopObject.activeSelf == false )
                 {
                     continue;
                 }
-                temp.stopPoint = false;
-                temp.stopObject.SetActive( false );
+                exit.stopPoint = false;
+                exit.stopObject.SetActive( false );
 
-                if( temp.arrowSprite != null )
+                if( exit.arrowSprite != null )
                 {
-                    temp.arrowSprite.color = UnityEngine.Color.white;
+                    exit.arrowSprite.color = UnityEngine.Color.white;
                 }
             }
         }
@@ -617,17 +617,17 @@ namespace Client.Game.Controller.Actors
         {
             for( var i = 0; i < currentRoom.exits.Count; i++ )
             {
-                var temp = currentRoom.exits[i];
+                var exit = currentRoom.exits[i];
 
-                if( checkTile == temp )
+                if( checkTile == exit )
                 {
                     continue;
                 }
 
                 var result = false;
-                for( var j = 0; j < temp.stopPointList.Count; j++ )
+                for( var j = 0; j < exit.stopPointList.Count; j++ )
                 {
-                    var stopPoint = temp.stopPointList[j];
+                    var stopPoint = exit.stopPointList[j];
                     var count = stopPoint.charaBlackList.Count;
                     if( count == 0 )
                     {
@@ -647,20 +647,20 @@ namespace Client.Game.Controller.Actors
 
                 if( result == true )
                 {
-                    temp.stopObject.SetActive( true );
+                    exit.stopObject.SetActive( true );
                     result = true;
-                    if( temp.arrowSprite != null )
+                    if( exit.arrowSprite != null )
                     {
-                        temp.arrowSprite.color = TileConfig.ArrowColor;
+                        exit.arrowSprite.color = TileConfig.ArrowColor;
                     }
                 }
                 else
                 {
-                    temp.stopPoint = false;
-                    temp.stopObject.SetActive( false );
-                    if( temp.arrowSprite != null )
+                    exit.stopPoint = false;
+                    exit.stopObject.SetActive( false );
+                    if( exit.arrowSprite != null )
                     {
-                        temp.arrowSprite.color = UnityEngine.Color.white;
+                        exit.arrowSprite.color = UnityEngine.Color.white;
                     }
                 }
             }
