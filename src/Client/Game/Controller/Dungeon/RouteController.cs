@@ -190,9 +190,9 @@ namespace Client.Game.Controller.Dungeon
 
 		public Tile GetTile(Vector3 position)
 		{
-			int x = (int)AMath.RoundToInt(position.x);
-			int y = (int)AMath.RoundToInt(position.y);
-			int z = (int)AMath.RoundToInt(position.z);
+			int x = AMath.RoundToInt(position.x);
+			int y = AMath.RoundToInt(position.y);
+			int z = AMath.RoundToInt(position.z);
 			return GetTile(x, y, z);
 		}
 
