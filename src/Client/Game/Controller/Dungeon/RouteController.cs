@@ -106,8 +106,8 @@ namespace Client.Game.Controller.Dungeon
 		{
 			// Every ActorCountNum follower indices share one log slot, so with three per step,
 			// indices 0 to 2 read the newest entry, 3 to 5 the one before it, and so on.
-			int num = index / ActorCountNum;
-			int frameCheckNum = currentRouteLogIndex - 1 - num;
+			int stepsBack = index / ActorCountNum;
+			int frameCheckNum = currentRouteLogIndex - 1 - stepsBack;
 			// The write index points to the next free slot, so the newest entry is at index - 1; a
 			// negative result wraps to the end of the ring.
 			if(frameCheckNum < 0)
@@ -119,8 +119,8 @@ namespace Client.Game.Controller.Dungeon
 		
 		public Tile GetRouteTileLog(int index)
 		{
-			int num = index / ActorCountNum;
-			int frameCheckNum = currentRouteLogIndex - 1 - num;
+			int stepsBack = index / ActorCountNum;
+			int frameCheckNum = currentRouteLogIndex - 1 - stepsBack;
 			if(frameCheckNum < 0)
 			{
 				frameCheckNum = routeLogNum + frameCheckNum;
