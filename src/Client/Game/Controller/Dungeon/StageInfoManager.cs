@@ -24,10 +24,10 @@ namespace Client.Game.Controller.Dungeon
             currentFloor = 0;
 
             StageInfoModel stageInfoModel = new StageInfoModel();
-            stageInfoModel.enemyIds = ("1001,1002,1003");
-            stageInfoModel.bossId = (0);
-            stageInfoModel.level = (1);
-            stageInfoModel.fieldTileName = (string.Empty);
+            stageInfoModel.enemyIds = "1001,1002,1003";
+            stageInfoModel.bossId = 0;
+            stageInfoModel.level = 1;
+            stageInfoModel.fieldTileName = string.Empty;
             master = new List<StageInfoModel>();
             master.Add(stageInfoModel);
 
