@@ -75,9 +75,9 @@ namespace Client.Game.Controller.Actors
             allList = PlayerPrefsEx.GetList<CharaActorModel>(SaveKey.CharaActorList.ToString());
             // Derived values are not restored with the list, so each model recomputes them after
             // loading.
-            foreach (CharaActorModel enemyModel in allList)
+            foreach (CharaActorModel model in allList)
             {
-                enemyModel.UpdateValue();
+                model.UpdateValue();
             }
         }
 
@@ -97,9 +97,9 @@ namespace Client.Game.Controller.Actors
             PlayerPrefsEx.SetDict(SaveKey.CharaActorDeckDict.ToString(), deckStrDict);
         }
 
-        public CharaActorModel CreateActorModel(int enemyId, int uniqId = 0, int level = 1)
+        public CharaActorModel CreateActorModel(int charaId, int uniqId = 0, int level = 1)
         {
-            CharaActorModel actorModel = new CharaActorModel(enemyId, uniqId);
+            CharaActorModel actorModel = new CharaActorModel(charaId, uniqId);
             actorModel.dopingLevel = level;
             actorModel.UpdateValue();
             return actorModel;
