@@ -111,28 +111,28 @@ namespace Client.Game.Controller.Items
             // Merges entries with the same type and colour by adding their values; neck entries
             // with no match are appended.
             List<EquipmentModel.EffectData> list = GetEffectDataList(hatItemId);
-            var list2 = GetEffectDataList(neckItemId);
+            var neckList = GetEffectDataList(neckItemId);
 
-            foreach (var mdl2 in list2)
+            foreach (var neckEffect in neckList)
             {
-                var flag = true;
+                var unmatched = true;
                 for (int i = 0; i < list.Count; i++)
                 {
-                    if (list[i].type == mdl2.type &&
-                        list[i].color == mdl2.color)
+                    if (list[i].type == neckEffect.type &&
+                        list[i].color == neckEffect.color)
                     {
                         // This writes into the hat item's entry objects, which may be shared with
                         // the master data.
                         list[i].value =
-                            list[i].value + mdl2.value;
-                        flag = false;
+                            list[i].value + neckEffect.value;
+                        unmatched = false;
                         break;
                     }
                 }
 
-                if (flag)
+                if (unmatched)
                 {
-                    list.Add(mdl2);
+                    list.Add(neckEffect);
                 }
             }
 
