@@ -70,8 +70,7 @@ namespace Client.Game.Controller.Items
             {
                 if (!productDict.ContainsKey(model.productId))
                 {
-                    var temp = new ItemProduct(model);
-                    productDict[model.productId] = temp;
+                    productDict[model.productId] = new ItemProduct(model);
                 }
                 else
                 {
