@@ -136,10 +136,10 @@ namespace Client.Game.Controller.Puzzle
                 for (var x = 0; x < BoardController.maxHeight; x++)
                 {
                     var cell = GetCell(new Vector2(x, y));
-                    var tiledId = GetIndex(new Vector2(x, y));
+                    var index = GetIndex(new Vector2(x, y));
                     // The data list must hold maxIndex entries in flat-index order. An ID with no
                     // master leaves that cell as None and not movable.
-                    var master = cellMaster.Get(cellDataList[tiledId]);
+                    var master = cellMaster.Get(cellDataList[index]);
                     if (master == null)
                     {
                         continue;
