@@ -215,10 +215,10 @@ namespace Client.Game.Controller.Puzzle
             {
                 // Reorders enableList until no entry needs to be moved. Each move restarts the
                 // scan.
-                var isEnd = false;
+                var moved = false;
                 do
                 {
-                    isEnd = false;
+                    moved = false;
 
                     // ------------------------------
                     // MEMO
@@ -261,18 +261,18 @@ namespace Client.Game.Controller.Puzzle
                                     var replaceIndex = enableList.IndexOf(target);
                                     enableList.Insert(replaceIndex, main);
 
-                                    isEnd = true;
+                                    moved = true;
                                     break;
                                 }
                             }
                         }
 
-                        if (isEnd)
+                        if (moved)
                         {
                             break;
                         }
                     }
-                } while (isEnd);
+                } while (moved);
 
                 // ----------------------------------------
                 // 順番を入れ替える作業を行う
