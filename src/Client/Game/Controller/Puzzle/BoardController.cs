@@ -331,10 +331,10 @@ namespace Client.Game.Controller.Puzzle
                     // The segment is reinserted right after the cell one step Down from the paired
                     // WarpOut. If that cell is not in the list, IndexOf returns -1 and the segment
                     // goes to the front.
-                    var index2 = fallCellList.IndexOf(startCell);
+                    var startCellIndex = fallCellList.IndexOf(startCell);
 
                     // 対象の下に挿入する
-                    fallCellList.InsertRange(index2 + 1, skipList);
+                    fallCellList.InsertRange(startCellIndex + 1, skipList);
                 }
             }
         }
