@@ -839,9 +839,9 @@ namespace Client.Game.Puzzle
             List<int> gumiList = tiledData.GetIdList( "gumi" );
             // Assumes a fixed 11x11 layout; each layer list has to hold at least 121 entries
             // indexed through GetIndex.
-            for( int j = 0; j < 11; j++ )
+            for( int j = 0; j < BoardController.maxHeight; j++ )
             {
-                for( int k = 0; k < 11; k++ )
+                for( int k = 0; k < BoardController.maxWidth; k++ )
                 {
                     Vector2 position = new Vector2( k, j );
                     Cell cell = board.GetCell( position );
@@ -880,9 +880,9 @@ namespace Client.Game.Puzzle
 
         void _InitializeDrops( List<int> initalizeDropsList )
         {
-            for( int j = 0; j < 11; j++ )
+            for( int j = 0; j < BoardController.maxHeight; j++ )
             {
-                for( int k = 0; k < 11; k++ )
+                for( int k = 0; k < BoardController.maxWidth; k++ )
                 {
                     Vector2 position = new Vector2( k, j );
                     int dropsArrayIndex = board.GetIndex( position );

@@ -61,7 +61,7 @@ namespace Client.Game.Puzzle
 		public void CreateStageView(TiledData tiled)
 		{
 			puzzleContainer.Initialize(commandController, lockController);
-			puzzleContainer.CreateBoard(tiled.GetIdList("cell"), 11, 11);
+			puzzleContainer.CreateBoard(tiled.GetIdList("cell"), BoardController.maxWidth, BoardController.maxHeight);
 		}
 
 		public void OnUpdate()

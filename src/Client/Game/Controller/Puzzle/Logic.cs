@@ -240,7 +240,7 @@ namespace Client.Game.Controller.Puzzle
 
             // Assumes an 11 by 11 board with y counting downward from 10; GetCell must return a
             // cell for every coordinate in that range.
-            for (int x = 0; x < 11; x++) {
+            for (int x = 0; x < BoardController.maxWidth; x++) {
                 int elongTop = 10;
                 for (int y = 10; y >= 0; y--) {
                     Cell cell = this.board.GetCell(new Vector2(x, y));
@@ -375,7 +375,7 @@ namespace Client.Game.Controller.Puzzle
 
             switch(ability) {
             case Drops.Ability.VerticalErase: // たて消し
-                for (int y = 0; y < 11; y++) {
+                for (int y = 0; y < BoardController.maxHeight; y++) {
                     Cell destCell = this.board.GetCell(new Vector2(position.x, (float)y));
                     // 自身の能力は除く
                     if (destCell.position == position) {
@@ -390,7 +390,7 @@ namespace Client.Game.Controller.Puzzle
                 }
                 break;
             case Drops.Ability.HorizonErase: // よこ消し
-                for (int x = 0; x < 11; x++) {
+                for (int x = 0; x < BoardController.maxWidth; x++) {
                     Cell destCell = this.board.GetCell(new Vector2((float)x, position.y));
                     if (destCell.position == position) {
                         continue;
@@ -444,7 +444,7 @@ namespace Client.Game.Controller.Puzzle
                 break;
             case Drops.Ability.CrossErace:
                 // たて消し
-                for (int y = 0; y < 11; y++) {
+                for (int y = 0; y < BoardController.maxHeight; y++) {
                     Cell destCell = this.board.GetCell(new Vector2(position.x, (float)y));
                     if (destCell.position == position) {
                         continue;
@@ -457,7 +457,7 @@ namespace Client.Game.Controller.Puzzle
                     }
                 }
                 // よこ消し
-                for (int x = 0; x < 11; x++) {
+                for (int x = 0; x < BoardController.maxWidth; x++) {
                     Cell destCell = this.board.GetCell(new Vector2((float)x, position.y));
                     // 自身とかぶるチルは含めない
                     if (destCell.position == position) {
@@ -474,7 +474,7 @@ namespace Client.Game.Controller.Puzzle
             // Three rows and three columns through the piece, each 11 cells long, with duplicates
             // removed at the crossing.
             case Drops.Ability.GroundCrossErace: // ボムよこたて
-                for (int y = 0; y < 11; y++) {
+                for (int y = 0; y < BoardController.maxHeight; y++) {
                     for (int x = -1; x <= 1; x++) { 
                         Cell destCell = this.board.GetCell(new Vector2(position.x + x, (float)y));
                         if (destCell == null) {
@@ -491,7 +491,7 @@ namespace Client.Game.Controller.Puzzle
                         }
                     }
                 }
-                for (int x = 0; x < 11; x++) {
+                for (int x = 0; x < BoardController.maxWidth; x++) {
                     for (int y = -1; y <= 1; y++) { 
                         Cell destCell = this.board.GetCell(new Vector2((float)x, position.y + y));
                         if (destCell == null) {
@@ -566,10 +566,10 @@ namespace Client.Game.Controller.Puzzle
         public int CreateEraceList(int exceptGroupId, List<Cell> eraceList, List<Cell> moveCellList = null, List<UpdateOrCreateDropsCommand> updateAbilityList = null, Dictionary<Cell, Drops.Ability> eraceType = null)
         {
             List<List<Cell>> slideChainList = new List<List<Cell>>();
-            for (int y = 0; y < 11; y++)
+            for (int y = 0; y < BoardController.maxHeight; y++)
             {
                 List<Cell> chainList = new List<Cell>();
-                for (int x = 0; x < 11; x++)
+                for (int x = 0; x < BoardController.maxWidth; x++)
                 {
                     Cell cell = this.board.GetCell(new Vector2((float)x, (float)y));
                     bool isLock = this.lockController.IsLock(cell.position, exceptGroupId);
@@ -603,10 +603,10 @@ namespace Client.Game.Controller.Puzzle
             }
 
             List<List<Cell>> holzChainList = new List<List<Cell>>();
-            for (int x = 0; x < 11; x++)
+            for (int x = 0; x < BoardController.maxWidth; x++)
             {
                 List<Cell> chainList = new List<Cell>();
-                for (int y = 0; y < 11; y++)
+                for (int y = 0; y < BoardController.maxHeight; y++)
                 {
                     Cell cell = this.board.GetCell(new Vector2((float)x, (float)y));
                     bool isLock = this.lockController.IsLock(cell.position, exceptGroupId);
