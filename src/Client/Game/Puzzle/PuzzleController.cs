@@ -252,12 +252,12 @@ namespace Client.Game.Puzzle
             
             Client.Game.Controller.Puzzle.Cell cell = board.GetCell( position );
             Client.Game.Controller.Puzzle.Cell cell2 = board.GetCell( position + MathUtil.Dir.Dir2Vector2( dir ) );
-            // -1 passed as the group id, so a lock held by any group blocks the swap.
-            if( lockController.IsLock( cell.position, -1 ) )
+            // Logic.Disable passed as the group id, so a lock held by any group blocks the swap.
+            if( lockController.IsLock( cell.position, Logic.Disable ) )
             {
                 return false;
             }
-            if( lockController.IsLock( cell2.position, -1 ) )
+            if( lockController.IsLock( cell2.position, Logic.Disable ) )
             {
                 return false;
             }
@@ -624,7 +624,7 @@ namespace Client.Game.Puzzle
             FallGroupCommand groupCommand = new FallGroupCommand( commandController.fallCommandRoot, commandController.currentGroupId, ( List<Client.Game.Controller.Puzzle.Cell> falledList ) =>
             {
                 // エース・大理石のおちチェック
-                int ret = ExecuteNormalErace( -1, falledList, commandController.eraceCommandRoot );
+                int ret = ExecuteNormalErace( Logic.Disable, falledList, commandController.eraceCommandRoot );
 
                 if( ret == 0 && falledList.Count > 0 )
                 {
@@ -820,7 +820,7 @@ namespace Client.Game.Puzzle
                 infoList = logic.GetSlidableList( false );
 
                 List<Cell> eraceList = new List<Cell>();
-                logic.CreateEraceList( -1, eraceList );
+                logic.CreateEraceList( Logic.Disable, eraceList );
                 if( eraceList.Count > 0 )
                 {
                     infoList.Clear();
@@ -1173,7 +1173,7 @@ namespace Client.Game.Puzzle
         /// Works through chains: abilities hit inside the range are collected and run in a later
         /// recursive pass, so each effect plays in order under the one that set it off.
         /// </summary>
-        int _ExecuteAbilityErace( List<Client.Game.Controller.Puzzle.Commands.ExecuteAbilityCommand> abilityCommandList, int exceptionId = -1 )
+        int _ExecuteAbilityErace( List<Client.Game.Controller.Puzzle.Commands.ExecuteAbilityCommand> abilityCommandList, int exceptionId = Logic.Disable )
         {
             commandController.IncrimentGroupId();
             int ret = 0;
@@ -1228,7 +1228,7 @@ namespace Client.Game.Puzzle
                 }
                 if( childAbilityCommandList.Count > 0 )
                 {
-                    ret += _ExecuteAbilityErace( childAbilityCommandList, -1 );    
+                    ret += _ExecuteAbilityErace( childAbilityCommandList, Logic.Disable );    
                 }
             }
             return ret;

@@ -113,7 +113,7 @@ namespace Client.Game.Controller.Puzzle
                         var targetDrops = end.drops;
                         var abilityType = logic.GetSlideAbility(slideDrops, targetDrops);
 
-                        var eraceList = logic.GetAbilityRange(targetDrops.position, abilityType, targetDrops.color, -1);
+                        var eraceList = logic.GetAbilityRange(targetDrops.position, abilityType, targetDrops.color, Logic.Disable);
                         var point = this._PointCalc(eraceList, null, true);
 
                         // The comparison is strict, so on equal points the earlier slide wins. If
@@ -131,7 +131,7 @@ namespace Client.Game.Controller.Puzzle
                         var eraceList = new List<Cell>();
                         var abilityCreateList = new List<UpdateOrCreateDropsCommand>();
                         var eraceAbilityDict = new Dictionary<Cell, Drops.Ability>();
-                        logic.CreateEraceList(-1, eraceList, null, abilityCreateList, eraceAbilityDict);
+                        logic.CreateEraceList(Logic.Disable, eraceList, null, abilityCreateList, eraceAbilityDict);
 
                         var point = this._PointCalc(eraceList, abilityCreateList, false);
                         if (point > maxPoint)
