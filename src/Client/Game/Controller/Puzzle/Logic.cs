@@ -856,7 +856,7 @@ namespace Client.Game.Controller.Puzzle
                 if (drops.destructType != Drops.DestructType.FallOut) {
                     continue;
                 }
-                Cell destCell = this.board.GetCell(cell.position + MathUtil.Dir.Dir2Vector2(2));
+                Cell destCell = this.board.GetCell(cell.position + MathUtil.Dir.Dir2Vector2(MathUtil.Dir.Direction.Down));
                 if (destCell == null) {
                     continue;
                 }
