@@ -954,8 +954,7 @@ namespace Client.Game.Puzzle
             {
                 tiledId = _GetSafetyTiledId( position, false );
             }
-            Client.Game.Controller.Puzzle.Drops drops = board.CreateDrops( position, tiledId );
-            return drops;
+            return board.CreateDrops( position, tiledId );
         }
         
         Client.Game.Controller.Puzzle.Drops _CreateInitalizeDrops( Vector2 position )
