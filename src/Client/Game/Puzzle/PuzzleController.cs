@@ -251,13 +251,13 @@ namespace Client.Game.Puzzle
             }
             
             Client.Game.Controller.Puzzle.Cell cell = board.GetCell( position );
-            Client.Game.Controller.Puzzle.Cell cell2 = board.GetCell( position + MathUtil.Dir.Dir2Vector2( dir ) );
+            Client.Game.Controller.Puzzle.Cell destCell = board.GetCell( position + MathUtil.Dir.Dir2Vector2( dir ) );
             // Logic.Disable passed as the group id, so a lock held by any group blocks the swap.
             if( lockController.IsLock( cell.position, Logic.Disable ) )
             {
                 return false;
             }
-            if( lockController.IsLock( cell2.position, Logic.Disable ) )
+            if( lockController.IsLock( destCell.position, Logic.Disable ) )
             {
                 return false;
             }
