@@ -978,7 +978,7 @@ namespace Client.Game.Puzzle
             }
 
             // Only colors the rotation can give are candidates, so every one of them is tried.
-            List<int> candidateList = board.GetTiledIdList().Where( id => id < 7 && board.dropRotDict[ id ] > 0 ).ToList();
+            List<int> candidateList = board.GetTiledIdList().Where( id => id < (int)Drops.Color.Max && board.dropRotDict[ id ] > 0 ).ToList();
             Client.Game.Controller.Puzzle.Drops.Color color = Drops.Color.None;
             while( candidateList.Count > 0 )
             {
