@@ -232,13 +232,13 @@ namespace Client.Game.Puzzle
 					break;
 				case CommandController.Command.EraceCommand:
 					var eraceCommand = (EraceCommand)command;
-					var drops2 = puzzleContainer.GetDrops(eraceCommand.uniqId);
-					var beforeDropsPosition2 = drops2.cachedTransform.localPosition;
+					var eraceDrops = puzzleContainer.GetDrops(eraceCommand.uniqId);
+					var eraceDropsPosition = eraceDrops.cachedTransform.localPosition;
 					puzzleContainer.EraceDrops(eraceCommand.uniqId, false, eraceCommand.color, () =>
 					{
 						_ExecuteChildCommand(eraceCommand, onCompleted);
 					});
-					puzzleContainer.AddPoint(eraceCommand.point, SceneSingleton<UIEffectManager>.Instance.SpritePosition2UIPosition(beforeDropsPosition2), 0f);
+					puzzleContainer.AddPoint(eraceCommand.point, SceneSingleton<UIEffectManager>.Instance.SpritePosition2UIPosition(eraceDropsPosition), 0f);
 					uiContainer.AddPoint();
 					// Picks the voice sound from the combo count, clamped into the range 0 to 7; a
 					// combo of 1 plays link0.
