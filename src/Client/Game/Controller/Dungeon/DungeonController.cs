@@ -127,8 +127,8 @@ namespace Client.Game.Controller.Dungeon
 			List<int> stuff = new List<int>();
 
 			// Keys must be tile ids in the Ground tileset below (1, 4, 5, 6). The keys of
-			// key_list2 must be ids in the Object tileset (1 to 3).
-			Dictionary<int, int> key_list = new Dictionary<int, int>
+			// objectLotDict must be ids in the Object tileset (1 to 3).
+			Dictionary<int, int> groundLotDict = new Dictionary<int, int>
 			{
 				{1, 100}, // 通常
 				{4, 10},
@@ -136,7 +136,7 @@ namespace Client.Game.Controller.Dungeon
 				{6, 10},
 			};
 
-			Dictionary<int, int> key_list2 = new Dictionary<int, int>
+			Dictionary<int, int> objectLotDict = new Dictionary<int, int>
 			{
 				{1, 100}, // 通常
 				{2, 15}, // 草が生えてる
@@ -153,9 +153,9 @@ namespace Client.Game.Controller.Dungeon
 					// 地面作成
 					if (tile.id == 0) {
 						floor.Add(0);
-						stuff.Add(AMath.LotsDictonary(key_list2));
+						stuff.Add(AMath.LotsDictonary(objectLotDict));
 					} else {
-						floor.Add(AMath.LotsDictonary(key_list));
+						floor.Add(AMath.LotsDictonary(groundLotDict));
 						stuff.Add(0);
 					}
 				}
