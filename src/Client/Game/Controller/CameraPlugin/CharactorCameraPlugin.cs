@@ -89,8 +89,8 @@ namespace Client.Game.Controller.CameraPlugin
 
 			// Moves 20% of the remaining distance per update. A gap of 10 closes by 2, then by
 			// 1.6.
-			Vector3 flip = (pos / count - cameraPosition) * 0.2f;
-			cameraPosition += flip;
+			Vector3 delta = (pos / count - cameraPosition) * 0.2f;
+			cameraPosition += delta;
 
 			// Z stays at -10 and Y is shifted by -1.6 whatever the party's position.
 			camera.transform.localPosition = new Vector3(cameraPosition.x, cameraPosition.y + offsetY, basePositionZ);
