@@ -251,13 +251,13 @@ namespace Client.Game.Puzzle
             }
             
             Client.Game.Controller.Puzzle.Cell cell = board.GetCell( position );
-            Client.Game.Controller.Puzzle.Cell cell2 = board.GetCell( position + MathUtil.Dir.Dir2Vector2( dir ) );
-            // -1 passed as the group id, so a lock held by any group blocks the swap.
-            if( lockController.IsLock( cell.position, -1 ) )
+            Client.Game.Controller.Puzzle.Cell destCell = board.GetCell( position + MathUtil.Dir.Dir2Vector2( dir ) );
+            // Logic.Disable passed as the group id, so a lock held by any group blocks the swap.
+            if( lockController.IsLock( cell.position, Logic.Disable ) )
             {
                 return false;
             }
-            if( lockController.IsLock( cell2.position, -1 ) )
+            if( lockController.IsLock( destCell.position, Logic.Disable ) )
             {
                 return false;
             }
@@ -624,7 +624,7 @@ namespace Client.Game.Puzzle
             FallGroupCommand groupCommand = new FallGroupCommand( commandController.fallCommandRoot, commandController.currentGroupId, ( List<Client.Game.Controller.Puzzle.Cell> falledList ) =>
             {
                 // エース・大理石のおちチェック
-                int ret = ExecuteNormalErace( -1, falledList, commandController.eraceCommandRoot );
+                int ret = ExecuteNormalErace( Logic.Disable, falledList, commandController.eraceCommandRoot );
 
                 if( ret == 0 && falledList.Count > 0 )
                 {
@@ -820,7 +820,7 @@ namespace Client.Game.Puzzle
                 infoList = logic.GetSlidableList( false );
 
                 List<Cell> eraceList = new List<Cell>();
-                logic.CreateEraceList( -1, eraceList );
+                logic.CreateEraceList( Logic.Disable, eraceList );
                 if( eraceList.Count > 0 )
                 {
                     infoList.Clear();
@@ -839,9 +839,9 @@ namespace Client.Game.Puzzle
             List<int> gumiList = tiledData.GetIdList( "gumi" );
             // Assumes a fixed 11x11 layout; each layer list has to hold at least 121 entries
             // indexed through GetIndex.
-            for( int j = 0; j < 11; j++ )
+            for( int j = 0; j < BoardController.maxHeight; j++ )
             {
-                for( int k = 0; k < 11; k++ )
+                for( int k = 0; k < BoardController.maxWidth; k++ )
                 {
                     Vector2 position = new Vector2( k, j );
                     Cell cell = board.GetCell( position );
@@ -880,9 +880,9 @@ namespace Client.Game.Puzzle
 
         void _InitializeDrops( List<int> initalizeDropsList )
         {
-            for( int j = 0; j < 11; j++ )
+            for( int j = 0; j < BoardController.maxHeight; j++ )
             {
-                for( int k = 0; k < 11; k++ )
+                for( int k = 0; k < BoardController.maxWidth; k++ )
                 {
                     Vector2 position = new Vector2( k, j );
                     int dropsArrayIndex = board.GetIndex( position );
@@ -954,8 +954,7 @@ namespace Client.Game.Puzzle
             {
                 tiledId = _GetSafetyTiledId( position, false );
             }
-            Client.Game.Controller.Puzzle.Drops drops = board.CreateDrops( position, tiledId );
-            return drops;
+            return board.CreateDrops( position, tiledId );
         }
         
         Client.Game.Controller.Puzzle.Drops _CreateInitalizeDrops( Vector2 position )
@@ -979,7 +978,7 @@ namespace Client.Game.Puzzle
             }
 
             // Only colors the rotation can give are candidates, so every one of them is tried.
-            List<int> candidateList = board.GetTiledIdList().Where( id => id < 7 && board.dropRotDict[ id ] > 0 ).ToList();
+            List<int> candidateList = board.GetTiledIdList().Where( id => id < (int)Drops.Color.Max && board.dropRotDict[ id ] > 0 ).ToList();
             Client.Game.Controller.Puzzle.Drops.Color color = Drops.Color.None;
             while( candidateList.Count > 0 )
             {
@@ -1173,7 +1172,7 @@ namespace Client.Game.Puzzle
         /// Works through chains: abilities hit inside the range are collected and run in a later
         /// recursive pass, so each effect plays in order under the one that set it off.
         /// </summary>
-        int _ExecuteAbilityErace( List<Client.Game.Controller.Puzzle.Commands.ExecuteAbilityCommand> abilityCommandList, int exceptionId = -1 )
+        int _ExecuteAbilityErace( List<Client.Game.Controller.Puzzle.Commands.ExecuteAbilityCommand> abilityCommandList, int exceptionId = Logic.Disable )
         {
             commandController.IncrimentGroupId();
             int ret = 0;
@@ -1228,7 +1227,7 @@ namespace Client.Game.Puzzle
                 }
                 if( childAbilityCommandList.Count > 0 )
                 {
-                    ret += _ExecuteAbilityErace( childAbilityCommandList, -1 );    
+                    ret += _ExecuteAbilityErace( childAbilityCommandList, Logic.Disable );    
                 }
             }
             return ret;

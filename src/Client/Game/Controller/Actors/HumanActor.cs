@@ -8,6 +8,7 @@ using Client.Game.Controller.Datas;
 using Client.Game.Controller.Dungeon;
 using Client.Game.Controller.Route;
 using Client.Game.Controller.State;
+using Client.Game.Controller.Tiled;
 using Client.Game.MathUtil;
 using Client.Game.SheetFlag;
 using Client.Game.View;
@@ -461,7 +462,7 @@ namespace Client.Game.Controller.Actors
 
             var currentTile = actor.currentTile;
 
-            if( Utility.IsBit( currentTile.flag, 4 ) && !Utility.IsBit( currentTile.flag, 512 ) )
+            if( Utility.IsBit( currentTile.flag, (int)Tile.FLAG.DOOR ) && !Utility.IsBit( currentTile.flag, (int)Tile.FLAG.DELETE ) )
             {
                 if( currentDoor != currentTile )
                 {
@@ -480,7 +481,7 @@ namespace Client.Game.Controller.Actors
                             continue;
                         }
 
-                        if( !Utility.IsBit( nextTile.flag, 1 ) )
+                        if( !Utility.IsBit( nextTile.flag, (int)Tile.FLAG.ROOM ) )
                         {
                             continue;
                         }
@@ -508,9 +509,9 @@ namespace Client.Game.Controller.Actors
                     var room = actor.routeController.parfectRoom;
                     for( int i = 0; i < room.tiles.Count; i++ )
                     {
-                        var temp = room.tiles[i];
-                        temp.stopPoint = false;
-                        temp.stopObject.SetActive( false );
+                        var tile = room.tiles[i];
+                        tile.stopPoint = false;
+                        tile.stopObject.SetActive( false );
                     }
 
                     actor.routeController.parfectRoom = null;
@@ -519,11 +520,11 @@ namespace Client.Game.Controller.Actors
                 actor.routeController.roomAttackTime = 0;
                 actor.routeController.attackRoom = null;
             }
-            else if( Utility.IsBit( currentTile.flag, 1 ) )
+            else if( Utility.IsBit( currentTile.flag, (int)Tile.FLAG.ROOM ) )
             {
                 // The first step onto a special-room tile condenses the route to the room centre.
                 // Every black actor except index 0 is then sent to EscapeMove.
-                if( Utility.IsBit( currentTile.flag, 512 ) && currentRoomIndex == -1 )
+                if( Utility.IsBit( currentTile.flag, (int)Tile.FLAG.DELETE ) && currentRoomIndex == -1 )
                 {
                     currentRoom = routeController.GetRoom( actor.currentTile.RoomIndex );
                     if( currentRoom == null )
@@ -592,18 +593,18 @@ namespace Client.Game.Controller.Actors
 
             for( var i = 0; i < currentRoom.exits.Count; i++ )
             {
-                var temp = currentRoom.exits[i];
+                var exit = currentRoom.exits[i];
 
-                if( temp.stopObject.activeSelf == false )
+                if( exit.stopObject.activeSelf == false )
                 {
                     continue;
                 }
-                temp.stopPoint = false;
-                temp.stopObject.SetActive( false );
+                exit.stopPoint = false;
+                exit.stopObject.SetActive( false );
 
-                if( temp.arrowSprite != null )
+                if( exit.arrowSprite != null )
                 {
-                    temp.arrowSprite.color = UnityEngine.Color.white;
+                    exit.arrowSprite.color = UnityEngine.Color.white;
                 }
             }
         }
@@ -616,17 +617,17 @@ namespace Client.Game.Controller.Actors
         {
             for( var i = 0; i < currentRoom.exits.Count; i++ )
             {
-                var temp = currentRoom.exits[i];
+                var exit = currentRoom.exits[i];
 
-                if( checkTile == temp )
+                if( checkTile == exit )
                 {
                     continue;
                 }
 
                 var result = false;
-                for( var j = 0; j < temp.stopPointList.Count; j++ )
+                for( var j = 0; j < exit.stopPointList.Count; j++ )
                 {
-                    var stopPoint = temp.stopPointList[j];
+                    var stopPoint = exit.stopPointList[j];
                     var count = stopPoint.charaBlackList.Count;
                     if( count == 0 )
                     {
@@ -646,20 +647,20 @@ namespace Client.Game.Controller.Actors
 
                 if( result == true )
                 {
-                    temp.stopObject.SetActive( true );
+                    exit.stopObject.SetActive( true );
                     result = true;
-                    if( temp.arrowSprite != null )
+                    if( exit.arrowSprite != null )
                     {
-                        temp.arrowSprite.color = new UnityEngine.Color( 1f, 200f / 255f, 200f / 255f );
+                        exit.arrowSprite.color = TileConfig.ArrowColor;
                     }
                 }
                 else
                 {
-                    temp.stopPoint = false;
-                    temp.stopObject.SetActive( false );
-                    if( temp.arrowSprite != null )
+                    exit.stopPoint = false;
+                    exit.stopObject.SetActive( false );
+                    if( exit.arrowSprite != null )
                     {
-                        temp.arrowSprite.color = UnityEngine.Color.white;
+                        exit.arrowSprite.color = UnityEngine.Color.white;
                     }
                 }
             }
@@ -667,7 +668,7 @@ namespace Client.Game.Controller.Actors
             checkTile.stopObject.SetActive( true );
             if( checkTile.arrowSprite != null )
             {
-                checkTile.arrowSprite.color = new UnityEngine.Color( 1f, 200f / 255f, 200f / 255f );
+                checkTile.arrowSprite.color = TileConfig.ArrowColor;
             }
         }
 
@@ -677,7 +678,7 @@ namespace Client.Game.Controller.Actors
         /// current tile centre while the free axis moves fully. Example: centre x = 2, push = 0.45,
         /// target x = 2.7 into a wall gives x = 2.45.
         /// </summary>
-        private Vector3 AABBHit( Vector3 before, Vector3 after, float push = 0.45f )
+        private Vector3 AABBHit( Vector3 before, Vector3 after, float push = PushDistance )
         {
             var xTile = routeController.GetTile( new Vector3( after.x, before.y ) );
             var yTile = routeController.GetTile( new Vector3( before.x, after.y ) );
@@ -898,7 +899,7 @@ namespace Client.Game.Controller.Actors
                     continue;
                 }
 
-                if( Utility.IsBit( currentTile.flag, 4 ) && Utility.IsBit( h.currentTile.flag, 1 ) )
+                if( Utility.IsBit( currentTile.flag, (int)Tile.FLAG.DOOR ) && Utility.IsBit( h.currentTile.flag, (int)Tile.FLAG.ROOM ) )
                 {
                     continue;
                 }

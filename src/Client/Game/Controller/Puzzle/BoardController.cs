@@ -136,10 +136,10 @@ namespace Client.Game.Controller.Puzzle
                 for (var x = 0; x < BoardController.maxHeight; x++)
                 {
                     var cell = GetCell(new Vector2(x, y));
-                    var tiledId = GetIndex(new Vector2(x, y));
+                    var index = GetIndex(new Vector2(x, y));
                     // The data list must hold maxIndex entries in flat-index order. An ID with no
                     // master leaves that cell as None and not movable.
-                    var master = cellMaster.Get(cellDataList[tiledId]);
+                    var master = cellMaster.Get(cellDataList[index]);
                     if (master == null)
                     {
                         continue;
@@ -215,10 +215,10 @@ namespace Client.Game.Controller.Puzzle
             {
                 // Reorders enableList until no entry needs to be moved. Each move restarts the
                 // scan.
-                var isEnd = false;
+                var moved = false;
                 do
                 {
-                    isEnd = false;
+                    moved = false;
 
                     // ------------------------------
                     // MEMO
@@ -261,18 +261,18 @@ namespace Client.Game.Controller.Puzzle
                                     var replaceIndex = enableList.IndexOf(target);
                                     enableList.Insert(replaceIndex, main);
 
-                                    isEnd = true;
+                                    moved = true;
                                     break;
                                 }
                             }
                         }
 
-                        if (isEnd)
+                        if (moved)
                         {
                             break;
                         }
                     }
-                } while (isEnd);
+                } while (moved);
 
                 // ----------------------------------------
                 // 順番を入れ替える作業を行う
@@ -331,10 +331,10 @@ namespace Client.Game.Controller.Puzzle
                     // The segment is reinserted right after the cell one step Down from the paired
                     // WarpOut. If that cell is not in the list, IndexOf returns -1 and the segment
                     // goes to the front.
-                    var index2 = fallCellList.IndexOf(startCell);
+                    var startCellIndex = fallCellList.IndexOf(startCell);
 
                     // 対象の下に挿入する
-                    fallCellList.InsertRange(index2 + 1, skipList);
+                    fallCellList.InsertRange(startCellIndex + 1, skipList);
                 }
             }
         }
